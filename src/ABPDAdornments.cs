@@ -107,7 +107,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
               de.IsDefaultValue = false;
 
               ABPDTextBox ABPDTextBoxN = de.SchemeNode.Control as ABPDTextBox;
-              ABPDTextBoxN.ShuttleDataValue(DataShuttleDirection.FromDataElement);
+              ABPDTextBoxN.ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
             }
 
             if (Segments.Length > 1 && de.AssociatedUOM != null)
@@ -133,7 +133,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
               de.AssociatedUOM.IsUserValue = false;
               de.AssociatedUOM.IsLoadedValue = true;
               de.AssociatedUOM.IsDefaultValue = false;
-              ctlUOMN.ShuttleDataValue(DataShuttleDirection.FromDataElement);
+              ctlUOMN.ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
             }
             
             // Activate order.
@@ -198,7 +198,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         ABPDTextBoxAssociate.DataElementConnection.Value = ofd.FileName;
         // The data element is set first and then pushed into the text box, so the control shows
         // the stored value.
-        ABPDTextBoxAssociate.ShuttleDataValue(DataShuttleDirection.FromDataElement);
+        ABPDTextBoxAssociate.ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
 
         // As with the utility loader, the edit notice comes before validation.
         ABPDTextBoxAssociate.DataElementConnection.SchemeNode.WPFForm().Notification_EditOccurred(
@@ -216,7 +216,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         // to the one added.
         this.Click -= new System.Windows.RoutedEventHandler(ABPDFilePath_Click);
         // Unwinding the button also unwinds the text box it was built for.
-        ABPDTextBoxAssociate.Unwind();
+        ((ABPDUnwinder)ABPDTextBoxAssociate).Unwind();
       }
       ABPDTextBoxAssociate = null;
     }

@@ -163,12 +163,12 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         {
             SchemeNode.WPFForm().Notification_FocusedObject(SchemeNode);
 
-            dash.ABPDDisplayModifier_Add(Adornments.FOCUSED);
+            dash.ABPDDisplayModifier_Add(Adornments.Focus);
         }
 
         void Event_LostFocus(object sender, RoutedEventArgs e)
         {
-            dash.ABPDDisplayModifier_Remove(Adornments.FOCUSED);
+            dash.ABPDDisplayModifier_Remove(Adornments.Focus);
         }
 
 
@@ -231,7 +231,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
         public void PageController_IndexUpdate()
         {
-            this.ShuttleDataValue(DataShuttleDirection.ToControl);
+            this.ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
         }
 
         /// <summary>
@@ -240,7 +240,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         /// </summary>
         public void ShuttleDataValue(DataShuttleDirection dsd)
         {
-            if (dsd == DataShuttleDirection.FromControl)
+            if (dsd == DataShuttleDirection.UserInterfaceToBusinessObject)
             {
                 if (cbCore.IsChecked == true) { DataElement.Value = DataElement.TrueValue; }
                 else { DataElement.Value = ""; }

@@ -199,7 +199,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
       bOnTheFlyEditor = bOnTheFlyEditorArg;
 
-      ABPDContextMenuCreator accRef = new ABPDContextMenuCreator();
+      ALTAVANContextMenuCreator accRef = new ALTAVANContextMenuCreator();
       ContextMenu semContext = accRef.GetContextMenu(SchemeNode);
       this.ContextMenu = semContext;
 
@@ -280,7 +280,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
     void Event_KeyDown(object sender, KeyEventArgs e)
     {
       // Return and Tab commit the current selection the same way closing the drop-down does.
-      if (e.Key == Key.Return || e.Key == Key.Tab)
+      if (e.Key == System.Windows.Input.Key.Return || e.Key == System.Windows.Input.Key.Tab)
       {
         // The null arguments are never read by the handler.
         Event_SelectionChanged(null, null);
@@ -396,7 +396,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         }
       }
 
-      dash.ABPDDisplayModifier_Add(Adornments.HighlightBorder);
+      dash.ABPDDisplayModifier_Add(Adornments.Focus);
     }
 
     /// <summary>
@@ -416,7 +416,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         cbCore.Foreground = Brushes.Black;
       }
 
-      dash.ABPDDisplayModifier_Remove(Adornments.HighlightBorder);
+      dash.ABPDDisplayModifier_Remove(Adornments.Focus);
     }
 
     /// <summary>The event handler when the combo box tool tip is about to display.</summary>

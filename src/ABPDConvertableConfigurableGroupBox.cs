@@ -856,7 +856,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
       #region ABPDControl perspective
       public void Display_SearchState()
       {
-         dash.ABPDDisplayModifier_Add(Adornments.yellow_mask);
+         dash.ABPDDisplayModifier_Add(Adornments.Search);
       }
       public int OperationID { get; set; }
       public int SectionID { get; set; }

@@ -107,7 +107,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 // least as many rows.
                 if (iC  >= this.DataElement.Count)
                 {
-                    ErrorReporter.ReportError("Copy Values", ErrorLevel.Application, "No rows follow this row, current row is " + (iR + 1) + ".");
+                    ErrorReporter.ReportError("Copy Values", ErrorLevel.Application, "No rows follow this row, current row is " + (iR + 1) + ".", true, false, false);
                     return;
                 }
 
@@ -137,11 +137,11 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 this.SchemeNode.WPFForm().Form_Perform_Validation();
 
                 // Row numbers in the messages are shown 1-based, while iR and iC are 0-based.
-                ErrorReporter.ReportError("Copy Values", ErrorLevel.Application, "Copy of row " + (iR + 1) + " to row " + (iC + 1) + " complete.");
+                ErrorReporter.ReportError("Copy Values", ErrorLevel.Application, "Copy of row " + (iR + 1) + " to row " + (iC + 1) + " complete.", true, false, false);
                 return;
             }
 
-            ErrorReporter.ReportError("Copy Values", ErrorLevel.Application, "No values to copy.");
+            ErrorReporter.ReportError("Copy Values", ErrorLevel.Application, "No values to copy.", true, false, false);
         }
 
         #region Unwind

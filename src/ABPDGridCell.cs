@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using BelneLia.BatchPlus.Operations.DynamicListManager;
 using BelneLia.BatchPlus.ResourceDialogs;
 using BelneLia.BatchPlus.Types;
 using System.Windows.Shapes;
@@ -13,6 +12,7 @@ using BelneLia.BatchPlus.ApplicationABPD;
 
 namespace BelneLia.BatchPlus.Operations.UserInterface
 {
+    using BelneLia.BatchPlus.Operations.DynamicListManager;
   /// <summary>
   /// One cell of a grid row that shows a single value of its DataElement. A transparent button
   /// carries the value label, and a click swaps that button for a text box or a combo box editor.
@@ -103,7 +103,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
       // The value is loaded before the adornment handler is built, so the label already has
       // content and cues when that handler takes it over.
-      ShuttleDataValue(DataShuttleDirection.ModelToPage);
+      ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
       
       dash = new ABPDDisplayAdornamentsServiceHandler(lblValueDisplay, btnCell);
 
@@ -136,13 +136,13 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
       if (tbEditor != null)
       {
         tbEditor.LostFocus                    -= new RoutedEventHandler(Event_TextBoxEditor_LostFocus);
-        tbEditor.Unwind();
+        ((ABPDUnwinder)tbEditor).Unwind();
       }
       tbEditor                                 = null;
 
       if (cbEditor != null)
       {
-        cbEditor.Unwind();
+        ((ABPDUnwinder)cbEditor).Unwind();
       }
       cbEditor                                 = null;
 
@@ -163,7 +163,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
     {
       // F2 and Return open the editor the same way a click does. Marking the key handled keeps the
       // button from also treating Return as a click.
-      if (e.Key == Key.F2 | e.Key == Key.Return ) {
+      if (e.Key == System.Windows.Input.Key.F2 | e.Key == System.Windows.Input.Key.Return ) {
         e.Handled = true;
         Event_Click(null,null);
         return;
@@ -173,13 +173,13 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
     private void Event_GotFocus(object sender, RoutedEventArgs e)
     {
       SchemeNode.WPFForm().Notification_FocusedObject(SchemeNode);
-      dash.ABPDDisplayModifier_Add(Adornments.FocusHighlight);
+      dash.ABPDDisplayModifier_Add(Adornments.Focus);
       return;
     }
 
     private void Event_LostFocus(object sender, RoutedEventArgs e)
     {
-      dash.ABPDDisplayModifier_Remove(Adornments.FocusHighlight);
+      dash.ABPDDisplayModifier_Remove(Adornments.Focus);
       return;
     }
 
@@ -247,7 +247,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
         // The combo box is refreshed from the model on every open, not only when it is first
         // created.
-        cbEditor.ShuttleDataValue(DataShuttleDirection.ModelToPage);
+        cbEditor.ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
         if (ABPDGridColumnHeader.SourceDataListDataElement != null)
           cbEditor.CCISetSourceListDataElement(DataElement, ABPDGridColumnHeader.SourceDataListDataElement);
 
@@ -317,7 +317,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         if (cbEditor.CoreControl != null && cbEditor.CoreControl.Text != null && cbEditor.CoreControl.Text != "" && cbEditor.CoreControl.Text != " ")
         {
         cbEditor.CoreControl.SelectedItem              = cbEditor.CoreControl.Text;
-        cbEditor.ShuttleDataValue(DataShuttleDirection.PageToModel);
+        cbEditor.ShuttleDataValue(DataShuttleDirection.UserInterfaceToBusinessObject);
         }
 
         Children.Remove(cbEditor);
@@ -332,7 +332,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
       }
 
       // The display is refreshed from the model whether or not a value was committed.
-      ShuttleDataValue(DataShuttleDirection.ModelToPage);
+      ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
 
       if (SchemeNode != null)
       {
@@ -355,7 +355,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
       SetRow(btnCell, 0);
       SetColumn(btnCell, 0);
 
-      ShuttleDataValue(DataShuttleDirection.ModelToPage);
+      ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
       DataElement.ValidateValue();
       SchemeNode.WPFForm().Event_NotifyValueChanged();
       SchemeNode.WPFForm().Form_Perform_Validation();
@@ -391,7 +391,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
     /// </summary>
     public void ShuttleDataValue(DataShuttleDirection dsd)
     {
-      if (dsd == DataShuttleDirection.ModelToPage)
+      if (dsd == DataShuttleDirection.BusinessObjectToUserInterface)
       {
         // A row index beyond the data leaves the label unchanged.
         if (DataElement.Count > ABPDGridRow.RowIndex)

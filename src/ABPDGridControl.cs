@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
 using System.Windows.Media;
-using BelneLia.BatchPlus.Operations.DynamicListManager;
 using BelneLia.BatchPlus.ErrorReporter;
 using BelneLia.BatchPlus.Types;
 using BelneLia.BatchPlus.Operations.Commands;
@@ -17,6 +16,7 @@ using BelneLia.BatchPlus.Operations.Configuration;
 
 namespace BelneLia.BatchPlus.Operations.UserInterface
 {
+    using BelneLia.BatchPlus.Operations.DynamicListManager;
     /// <summary>
     /// A bordered grid of editable cells. Each column is a SchemeNode whose DataElement holds that
     /// column's values by row. The first column's DataElement stands for the whole grid when
@@ -579,7 +579,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
         void ABPDPageControllerInterface.PageController_IndexUpdate()
         {
-            this.ShuttleDataValues(DataShuttleDirection.fromDataStore);
+            this.ShuttleDataValues(DataShuttleDirection.BusinessObjectToUserInterface);
         }
 
         public int CurrentRowIndex
@@ -765,7 +765,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         {
             // Values are only copied from the store to the grid. The cells write their own values,
             // so the other direction is reported as an error and ignored.
-            if (dsd == DataShuttleDirection.toDataStore)
+            if (dsd == DataShuttleDirection.UserInterfaceToBusinessObject)
             {
                 ErrorReporter.ErrorReporter.ReportError("OperationsUIClientWPFControls", ErrorLevel.High, "ABPDGridControl.ShuttleDataValues was called with ToDataStore specified, an invalid value", true, true, true);
                 return;
@@ -856,7 +856,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     }
                     else
                     {
-                        abpdtb.ShuttleDataValue(DataShuttleDirection.fromDataStore);
+                        abpdtb.ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
                         // if this is in a grid it is normally a detail section, i.e. it enters a bunch of arguments for the operations, so it will never have predicates
                         if (sn.DataElement.IsPredicateSelected)   // This serves in particular to accommodate the fact that its on a new line
                         {
@@ -881,7 +881,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                         // count, even though the selected row is within it.
                         if (sn.DataElement.RowIndex < sn.DataElement.Count)
                         {
-                            abpdcb.ShuttleDataValue(DataShuttleDirection.fromDataStore);
+                            abpdcb.ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
                         }
                         if (sn.DataElement.IsPredicateSelected)
                         {
@@ -1206,7 +1206,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                             }
                         }
                         // Shuttle down to the user interface
-                        this.ShuttleDataValues(DataShuttleDirection.fromDataStore);
+                        this.ShuttleDataValues(DataShuttleDirection.BusinessObjectToUserInterface);
 
                         // Make a list of just values
                         List<String> lst = new List<String>();
@@ -1287,7 +1287,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             this.SchemeNode.WPFForm().IsFormLoading = true;
 
             this.DeleteAllRowsVisualElementsOnly();
-            this.ShuttleDataValues(DataShuttleDirection.fromDataStore);
+            this.ShuttleDataValues(DataShuttleDirection.BusinessObjectToUserInterface);
 
             this.SchemeNode.WPFForm().IsFormLoading = false;
             this.SchemeNode.WPFForm().Notification_EditOccurred(this.SchemeNode);

@@ -75,7 +75,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
     public void ShuttleDataValues(DataShuttleDirection dsd)
     {
-      if (dsd == DataShuttleDirection.ModelToPage)
+      if (dsd == DataShuttleDirection.BusinessObjectToUserInterface)
       {
         foreach (ABPDGridCell cell in Cells)
         {

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using BelneLia.BatchPlus.Operations.Commands;
-using BelneLia.BatchPlus.Operations.DynamicListManager;
 using BelneLia.BatchPlus.Types;
 using BelneLia.BatchPlus.Operations.UserInterface;
 using BelneLia.BatchPlus.ApplicationABPD;
@@ -14,6 +13,7 @@ using System.Data;
 
 namespace BelneLia.BatchPlus.Operations.UserInterface
 {
+    using BelneLia.BatchPlus.Operations.DynamicListManager;
 	public class ABPDPageController : Border, ABPDPageControllerInterface, IDynamicListManagerUpdate, ABPDPageControlInterface, ABPDDisplayModifier, ABPDCommandControlInterface, ABPDUnwinder
 	{
 		private DynamicListManager dlm = null;
@@ -482,7 +482,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 				this.DataElement.ErrorMessages_Clear("PageControllerInputValidation", CommandEvents.High);
 				if (DataElement.ErrorMessages_Count() > 0)
 				{
-					this.dash.ABPDDisplayModifier_Remove(Adornments.Invalid);
+					this.dash.ABPDDisplayModifier_Remove(Adornments.Error);
 				}
 			}
 			else
@@ -520,7 +520,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 							this.DataElement.ErrorMessages_AddCore("PageControllerInputValidation", CommandEvents.High, "Only numeric values may be specified.");
 						}
 
-						this.dash.ABPDDisplayModifier_Add(Adornments.Invalid);
+						this.dash.ABPDDisplayModifier_Add(Adornments.Error);
 						e.Handled = true;
 					}
 				}

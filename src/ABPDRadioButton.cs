@@ -82,7 +82,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             ABPDDisplayModifier dam = SchemeNode.Control as ABPDDisplayModifier;
             if (dam != null)
             {
-                dam.ABPDDisplayModifier_Remove(Adornments.RightClickHighlight, SchemeNode.DataElement, -1, -1);
+                dam.ABPDDisplayModifier_Remove(Adornments.Highlight, SchemeNode.DataElement, -1, -1);
             }
 
             // In a "GroupSet:" parent, the controls to unhighlight are the children of the next
@@ -120,7 +120,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                         dam = childsn.Control as ABPDDisplayModifier;
                         if (dam != null)
                         {
-                            dam.ABPDDisplayModifier_Remove(Adornments.RightClickHighlight, childsn.DataElement, -1, -1);
+                            dam.ABPDDisplayModifier_Remove(Adornments.Highlight, childsn.DataElement, -1, -1);
                         }
                     }
                 }
@@ -132,7 +132,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     dam = childsn.Control as ABPDDisplayModifier;
                     if (dam != null)
                     {
-                        dam.ABPDDisplayModifier_Remove(Adornments.RightClickHighlight, childsn.DataElement, -1, -1);
+                        dam.ABPDDisplayModifier_Remove(Adornments.Highlight, childsn.DataElement, -1, -1);
                     }
                 }
             }
@@ -146,7 +146,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             {
                 // Mirrors Event_MouseLeave: it adds the same highlight to the same set of nodes
                 // that leave removes it from.
-                dam.ABPDDisplayModifier_Add(Adornments.RightClickHighlight, SchemeNode.DataElement, -1, -1);
+                dam.ABPDDisplayModifier_Add(Adornments.Highlight, SchemeNode.DataElement, -1, -1);
             }
 
 
@@ -180,7 +180,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                         dam = childsn.Control as ABPDDisplayModifier;
                         if (dam != null)
                         {
-                            dam.ABPDDisplayModifier_Add(Adornments.RightClickHighlight, childsn.DataElement, -1, -1);
+                            dam.ABPDDisplayModifier_Add(Adornments.Highlight, childsn.DataElement, -1, -1);
                         }
                     }
                 }
@@ -192,7 +192,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     dam = childsn.Control as ABPDDisplayModifier;
                     if (dam != null)
                     {
-                        dam.ABPDDisplayModifier_Add(Adornments.RightClickHighlight, childsn.DataElement, -1, -1);
+                        dam.ABPDDisplayModifier_Add(Adornments.Highlight, childsn.DataElement, -1, -1);
                     }
                 }
             }
@@ -202,14 +202,14 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         private void Event_GotFocus(object sender, RoutedEventArgs e)
         {
             // The owning form is told which node has focus before the focus border is drawn.
-            ABPDUI.ABPDUIForm formMostChild = SchemeNode.WPFForm();
+            ABPDUI.ClientWPFForm formMostChild = SchemeNode.WPFForm();
             formMostChild.Notification_FocusedObject(SchemeNode);
-            dash.ABPDDisplayModifier_Add(Adornments.BlackBorder);
+            dash.ABPDDisplayModifier_Add(Adornments.Focus);
         }
 
         private void Event_LostFocus(object sender, RoutedEventArgs e)
         {
-            dash.ABPDDisplayModifier_Remove(Adornments.BlackBorder);
+            dash.ABPDDisplayModifier_Remove(Adornments.Focus);
         }
 
         /// <summary>

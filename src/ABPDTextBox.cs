@@ -178,7 +178,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             tb.ToolTipOpening += new System.Windows.Controls.ToolTipEventHandler(Event_ToolTipOpening);
 
             //make it a context menu
-            ABPDContextMenuCreator abpdcmc = new ABPDContextMenuCreator();
+            ALTAVANContextMenuCreator abpdcmc = new ALTAVANContextMenuCreator();
             System.Windows.Controls.ContextMenu cm = abpdcmc.GetContextMenu(SchemeNode);
 
             if (SchemeNode.DataElement != null)
@@ -211,7 +211,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             // The unit-of-measure element is looked up using the same encoded key with its type
             // changed to "UOM". The lookup finds nothing when there is no such element, and
             // deAssociatedUOM then stays null.
-            Key key = new Key(this.DataElementConnection.Key.EncodedKeySegmentType);
+            BelneLia.BatchPlus.Types.Key key = new BelneLia.BatchPlus.Types.Key(this.DataElementConnection.Key.EncodedKeySegmentType);
             key.Type = "UOM";
 
             if(SchemeNode.Owner != null && SchemeNode.ABPDControlContainer().DOP.DataElements.ContainsKey(key.EncodedKeySegmentType))
@@ -238,7 +238,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
             // The first display runs while text change events are still ignored, so the loaded
             // value is not written back as a user edit.
-            ShuttleDataValue(DataShuttleDirection.Display);
+            ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
             // The adornment handler is created last. Event_GotFocus, Event_LostFocus and
             // UpdateAndDisplayAdornments all use dash, so those handlers must not run before this
             // line.
@@ -384,13 +384,13 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
         private void Event_LostFocus(object sender, RoutedEventArgs e)
         {
-            dash.ABPDDisplayModifier_Remove(Adornments.FocusAdorners);
+            dash.ABPDDisplayModifier_Remove(Adornments.Focus);
 
             // Only this path sets bRestoreDefaultTime. That means a cleared field gets its default
             // back only when it loses focus, not on every keystroke that empties it.
             bRestoreDefaultTime = true;
             this.DataElementConnection.RowIndex = GetRowIndex();
-            ShuttleDataValue(DataShuttleDirection.Edit);
+            ShuttleDataValue(DataShuttleDirection.UserInterfaceToBusinessObject);
             bRestoreDefaultTime = false;
 
             this.DataElementConnection.ValidateValue();
@@ -593,7 +593,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 }
             }
 
-            ShuttleDataValue(DataShuttleDirection.Edit);
+            ShuttleDataValue(DataShuttleDirection.UserInterfaceToBusinessObject);
 
             // A non-default edit copies its value flags onto the unit-of-measure element, so both
             // are treated as user values together.
@@ -681,7 +681,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 {
                     if (bChangeAppropriateForControl)
                     {
-                        abpdgc.Rows[OnTheFlyRowIndex].Cells[this.SchemeNode.DataElement.ColumnIndex].ShuttleDataValue(DataShuttleDirection.Display);
+                        abpdgc.Rows[OnTheFlyRowIndex].Cells[this.SchemeNode.DataElement.ColumnIndex].ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
                     }
                 }
             }
@@ -804,7 +804,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             {
                 SetUICuesUserValue();
                 this.SchemeNode.ABPDControlContainer().Notification_FocusedObject(this.SchemeNode);
-                dash.ABPDDisplayModifier_Add(Adornments.FocusAdorners);
+                dash.ABPDDisplayModifier_Add(Adornments.Focus);
 
                 if(tb.Text.Length > 0)
                 {
@@ -877,7 +877,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             // turns them back on at the end. An exception would leave them switched off.
             IgnoreTextChangedEvents = true;
 
-            if (dsd == DataShuttleDirection.Edit)
+            if (dsd == DataShuttleDirection.UserInterfaceToBusinessObject)
             {
                 // Text that is not empty becomes a user value. In single-list display the box is
                 // read-only, and the value is left unchanged.
@@ -970,11 +970,11 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
                                 if (this.DataElementConnection.AssociatedUOM.SchemeNode.Control is ABPDComboBox)
                                 {
-                                    (this.DataElementConnection.AssociatedUOM.SchemeNode.Control as ABPDComboBox).ShuttleDataValue(DataShuttleDirection.Display);
+                                    (this.DataElementConnection.AssociatedUOM.SchemeNode.Control as ABPDComboBox).ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
                                 }
                                 else if (this.DataElementConnection.AssociatedUOM.SchemeNode.Control is ABPDGridControl)
                                 {
-                                    (this.DataElementConnection.AssociatedUOM.SchemeNode.Control as ABPDGridControl).ShuttleDataValues(DataShuttleDirection.Display);
+                                    (this.DataElementConnection.AssociatedUOM.SchemeNode.Control as ABPDGridControl).ShuttleDataValues(DataShuttleDirection.BusinessObjectToUserInterface);
                                 }
                             }
                         }
@@ -1030,12 +1030,12 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         {
             if (this.DataElementConnection.HasErrors)
             {
-                dash.ABPDDisplayModifier_Add(Adornments.ErrorAdorner);
+                dash.ABPDDisplayModifier_Add(Adornments.Error);
             }
 
             if (this.DataElementConnection.HasErrors)
             {
-                dash.ABPDDisplayModifier_Add(Adornments.AlertAdorner);
+                dash.ABPDDisplayModifier_Add(Adornments.Warning);
             }
         }
 
@@ -1081,7 +1081,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
         public void PageController_IndexUpdate()
         {
-            ShuttleDataValue(DataShuttleDirection.Display);
+            ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
         }
 
 

@@ -23,6 +23,7 @@ using BelneLia.BatchPlus.Types;
 using BelneLia.BatchPlus.Operations.RecipeTextGenerator;
 using BelneLia.ABPDCodeCoverage;
 using System.Windows.Shapes;
+using Key = BelneLia.BatchPlus.Types.Key;
 
 namespace BelneLia.BatchPlus.Operations.UserInterface
 {
@@ -242,11 +243,11 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         {
 
             abpdcc.LogMethodCall(System.Reflection.MethodBase.GetCurrentMethod());
-            if (e.Key == Key.F1)
+            if (e.Key == System.Windows.Input.Key.F1)
             {
                 Event_HelpRequested();
             }
-            else if (e.Key == Key.F8)
+            else if (e.Key == System.Windows.Input.Key.F8)
             {
                 // Try to iterate forward through error groups
                 bool bErrorFound = false;
@@ -322,7 +323,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     nCurrentTackingErrorSectionNumber = -1;
                 }
             }
-            else if (e.Key == Key.F7)
+            else if (e.Key == System.Windows.Input.Key.F7)
             {
                 // Try to iterate backward through error groups
                 bool bErrorFound = false;
@@ -668,7 +669,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                             cbUOM.DataElementConnection.IsUserValue = true;
                             cbUOM.DataElementConnection.IsDefaultValue = false;
                             cbUOM.DataElementConnection.IsLoadedValue = false;
-                            cbUOM.ShuttleDataValue(DataShuttleDirection.DataToControl);
+                            cbUOM.ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
 
                             // "G9" keeps up to 9 significant digits. Example: 1/3 becomes
                             // 0.333333333.
@@ -676,7 +677,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                             tbTarget.DataElementConnection.IsUserValue = true;
                             tbTarget.DataElementConnection.IsDefaultValue = false;
                             tbTarget.DataElementConnection.IsLoadedValue = false;
-                            tbTarget.ShuttleDataValue(DataShuttleDirection.DataToControl);
+                            tbTarget.ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
 
                             tbTarget.DataElementConnection.ValidateValue();
 
@@ -694,7 +695,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                         tbTarget.DataElementConnection.IsUserValue = true;
                         tbTarget.DataElementConnection.IsDefaultValue = false;
                         tbTarget.DataElementConnection.IsLoadedValue = false;
-                        tbTarget.ShuttleDataValue(DataShuttleDirection.DataToControl);
+                        tbTarget.ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
                         tbTarget.DataElementConnection.ValidateValue();
                         Notification_EditOccurred(tbTarget.SchemeNode);
                         this.Form_Perform_Validation();
@@ -723,7 +724,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                             deUOM.IsDefaultValue = false;
                             deUOM.IsLoadedValue = false;
                             gcTarget.Rows[gcTarget.CurrentRowIndex].Cells[FieldFocused.DataElement.ColumnIndex].tbEditor.Text = Convert.ToString(dConverted);
-                            gcTarget.ShuttleDataValues(DataShuttleDirection.DataToControl);
+                            gcTarget.ShuttleDataValues(DataShuttleDirection.BusinessObjectToUserInterface);
                             Notification_EditOccurred(FieldFocused);
                             this.Form_Perform_Validation();
 
@@ -1510,7 +1511,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             se.ShowDialog();
             if (null != bbt)
             {
-                bbt.ShuttleDataValue(DataShuttleDirection.DataToControl);
+                bbt.ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
             }
             this.Form_Perform_Validation();
         }
@@ -2921,7 +2922,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     }
                 }
                 // Values are pushed into the grid after all columns are added.
-                bpdgvGrid.ShuttleDataValues(DataShuttleDirection.DataToControl);
+                bpdgvGrid.ShuttleDataValues(DataShuttleDirection.BusinessObjectToUserInterface);
 
                 if (bpdgvGrid.Columns.Count > 0)
                 {
@@ -3268,8 +3269,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                     bpddm = de.SchemeNode.Control as ABPDDisplayModifier;
                                     if (bpddm != null)
                                     {
-                                        bpddm.ABPDDisplayModifier_Remove(Adornments.ariaErrorBrush, de, nPageIndex, de.RowIndex);
-                                        bpddm.ABPDDisplayModifier_Remove(Adornments.ariaWarningBrush, de, nPageIndex, de.RowIndex);
+                                        bpddm.ABPDDisplayModifier_Remove(Adornments.Error, de, nPageIndex, de.RowIndex);
+                                        bpddm.ABPDDisplayModifier_Remove(Adornments.Warning, de, nPageIndex, de.RowIndex);
                                     }
                                 }
                             }
@@ -3280,8 +3281,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                 bpddm = de.SchemeNode.Control as ABPDDisplayModifier;
                                 if (bpddm != null)
                                 {
-                                    bpddm.ABPDDisplayModifier_Remove(Adornments.ariaErrorBrush, de, nPageIndex, de.RowIndex);
-                                    bpddm.ABPDDisplayModifier_Remove(Adornments.ariaWarningBrush, de, nPageIndex, de.RowIndex);
+                                    bpddm.ABPDDisplayModifier_Remove(Adornments.Error, de, nPageIndex, de.RowIndex);
+                                    bpddm.ABPDDisplayModifier_Remove(Adornments.Warning, de, nPageIndex, de.RowIndex);
                                 }
                             }
                         }
@@ -3293,8 +3294,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                         bpddm = de.SchemeNode.Control as ABPDDisplayModifier;
                         if (bpddm != null)
                         {
-                            bpddm.ABPDDisplayModifier_Remove(Adornments.ariaErrorBrush, de, -1, -1);
-                            bpddm.ABPDDisplayModifier_Remove(Adornments.ariaWarningBrush, de, -1, -1);
+                            bpddm.ABPDDisplayModifier_Remove(Adornments.Error, de, -1, -1);
+                            bpddm.ABPDDisplayModifier_Remove(Adornments.Warning, de, -1, -1);
                         }
                     }
                     else
@@ -3306,8 +3307,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                             bpddm = de.SchemeNode.Control as ABPDDisplayModifier;
                             if (bpddm != null)
                             {
-                                bpddm.ABPDDisplayModifier_Remove(Adornments.ariaErrorBrush, de, 0, de.RowIndex);
-                                bpddm.ABPDDisplayModifier_Remove(Adornments.ariaWarningBrush, de, 0, de.RowIndex);
+                                bpddm.ABPDDisplayModifier_Remove(Adornments.Error, de, 0, de.RowIndex);
+                                bpddm.ABPDDisplayModifier_Remove(Adornments.Warning, de, 0, de.RowIndex);
                             }
                         }
                     }
@@ -3348,7 +3349,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                         bpddm = de.SchemeNode.Control as ABPDDisplayModifier;
                                         if (bpddm != null)
                                         {
-                                            bpddm.ABPDDisplayModifier_Add(Adornments.ariaErrorBrush, de, 0, de.RowIndex);
+                                            bpddm.ABPDDisplayModifier_Add(Adornments.Error, de, 0, de.RowIndex);
                                         }
 
                                         foreach (DataElementError ddmError in de.ErrorMessages_Messages())
@@ -3360,7 +3361,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                                     bpddm = associatedDE.SchemeNode.Control as ABPDDisplayModifier;
                                                     if (bpddm != null)
                                                     {
-                                                        bpddm.ABPDDisplayModifier_Add(Adornments.ariaErrorBrush, associatedDE, 0, de.RowIndex);
+                                                        bpddm.ABPDDisplayModifier_Add(Adornments.Error, associatedDE, 0, de.RowIndex);
                                                     }
                                                 }
                                             }
@@ -3373,7 +3374,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                         bpddm = de.SchemeNode.Control as ABPDDisplayModifier;
                                         if (bpddm != null)
                                         {
-                                            bpddm.ABPDDisplayModifier_Add(Adornments.ariaWarningBrush, de, 0, de.RowIndex);
+                                            bpddm.ABPDDisplayModifier_Add(Adornments.Warning, de, 0, de.RowIndex);
                                         }
 
                                         foreach (DataElementWarning ddmWarnings in de.WarningMessages_Messages())
@@ -3385,7 +3386,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                                     bpddm = associatedDE.SchemeNode.Control as ABPDDisplayModifier;
                                                     if (bpddm != null)
                                                     {
-                                                        bpddm.ABPDDisplayModifier_Add(Adornments.ariaWarningBrush, de, 0, de.RowIndex);
+                                                        bpddm.ABPDDisplayModifier_Add(Adornments.Warning, de, 0, de.RowIndex);
                                                     }
                                                 }
                                             }
@@ -3402,7 +3403,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                     bpddm = de.SchemeNode.Control as ABPDDisplayModifier;
                                     if (bpddm != null)
                                     {
-                                        bpddm.ABPDDisplayModifier_Add(Adornments.ariaErrorBrush, de, 0, de.RowIndex);
+                                        bpddm.ABPDDisplayModifier_Add(Adornments.Error, de, 0, de.RowIndex);
                                     }
                                     foreach (DataElementError ddmError in de.ErrorMessages_Messages())
                                     {
@@ -3413,7 +3414,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                                 bpddm = associatedDE.SchemeNode.Control as ABPDDisplayModifier;
                                                 if (bpddm != null)
                                                 {
-                                                    bpddm.ABPDDisplayModifier_Add(Adornments.ariaErrorBrush, associatedDE, 0, de.RowIndex);
+                                                    bpddm.ABPDDisplayModifier_Add(Adornments.Error, associatedDE, 0, de.RowIndex);
                                                 }
                                             }
                                         }
@@ -3426,7 +3427,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                     bpddm = de.SchemeNode.Control as ABPDDisplayModifier;
                                     if (bpddm != null)
                                     {
-                                        bpddm.ABPDDisplayModifier_Add(Adornments.ariaWarningBrush, de, 0, de.RowIndex);
+                                        bpddm.ABPDDisplayModifier_Add(Adornments.Warning, de, 0, de.RowIndex);
                                     }
                                     foreach (DataElementWarning ddmWarnings in de.WarningMessages_Messages())
                                     {
@@ -3437,7 +3438,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                                 bpddm = associatedDE.SchemeNode.Control as ABPDDisplayModifier;
                                                 if (bpddm != null)
                                                 {
-                                                    bpddm.ABPDDisplayModifier_Add(Adornments.ariaWarningBrush, de, 0, de.RowIndex);
+                                                    bpddm.ABPDDisplayModifier_Add(Adornments.Warning, de, 0, de.RowIndex);
                                                 }
                                             }
                                         }
@@ -3457,7 +3458,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                             bpddm = de.SchemeNode.Control as ABPDDisplayModifier;
                             if (bpddm != null)
                             {
-                                bpddm.ABPDDisplayModifier_Add(Adornments.ariaErrorBrush, de, -1, -1);
+                                bpddm.ABPDDisplayModifier_Add(Adornments.Error, de, -1, -1);
                             }
                             foreach (DataElementError ddmError in de.ErrorMessages_Messages())
                             {
@@ -3468,7 +3469,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                         bpddm = associatedDE.SchemeNode.Control as ABPDDisplayModifier;
                                         if (bpddm != null)
                                         {
-                                            bpddm.ABPDDisplayModifier_Add(Adornments.ariaErrorBrush, associatedDE, -1, -1);
+                                            bpddm.ABPDDisplayModifier_Add(Adornments.Error, associatedDE, -1, -1);
                                         }
                                     }
                                 }
@@ -3485,7 +3486,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                     bpddm = de.SchemeNode.Control as ABPDDisplayModifier;
                                     if (bpddm != null)
                                     {
-                                        bpddm.ABPDDisplayModifier_Add(Adornments.ariaErrorBrush, de, 0, de.RowIndex);
+                                        bpddm.ABPDDisplayModifier_Add(Adornments.Error, de, 0, de.RowIndex);
                                     }
                                     foreach (DataElementError ddmError in de.ErrorMessages_Messages())
                                     {
@@ -3496,7 +3497,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                                 bpddm = associatedDE.SchemeNode.Control as ABPDDisplayModifier;
                                                 if (bpddm != null)
                                                 {
-                                                    bpddm.ABPDDisplayModifier_Add(Adornments.ariaErrorBrush, associatedDE, 0, de.RowIndex);
+                                                    bpddm.ABPDDisplayModifier_Add(Adornments.Error, associatedDE, 0, de.RowIndex);
                                                 }
                                             }
                                         }
@@ -3509,7 +3510,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                     bpddm = de.SchemeNode.Control as ABPDDisplayModifier;
                                     if (bpddm != null)
                                     {
-                                        bpddm.ABPDDisplayModifier_Add(Adornments.ariaWarningBrush, de, 0, de.RowIndex);
+                                        bpddm.ABPDDisplayModifier_Add(Adornments.Warning, de, 0, de.RowIndex);
                                     }
                                     foreach (DataElementWarning ddmWarnings in de.WarningMessages_Messages())
                                     {
@@ -3520,7 +3521,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                                 bpddm = associatedDE.SchemeNode.Control as ABPDDisplayModifier;
                                                 if (bpddm != null)
                                                 {
-                                                    bpddm.ABPDDisplayModifier_Add(Adornments.ariaWarningBrush, de, 0, de.RowIndex);
+                                                    bpddm.ABPDDisplayModifier_Add(Adornments.Warning, de, 0, de.RowIndex);
                                                 }
                                             }
                                         }

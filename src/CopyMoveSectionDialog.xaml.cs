@@ -246,7 +246,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
             // The value is pushed into the control before the cues are set, so each cue applies to
             // the new value.
-            abpdTextBox.ShuttleDataValue(DataShuttleDirection.DataToUI);
+            abpdTextBox.ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
             if (element.IsDefaultValue)
             {
                 abpdTextBox.SetUICuesDefaultValue();
@@ -295,7 +295,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 return;
             }
 
-            abpdComboBox.ShuttleDataValue(DataShuttleDirection.DataToUI);
+            abpdComboBox.ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
             if (element.IsDefaultValue)
             {
                 abpdComboBox.SetUICuesDefaultValue();

@@ -449,7 +449,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             // directly.
             if (((DataElement)this.Tag).SchemeNode.Control is ABPDGridControl)
             {
-                ((ABPDGridControl)((DataElement)this.Tag).SchemeNode.Control).ABPDDisplayModifier_Add(Adornments.FIRSTCELL_TOGGLE, (DataElement)this.Tag, -1, -1);
+                ((ABPDGridControl)((DataElement)this.Tag).SchemeNode.Control).ABPDDisplayModifier_Add(Adornments.Search, (DataElement)this.Tag, -1, -1);
             }
             else
             {

@@ -162,10 +162,10 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 // Pushes the new value back into a text box or combo box already on screen so the
                 // form shows it without reloading.
                 if (de.SchemeNode != null && de.SchemeNode.Control is ABPDTextBox)
-                    ((ABPDTextBox)de.SchemeNode.Control).ShuttleDataValue(DataShuttleDirection.ToControlFromDE);
+                    ((ABPDTextBox)de.SchemeNode.Control).ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
 
                 if (de.SchemeNode != null && de.SchemeNode.Control is ABPDComboBox)
-                    ((ABPDComboBox)de.SchemeNode.Control).ShuttleDataValue(DataShuttleDirection.ToControlFromDE);
+                    ((ABPDComboBox)de.SchemeNode.Control).ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
             }
             return true;
         }
@@ -233,7 +233,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                             de.IsDefaultValue = false;
 
                             if (de.SchemeNode != null && de.SchemeNode.Control is ABPDTextBox)
-                                ((ABPDTextBox)de.SchemeNode.Control).ShuttleDataValue(DataShuttleDirection.ToControlFromDE);
+                                ((ABPDTextBox)de.SchemeNode.Control).ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
 
                             // Marks the form as changed even though the field was emptied rather
                             // than given a value.

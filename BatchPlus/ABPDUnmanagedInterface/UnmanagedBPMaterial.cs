@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.Globalization;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Media.Effects;
+using BelneLia.BatchPlus.Types;
+using BelneLia.BatchPlus.DataAccessLayer;
+using BelneLia.BatchPlus.Operations.Commands;
+
+namespace BelneLia.BatchPlus.ABPDUnmanagedInterface
+{
+    public class UnmanagedBPMaterial
+    {
+        public static UnmanagedBPMaterial GetUnManagedBPMaterialSingleton() { throw null; }
+        public double UserToInternal(string sUOM, double dValue, int n1, int n2) { throw null; }
+        public double InternalToUser(string sUOM, double dValue, int n1, int n2) { throw null; }
+    }
+}

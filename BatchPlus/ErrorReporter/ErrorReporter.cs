@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.Globalization;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Media.Effects;
+using BelneLia.BatchPlus.Types;
+using BelneLia.BatchPlus.DataAccessLayer;
+using BelneLia.BatchPlus.Operations.Commands;
+
+namespace BelneLia.BatchPlus.ErrorReporter
+{
+    public static class ErrorReporter
+    {
+        public static void ReportError(string sSource, ErrorLevel level, string sMessage, bool bShowUser, bool bLog, bool bDetails) { throw null; }
+    }
+}

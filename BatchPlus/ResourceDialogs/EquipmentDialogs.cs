@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.Globalization;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Media.Effects;
+using BelneLia.BatchPlus.Types;
+using BelneLia.BatchPlus.DataAccessLayer;
+using BelneLia.BatchPlus.Operations.Commands;
+
+namespace BelneLia.BatchPlus.ResourceDialogs
+{
+    public class EquipmentDialogs : Window
+    {
+        public EquipmentDialogs(Window owner, ABPDProjectNamesLocations pnl, DataOperation dop, bool b1, long lEquipmentID, int n1, int n2, bool b2) { throw null; }
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.Globalization;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Media.Effects;
+using BelneLia.BatchPlus.DataAccessLayer;
+using BelneLia.BatchPlus.Operations.Commands;
+
+namespace BelneLia.BatchPlus.Types
+{
+    public interface ABPDCommandControlInterface
+    {
+        bool CCISetValue(string sNewValue);
+        void CCISetExclusionList(List<string> lstExclusions);
+        bool CCIIsEnabled();
+        void CCISetToEnabled(DataElement de);
+        void CCISetToDisabled(DataElement de);
+        void CCISetSourceListDataElement(DataElement deTarget, DataElement deSourceList);
+        void CCISetMaximumNumberOfRows(string sMaximum);
+        void CCISetMinimumNumberOfRows(string sMinimum);
+        int CCIGetNumberOfRows();
+        int CCIGetCurrentIndex();
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.Globalization;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Media.Effects;
+using BelneLia.BatchPlus.DataAccessLayer;
+using BelneLia.BatchPlus.Operations.Commands;
+
+namespace BelneLia.BatchPlus.Types
+{
+    public class TypeSet : TypeDefinitionBase
+    {
+        public string Name { get; }
+        public string Layout { get; }
+        public TypeUIs UIType { get; }
+        public IEnumerable<TypeMember> Members { get; }
+        public int MaximumRows { get; }
+        public string DataType { get; }
+    }
+}

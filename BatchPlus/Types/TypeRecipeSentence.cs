@@ -1,0 +1,13 @@
+namespace BelneLia.BatchPlus.Types
+{
+    /// <summary>
+    /// One sentence of an operation type's recipe template: the text before the value, the data
+    /// type name of the value's element, and the text after it.
+    /// </summary>
+    public class TypeRecipeSentence
+    {
+        public string Pretext { get; set; }
+        public string DataType { get; set; }
+        public string Posttext { get; set; }
+    }
+}

@@ -65,12 +65,6 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         private Label lblMinimum = new Label();
 
         /// <summary>
-        /// This is static, so it is shared by every grid instance. Unwind resets it to null
-        /// whatever grid set it.
-        /// </summary>
-        public static ABPDGridCell ABPDGridCellInEdit = null;
-
-        /// <summary>
         /// -1 means no limit or minimum. The setters store the "automatic" code -2 as 0.
         /// </summary>
         int nMaximumNumberOfRows = -1;
@@ -219,7 +213,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             this.dash = null;
             this.abpdgchSpacer = null;
 
-            ABPDGridCellInEdit = null;
+            ABPDGridCell.ABPDGridCellInEdit = null;
 
             this.Child = null;
 

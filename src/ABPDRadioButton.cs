@@ -18,7 +18,7 @@ using ABPDMR = ABPDMediaResources;
 using BelneLia.BatchPlus.Operations.Commands;
 namespace BelneLia.BatchPlus.Operations.UserInterface
 {
-    public class ABPDRadioButton : Border, ABPDDisplayModifier, ABPDCommandControlInterface, ABPDUnwinder
+    public class ABPDRadioButton : Border, ABPDDisplayModifier, ABPDCommandControlInterface, ABPDPageControllerInterface, ABPDUnwinder
     {
         ABPDDisplayAdornamentsServiceHandler dash;
         public List<ABPDRadioButton> AssociatedButtons { get; set; }
@@ -505,6 +505,18 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         public int CCIGetCurrentIndex()
         {
             return EditViewIndex;
+        }
+
+        /// <summary>
+        /// The page changed: the button is checked when the page's stored value is its selection value.
+        /// </summary>
+        public void PageController_IndexUpdate()
+        {
+            rbCore.IsChecked = (SchemeNode.DataElement.Value == SelectionValue);
+        }
+
+        void ABPDPageControllerInterface.SetInputValidation(string sField, string sType)
+        {
         }
 
         #region "ABPDUnwinder Members"

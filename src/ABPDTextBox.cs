@@ -141,7 +141,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
         private void StreamsEditor_Click(object sender, RoutedEventArgs e)
         {
-            SchemeNode.ABPDControlContainer().Event_Streams_Click(DataElementConnection, null);
+            SchemeNode.ABPDControlContainer().Event_Streams_Click(this, null);
         }
 
         private WrapPanel wp = new WrapPanel();

@@ -20,6 +20,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             // earlier by this instance to the latest node.
             SchemeNode = snArg;
             ContextMenu cm = new ContextMenu();
+            // The main window's handlers act on the focused field, so the right-clicked field becomes it.
+            cm.Opened += delegate { SchemeNode.WPFForm().FieldFocused = SchemeNode; };
             //Material
             MenuItem miMaterial = new MenuItem();
             miMaterial.Header = "Edit Pure Component...";

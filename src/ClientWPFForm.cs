@@ -183,7 +183,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             StreamManager.StepDatabaseUpdated(ABPDProjectNamesLocations, DOP.StepID);
 
 
-            DynamicListManager = Operations.DynamicListManager.DynamicListManager.GetDynamicListManagerSingleton(abpdpnl, lStepIDArg);
+            DynamicListManager = Operations.DynamicListManager.DynamicListManager.GetDynamicListManagerSingleton(abpdpnl, DOP.StepID);
             EmissionManager = EmissionManager.GetEmissionManager(abpdpnl);
             // Loads range definitions into the list manager before any field that may use them is
             // built.
@@ -643,8 +643,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             abpdcc.LogMethodCall(MethodBase.GetCurrentMethod());
             stForm.ScaleX = d;
             stForm.ScaleY = d;
-            // The scale is stored as text, using current culture formatting.
-            ConfiguratorManager.FormScale = d.ToString();
+            // The scale is stored as text in the internal culture, as the ribbon reads it.
+            ConfiguratorManager.FormScale = d.ToString(LanguageManager.CultureInfoInternal);
             Form_RecalculateScaleScroll();
         }
 
@@ -939,7 +939,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 {
                     // A stored scale that cannot be parsed, or a scale of 0, leaves the form
                     // unscaled.
-                    d = Convert.ToDouble(ConfiguratorManager.FormScale);
+                    d = Convert.ToDouble(ConfiguratorManager.FormScale, LanguageManager.CultureInfoInternal);
                 }
                 catch (Exception)
                 {
@@ -1506,7 +1506,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 // refreshed from the data, since the editor may have changed it.
                 sCurrentStream = bbt.DataElementConnection.Value;
             }
-            StreamsEditor se = new StreamsEditor(DOP, null);
+            StreamsEditor se = new StreamsEditor(DOP, null == bbt ? null : bbt.DataElementConnection);
             se.Owner = this;
             se.ShowDialog();
             if (null != bbt)
@@ -1973,8 +1973,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
             for (int i = 0; i < abperSections.Length; i++)
             {
+                // Unwinding a section releases its content and every field control in it.
                 if (null != abperSections[i])
-                    abperSections[i].Content = null;
+                    ((ABPDUnwinder)abperSections[i]).Unwind();
 
                 abperSections[i] = null;
             }
@@ -2822,15 +2823,11 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             else if (ltssSetType.UIType == TypeUIs.EditableGrid)
             {
                 ABPDGridControl bpdgvGrid = new ABPDGridControl(sn, this.DynamicListManager);
-                // Row limit codes: 0 leaves the grid default, -1 means no limit (0), and -2 leaves
+                // Row limit codes: 0 leaves the grid default, -1 means no limit, and -2 leaves
                 // row adding and deleting to the grid itself.
                 if (ltssSetType.MaximumRows != 0)
                 {
                     bpdgvGrid.MaximumNumberOfRows = ltssSetType.MaximumRows;
-                }
-                if (ltssSetType.MaximumRows == -1)
-                {
-                    bpdgvGrid.MaximumNumberOfRows = 0;
                 }
                 if (ltssSetType.MaximumRows == -2)
                 {
@@ -3596,11 +3593,6 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             sn.Parent = snParent;
             sn.Predicate = snPredicate;
             sn.Owner = this;
-            // add the SN to the detail registration control so that data recovery control can be known.
-            if (null != bpdgv)
-            {
-                bpdgv.AddAssociatedDetail(sn);
-            }
             snParent.Children.Add(sn);
 
             if (((tm.UITypeUserDefined != null)
@@ -3990,6 +3982,11 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             // set in the branches above.
             sn.TypeDefintionUI = tuicarrier;
             sn.DataEGO = deTarget;
+            // add the SN to the detail registration control so that data recovery control can be known.
+            if (null != bpdgv)
+            {
+                bpdgv.AddAssociatedDetail(sn);
+            }
             if (sn.Control == null)
             {
                 sn.Control = Return;

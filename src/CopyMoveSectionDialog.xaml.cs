@@ -32,6 +32,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         {
             InitializeComponent();
             this.sectionParent = sectionParent;
+            Owner = sectionParent.WPFForm();
 
             // Stream names are unique per form document, so copies are checked against and moves
             // deleted from that form's stream manager.
@@ -58,6 +59,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             this.cmbCopyMove.Items.Add(this.CreateComboBoxItem("Move", ActionType.Move));
             foreach (SchemeNode childNode in this.sectionParent.Children)
             {
+                if (childNode.Type != "Subsection") continue;
                 this.cmbFrom.Items.Add(this.CreateComboBoxItem(childNode.Name, childNode));
                 this.cmbTo.Items.Add(this.CreateComboBoxItem(childNode.Name, childNode));
             }

@@ -42,6 +42,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         public RangeEditor(DataElement deArgument, ClientWPFForm cwpff)
         {
             ClientWPFForm = cwpff;
+            Owner = cwpff;
             sExecutionDirectory = typeof(ClientWPFForm).Assembly.Location;
             // Keeps the folder of the assembly with its trailing backslash. With no backslash the
             // full location is kept.

@@ -103,7 +103,13 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
     public bool IsReadOnly
     {
       get { return cbCore.IsReadOnly; }
-      set { cbCore.IsReadOnly = value; }
+      set
+      {
+        cbCore.IsReadOnly = value;
+        // A read-only combo is disabled and its element read only, as for the text box.
+        if (value) cbCore.IsEnabled = false;
+        DataElementConnection.IsReadOnly = value;
+      }
     }
     /// <summary>
     /// Gets or sets the edit view index.
@@ -417,6 +423,13 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
       }
 
       dash.ABPDDisplayModifier_Remove(Adornments.Focus);
+
+      // A selection made with the arrow keys is committed when the field is left.
+      DataElementConnection.RowIndex = bOnTheFlyEditor ? OnTheFlyRowIndex : EditViewIndex;
+      if (cbCore.SelectedItem != null && (string)cbCore.SelectedItem != DataElementConnection.SelectedListItem)
+      {
+        Event_DropDownClosed(null, null);
+      }
     }
 
     /// <summary>The event handler when the combo box tool tip is about to display.</summary>

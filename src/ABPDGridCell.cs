@@ -234,16 +234,17 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         // editor is added.
         Children.Remove(btnCell);
 
-        // Each editor is created once per cell and reused on later clicks.
+        // Each editor is created once per cell and reused on later clicks; it edits the row the
+        // cell is on now, since deleting rows renumbers them.
         if (cbEditor == null)
         {
           cbEditor             = new ABPDComboBox(SchemeNode, false, true);
           cbEditor.Width       = ABPDMediaResources.dColumnWidth - 2;
           cbEditor.CoreControl.Width      
                                        = ABPDMediaResources.dColumnWidth - 2;
-          cbEditor.EditViewIndex       = ABPDGridRow.RowIndex;
           cbEditor.ABPDGridCell        = this;
         }
+        cbEditor.EditViewIndex       = ABPDGridRow.RowIndex;
 
         // The combo box is refreshed from the model on every open, not only when it is first
         // created.
@@ -271,10 +272,10 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         {
           tbEditor            = new ABPDTextBox(SchemeNode, false, true);
           tbEditor.Width      = ABPDMediaResources.dColumnWidth - 2;
-          tbEditor.EditViewIndex      
-                                       = ABPDGridRow.RowIndex;
           tbEditor.LostFocus          += new RoutedEventHandler(Event_TextBoxEditor_LostFocus);
         }
+        tbEditor.EditViewIndex      
+                                       = ABPDGridRow.RowIndex;
 
         // The editor is added and focused only when it is not already shown, so a second click on
         // an open text box does not move the caret. The caret goes to the end of the text.

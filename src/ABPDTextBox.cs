@@ -390,7 +390,15 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             // back only when it loses focus, not on every keystroke that empties it.
             bRestoreDefaultTime = true;
             this.DataElementConnection.RowIndex = GetRowIndex();
-            ShuttleDataValue(DataShuttleDirection.UserInterfaceToBusinessObject);
+            if (this.DataElementConnection.IsPaged)
+            {
+                this.DataElementConnection.PageManager.PageIndex = OnTheFlyEditor ? this.OnTheFlyPageIndex : (this.DataElementConnection.PageManager.ManagerElement.SchemeNode.Control as ABPDPageController).EditViewIndex;
+            }
+            // Only a changed or emptied text is written, so passing through a field is not an edit.
+            if (this.Text == "" || this.Text != this.DataElementConnection.Value)
+            {
+                ShuttleDataValue(DataShuttleDirection.UserInterfaceToBusinessObject);
+            }
             bRestoreDefaultTime = false;
 
             this.DataElementConnection.ValidateValue();
@@ -855,9 +863,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
         public void SetUICuesDefaultValue()
         {
-            // The on-the-fly editor also resets the form's own text box. It does this with events
-            // suppressed, so the default value is not taken as a user edit.
-            if (OnTheFlyEditor)
+            // The on-the-fly editor also resets the form's own text box, where the field is one. It
+            // does this with events suppressed, so the default value is not taken as a user edit.
+            if (OnTheFlyEditor && this.SchemeNode.Control is ABPDTextBox)
             {
                 (this.SchemeNode.Control as ABPDTextBox).IgnoreTextChangedEvents = true;
                 (this.SchemeNode.Control as ABPDTextBox).Text = SchemeNode.DataElement.Value;

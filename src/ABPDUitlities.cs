@@ -133,6 +133,31 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             if (fe != null) { fe.BringIntoView(); }
         }
 
+        /// <summary>
+        /// Restores the collapsed groups around a node, then expands its sections and scrolls it
+        /// into view. Ancestors are walked from the field upward, so the stack yields the outermost
+        /// collapsed group first; groups are restored from the outside in.
+        /// </summary>
+        public static void RestoreExpandAndBringIntoView(SchemeNode snStart)
+        {
+            Stack<ABPDGroupProxy> stackgroupProxies = new Stack<ABPDGroupProxy>();
+            for (SchemeNode snParent = snStart; snParent != null; snParent = snParent.Parent)
+            {
+                ABPDConvertableConfigurableGroupBox gbParent = snParent.Control as ABPDConvertableConfigurableGroupBox;
+                if (null != gbParent && gbParent.IsCollapsed)
+                {
+                    stackgroupProxies.Push(gbParent.ABPDGroupProxy);
+                }
+            }
+
+            while (stackgroupProxies.Count > 0)
+            {
+                stackgroupProxies.Pop().Event_CollapsedRestore_Click(null, null);
+            }
+
+            ExpandAndBringIntoView(snStart);
+        }
+
         public static void Display_NormalState(UIElement uie)
         {
             uie.BitmapEffect = null;

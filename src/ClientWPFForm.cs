@@ -275,8 +275,6 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     if (nCurrentTrackingErrorNumber >= abperSections[nCurrentTackingErrorSectionNumber].SectionHeader.Errors_Count)
                     {
                         nCurrentTackingErrorSectionNumber++;
-                        // A section index of 7, left by a backward search that found nothing,
-                        // skips the forward scan and goes straight to the wrap-around search.
                         if (nCurrentTackingErrorSectionNumber < 7)
                         {
                             for (int i = nCurrentTackingErrorSectionNumber; i < 7; i++)
@@ -312,7 +310,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 if (bErrorFound)
                 {
                     // The error entry's scheme node control is the widget that produced the error.
-                    // Display_FindErrorState is given that control so the user is taken to it.
+                    // It is revealed and Display_FindErrorState is given it so the user is taken to it.
+                    ABPDUitlities.RestoreExpandAndBringIntoView(abperSections[nCurrentTackingErrorSectionNumber].SectionHeader.Errors_Entry(nCurrentTrackingErrorNumber).SchemeNode);
                     ABPDUitlities.Display_FindErrorState(abperSections[nCurrentTackingErrorSectionNumber].SectionHeader.Errors_Entry(nCurrentTrackingErrorNumber).SchemeNode.Control);
                 }
                 else
@@ -381,15 +380,15 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 }
                 if (bErrorFound)
                 {
+                    ABPDUitlities.RestoreExpandAndBringIntoView(abperSections[nCurrentTackingErrorSectionNumber].SectionHeader.Errors_Entry(nCurrentTrackingErrorNumber).SchemeNode);
                     ABPDUitlities.Display_FindErrorState(abperSections[nCurrentTackingErrorSectionNumber].SectionHeader.Errors_Entry(nCurrentTrackingErrorNumber).SchemeNode.Control);
                 }
                 else
                 {
                     String strMessage = "No more errors.";
                     MessageBox.Show(strMessage, "Information", MessageBoxButton.OK, MessageBoxImage.Information);
-                    // 7 is one past the last section, so the next F8 goes straight to the
-                    // wrap-around search.
-                    nCurrentTackingErrorSectionNumber = 7;
+                    // Resetting to -1 makes the next F7 or F8 restart the search.
+                    nCurrentTackingErrorSectionNumber = -1;
                 }
             }
         }
@@ -1131,7 +1130,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             Image applyToImage = new Image();
             applyToImage.Source = applyToImageBitmapImage;
             applyToMenuItem.Icon = applyToImage;
-            applyToMenuItem.Click += new RoutedEventHandler(Event_Save_Click);
+            // Like the quick-access Apply, the menu Apply keeps the form open, so it resets the completed flag.
+            applyToMenuItem.Click += delegate { Event_Save_Click(null, null); this.bSaveCompleted = false; };
             xrMainFormRibbon.ApplicationMenu.Items.Add(applyToMenuItem);
 
             // Create the Cancel menu item
@@ -1873,8 +1873,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             abpdcc.LogMethodCall(MethodBase.GetCurrentMethod());
             // Don't ask about changes if we've saved already.
             DataElement deChanged = null;
-            // Once a save has completed, the change prompt is skipped entirely, even if values
-            // were edited after that save via Apply then OK.
+            // Once a closing save has completed (OK), the change prompt is skipped; Apply resets
+            // the flag, so edits made after an Apply are still prompted for.
             if (!bSaveCompleted)
             {
                 bool bDataChanged = false;
@@ -1882,11 +1882,13 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 {
                     foreach (DataElement de in section.SummaryRollCallElements)
                     {
-                        // The first element in section order that has rows and holds a
-                        // user-entered value is the one named in the prompt. Deleted rows leave no
+                        // The first element in section order that holds a user-entered value in
+                        // any row or page is the one named in the prompt. Deleted rows leave no
                         // such element, so DataChangedNegativeCase covers that case with the
                         // generic "deleted data" name.
-                        if (de.Count > 0 && de.IsUserValue)
+                        bool bUserValue = false;
+                        de.IterateItems(delegate { bUserValue = bUserValue || de.IsUserValue; });
+                        if (bUserValue)
                         {
                             bDataChanged = true;
                             deChanged = de;
@@ -2106,6 +2108,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 if (ConfiguratorManager.IsCollpased(ccgbgou.Name, ccgbgou.OperationID, ccgbgou.SectionID, ccgbgou.SubsectionID, ccgbgou.GroupID, ccgbgou.GroupIndex))
                 {
                     ccgbgou.Display_Collapsed(false);
+                    ccgbgou.IsCollapsed = true;
                     ccgbgou.OriginalHeight = ConfiguratorManager.GetHeight(ccgbgou.Name, ccgbgou.OperationID, ccgbgou.SectionID, ccgbgou.SubsectionID, ccgbgou.GroupID, ccgbgou.GroupIndex);
                     ccgbgou.OrigianlWidth = ConfiguratorManager.GetWidth(ccgbgou.Name, ccgbgou.OperationID, ccgbgou.SectionID, ccgbgou.SubsectionID, ccgbgou.GroupID, ccgbgou.GroupIndex);
                 }

@@ -425,26 +425,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         /// </summary>
         private void ABPDErrorTreeViewItem_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            SchemeNode sn = ((DataElement)this.Tag).SchemeNode;
-
-            // Ancestors are walked from the field upward, so the stack yields the outermost
-            // collapsed group first; groups are restored from the outside in.
-            Stack<ABPDGroupProxy> stackgroupProxies = new Stack<ABPDGroupProxy>();
-            for (SchemeNode snParent = sn; snParent != null; snParent = snParent.Parent)
-            {
-                ABPDConvertableConfigurableGroupBox gbParent = snParent.Control as ABPDConvertableConfigurableGroupBox;
-                if (null != gbParent && gbParent.IsCollapsed)
-                {
-                    stackgroupProxies.Push(gbParent.ABPDGroupProxy);
-                }
-            }
-
-            while (stackgroupProxies.Count > 0)
-            {
-                stackgroupProxies.Pop().Event_CollapsedRestore_Click(null, null);
-            }
-
-            ABPDUitlities.ExpandAndBringIntoView(((DataElement)this.Tag).SchemeNode);
+            ABPDUitlities.RestoreExpandAndBringIntoView(((DataElement)this.Tag).SchemeNode);
             // Grids mark their first cell, while other controls show the find-error styling
             // directly.
             if (((DataElement)this.Tag).SchemeNode.Control is ABPDGridControl)

@@ -93,7 +93,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 }
                 else
                 {
-                    ABPDCommandControlInterface ccri    = SchemeNode.Control as ABPDCommandControlInterface;
+                    ABPDCommandControlInterface ccri    = this.DataElement.SchemeNode.Control as ABPDCommandControlInterface;
                     if (ccri != null)
                     {
                         iR                              = ccri.CCIGetCurrentIndex();
@@ -130,7 +130,11 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     de.IsUserValue      = bTmpIsUser;
                     de.IsLoadedValue    = bTmpIsLoaded;
                     de.IsDefaultValue   = bTmpIsDefault;
+                    // Grids show every row, so a grid target shows the copied row at once.
+                    if (de.SchemeNode != null && de.SchemeNode.Control is ABPDGridControl)
+                        ((ABPDGridControl)de.SchemeNode.Control).ShuttleDataValues(DataShuttleDirection.BusinessObjectToUserInterface);
                 }
+                this.SchemeNode.WPFForm().Notification_EditOccurred(this.SchemeNode);
 
                 // Validation runs once, after every target has been copied, so rules spanning
                 // several fields see the complete destination row.

@@ -584,7 +584,12 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
         public void HighlightAndEditCell(SchemeNode SchemeNodeArg, int nPageIndex, int nRowIndex)
         {
-            // Indexes past the visual rows are ignored, so out-of-range requests do nothing.
+            // A paged grid first shows the requested page. Indexes past the visual rows are
+            // ignored, so out-of-range requests do nothing.
+            if (SchemeNodeArg.DataElement.IsPaged)
+            {
+                (SchemeNodeArg.DataElement.PageManager.ManagerElement.SchemeNode.Control as ABPDPageController).SelectPage(nPageIndex);
+            }
             if (nRowIndex < this.lstVisualRows.Count)
             {
                 this.UpdateCurrentRowIndex(nRowIndex);

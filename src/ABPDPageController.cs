@@ -301,6 +301,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 								pageItem += " & ";
 								pageItem += this.dlm.GetDisplayNameColumn(this.DataElementSecond.InternalListName, this.DataElementSecond.Value);
 								ListBoxItem lbi = new ListBoxItem();
+								lbi.Tag = i;
 								lbi.Content = pageItem;
 								this.lb.Items.Add(lbi);
 								if (this.DataElement.IsDefaultValue)
@@ -323,6 +324,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 								pageItem += " & ";
 								pageItem += this.dlm.GetDisplayNameColumn(this.DataElementSecond.InternalListName, this.DataElementSecond.Value);
 								ListBoxItem lbi = new ListBoxItem();
+								lbi.Tag = i;
 								lbi.Content = pageItem;
 								this.lb.Items.Add(lbi);
 							}
@@ -333,6 +335,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 							pageItem += " & ";
 							pageItem += this.dlm.GetDisplayNameColumn(this.DataElementSecond.InternalListName, this.DataElementSecond.Value);
 							ListBoxItem lbi = new ListBoxItem();
+							lbi.Tag = i;
 							lbi.Content = pageItem;
 							this.lb.Items.Add(lbi);
 						}
@@ -343,6 +346,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 						if (this.DataElement.HasData)
 						{
 							ListBoxItem lbi = new ListBoxItem();
+							lbi.Tag = i;
 							lbi.Content = this.dlm.GetDisplayNameColumn(this.DataElement.InternalListName, this.DataElement.Value);
 							this.lb.Items.Add(lbi);
 						}
@@ -364,6 +368,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 					if (this.DataElementSecond != null)
 					{
 						ListBoxItem lbi = new ListBoxItem();
+						lbi.Tag = i;
 						pageItem = this.DataElement.Value;
 						pageItem += " & ";
 						pageItem += this.DataElementSecond.Value;
@@ -373,6 +378,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 					else
 					{
 						ListBoxItem lbi = new ListBoxItem();
+						lbi.Tag = i;
 						lbi.Content = this.DataElement.Value;
 						this.lb.Items.Add(lbi);
 					}
@@ -384,6 +390,17 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 				{
 					this.DataElementSecond.RowIndex = 0;
 				}
+			}
+		}
+
+		/// <summary>
+		/// Selects the entry that shows the given page, which makes that page current.
+		/// </summary>
+		public void SelectPage(int nPageIndex)
+		{
+			foreach (ListBoxItem lbi in this.lb.Items)
+			{
+				if ((int)lbi.Tag == nPageIndex) this.lb.SelectedItem = lbi;
 			}
 		}
 
@@ -584,10 +601,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 		{
 			if (this.lb.SelectedIndex > -1)
 			{
-				int index = this.lb.SelectedIndex;
-				// List box positions, pages and rows share one index. The page at the selected
-				// position is removed first, then the row at that same position, on both elements.
-				// Removing the list item last keeps the three in step.
+				// Each item keeps the row (and page) it shows, since entries can be hidden. That page
+				// is removed first, then the row, on both elements; later items move up one row.
+				int index = (int)((ListBoxItem)this.lb.SelectedItem).Tag;
 				this.DataElement.PageManager.PageIndex = index;
 				this.DataElement.PageDelete();
 				this.DataElement.RowIndex = index;
@@ -598,6 +614,10 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 					this.DataElementSecond.Delete();
 				}
 				this.lb.Items.Remove(this.lb.SelectedItem);
+				foreach (ListBoxItem lbiLater in this.lb.Items)
+				{
+					if ((int)lbiLater.Tag > index) lbiLater.Tag = (int)lbiLater.Tag - 1;
+				}
 				if (this.lb.Items.Count > 0)
 				{
 					this.lb.SelectedIndex = 0;
@@ -779,12 +799,13 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 			}
 
 			ListBoxItem lbi = new ListBoxItem();
+			lbi.Tag = this.DataElement.Count - 1;
 			lbi.Content = sNewItem;
 			this.lb.Items.Add(lbi);
-			// The new item is selected, and the page index follows the list index. Selecting it
+			// The new item is selected, and the page index follows its row. Selecting it
 			// also raises the list selection handler.
 			this.lb.SelectedIndex = lb.Items.Count - 1;
-			this.DataElement.PageManager.PageIndex = this.lb.SelectedIndex;
+			this.DataElement.PageManager.PageIndex = (int)lbi.Tag;
 
 			CommandsProcessor.GetCommandProcessorSingleton().ProcessEventHighPriority(this.SchemeNode.DataElement, CommandEvents.High);
 			CommandsProcessor.GetCommandProcessorSingleton().ProcessEventNormalPriority(this.SchemeNode.DataElement, CommandEvents.High);
@@ -810,7 +831,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 		{
 			if (this.lb.SelectedIndex > -1)
 			{
-				int index = this.lb.SelectedIndex;
+				int index = (int)((ListBoxItem)this.lb.SelectedItem).Tag;
 				if (this.DataElement != null && this.DataElementSecond == null)
 				{
 					this.DataElement.RowIndex = index;

@@ -102,9 +102,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                         if (sn.Children[i] == SchemeNode)
                         {
                             // Takes the node right after this one among the parent's children; the
-                            // ++ also ends the loop because snvalue is set. If this node is the
-                            // last child, the index runs past the end and the indexer throws.
-                            snvalue = sn.Children[++i];
+                            // loop ends because snvalue is set, or, for the last child, because the
+                            // index has reached the end and there is no dependent node.
+                            if (++i < sn.Children.Count) snvalue = sn.Children[i];
                         }
                         else
                         {
@@ -164,7 +164,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     {
                         if (sn.Children[i] == SchemeNode)
                         {
-                            snvalue = sn.Children[++i];
+                            if (++i < sn.Children.Count) snvalue = sn.Children[i];
                         }
                         else
                         {

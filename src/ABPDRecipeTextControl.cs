@@ -641,7 +641,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface {
 
                     abpdtb.OnTheFlyPageIndex = PageIndex;
                     abpdtb.OnTheFlyRowIndex = RowIndex;
-                    abpdtb.Focus();
+                    abpdtb.CoreControl.Focus();
 
                     ABPDRecipeTextControl.ABPDEditContainerInEdit = this;
 
@@ -721,11 +721,11 @@ namespace BelneLia.BatchPlus.Operations.UserInterface {
 
         private void Event_Cmbbx_Loaded(object sender, RoutedEventArgs e) {
             ((ABPDComboBox)sender).Height = ((ABPDComboBox)sender).ActualHeight + 10;
-            ((ABPDComboBox)sender).Focus();
+            ((ABPDComboBox)sender).CoreControl.Focus();
         }
 
         private void Event_TxtBox_Loaded(object sender, RoutedEventArgs e) {
-            ((ABPDTextBox)sender).Focus();
+            ((ABPDTextBox)sender).CoreControl.Focus();
         }
 
         public void Event_TxtBox_LostFocus(object sender, RoutedEventArgs e) {

@@ -23,6 +23,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         private ClientWPFForm ouicwpff;
         private OperationsTypeManager operationsTypeManager;
         private double dConverted;
+        private string sToOperationsUnits;
         private ComboBox cbCategory = new ComboBox();
         private TextBox tbFromAmount = new TextBox();
         private ComboBox cbFromUOM = new ComboBox();
@@ -206,14 +207,18 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         }
 
         /// <summary>
-        /// dConverted holds the last successful conversion, or 0 before any; a failed conversion
-        /// leaves the older value in place.
+        /// The amount and units shown now are converted again, so an older result is never
+        /// pasted; a failed conversion pastes nothing. The field gets the unit's code.
         /// </summary>
         private void btnPaste_Click(object sender, RoutedEventArgs e)
         {
+            dConverted = double.NaN;
+            btnConvert_Click(sender, e);
+            if (double.IsNaN(dConverted)) return;
+
             //Feed the value back into the focused field
 
-            if (!ouicwpff.Notification_PasteValueFromCalculator(dConverted, (string)cbToUOM.SelectedItem))
+            if (!ouicwpff.Notification_PasteValueFromCalculator(dConverted, sToOperationsUnits))
             {
                 this.tbResults.Text = "Error: Unable to paste value into focused field. Is the UOM compatible?";
             }
@@ -233,7 +238,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 string sCategory = (string)((ListBoxItem)cbCategory.SelectedItem).Tag;
                 StaticListDataManager staticlistDataManager = StaticListDataManager.GetStaticListDataManager(ouicwpff.ABPDProjectNamesLocations.FullPathLanguageDatabase);
                 string sFromOperationsUnits = staticlistDataManager.GetKey(sCategory, (string)cbFromUOM.SelectedItem);
-                string sToOperationsUnits = staticlistDataManager.GetKey(sCategory, (string)cbToUOM.SelectedItem);
+                sToOperationsUnits = staticlistDataManager.GetKey(sCategory, (string)cbToUOM.SelectedItem);
                 double dNumeratorFactor;
                 dNumeratorFactor = ABPDConversion.UserToInternal(sFromOperationsUnits, value, 1, 1);
                 dConverted = ABPDConversion.InternalToUser(sToOperationsUnits, dNumeratorFactor, 1, 1);

@@ -137,8 +137,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 string fromListItem = fromElement.SelectedListItem;
                 // Stream names must stay unique: a move frees the source name for reuse, and a
                 // copy gets a numbered suffix. The list item is dropped because the name is text,
-                // not a list choice.
-                if (IsStreamName(toElement))
+                // not a list choice. An empty name stays empty.
+                if (IsStreamName(toElement) && !string.IsNullOrEmpty(fromValue))
                 {
                     fromListItem = null;
                     if (this.currentActionType == ActionType.Move)

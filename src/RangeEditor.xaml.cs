@@ -623,8 +623,6 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     // is what keeps this key unused.
                     de.Ranges.Add(RangeNameID, bpr);
 
-                    de.IsUserValue = true;
-
                     // update the range list
                     lstbxCategories.Items.Add(rangeCategories.SelectedCategory);
                     // Selecting the new entry runs SelectionChanged and loads the empty range
@@ -658,7 +656,10 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     lstbxCategories.Items.Remove(selectedCategory);
 
                     // delete from the internal tracking map
-                    de.Ranges.Remove(Convert.ToInt32(this.DynamicListManager.GetValueColumn("RangeDefinitionsList", selectedCategory)));
+                    int nDeletedID = Convert.ToInt32(this.DynamicListManager.GetValueColumn("RangeDefinitionsList", selectedCategory));
+                    de.Ranges.Remove(nDeletedID);
+                    // A deleted category is no longer tracked as untyped, so adding it again starts afresh.
+                    while (rangeWithOutValueList.Remove(nDeletedID)) { }
 
                     // update the list selection
                     if (lstbxCategories.Items.Count > 0)
@@ -670,6 +671,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     else
                     {
                         grpbxRangeDetail.IsEnabled = false;
+                        bprCurrent = null;
                     }
 
                     // Deleting is flagged separately, since no text or radio handler runs for it.
@@ -1021,8 +1023,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 if (bprCurrent != null)
                 {
                     // Once a type is chosen the range counts as having a value, so Form_Closed no
-                    // longer removes it from de.Ranges.
+                    // longer removes it from de.Ranges, and the field counts as edited.
                     rangeWithOutValueList.Remove(bprCurrent.RangeNameID);
+                    de.IsUserValue = true;
                 }
             }
             else

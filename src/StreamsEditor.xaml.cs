@@ -125,6 +125,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     // reference follows the rename.
                     DataOperation.IterateDataElements(UpdateValueWhenMatched, TypeValues.String, 100166);//valve streams CDE
                     DataOperation.IterateDataElements(UpdateValueWhenMatched, TypeValues.String, 100033);//flow stream CDE
+                    DataOperation.IterateDataElements(UpdateValueWhenMatched, TypeValues.String, 100962);
+                    DataOperation.IterateDataElements(UpdateValueWhenMatched, TypeValues.String, 100963);
 
                     // Runs after the fields are updated so that lists built from the streams pick
                     // up the new name.

@@ -943,10 +943,10 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 }
                 else
                 {
-                  // RowIndex is not advanced in this loop, so every pass reads the same current
-                  // row.
+                  // Every row is checked; the shown row is set back afterwards.
                   for (int k = 0; k < SchemeNode.DataElement.Count; k++)
                   {
+                    SchemeNode.DataElement.RowIndex = k;
                     string sName = SchemeNode.ABPDControlContainer().GetDisplayNameColumn(DataElementConnection.InternalListName, DataElementConnection.Value);
                     if (string.IsNullOrEmpty(sName))
                     {
@@ -971,6 +971,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                       }
                     }
                   }
+                  SchemeNode.DataElement.RowIndex = this.EditViewIndex;
                 }
               }
             }

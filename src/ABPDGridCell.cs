@@ -420,7 +420,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
           }
           else
           {
-            lblValueDisplay.Content                = DataElement.Value;
+            lblValueDisplay.Content                = DataElement.Value == null ? null : DataElement.Value.Replace("_", "__");
           }
 
           // A value with an associated unit of measure is followed by its unit cell at ColumnIndex

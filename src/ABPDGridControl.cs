@@ -609,6 +609,12 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             }
             set
             {
+                // A grid without columns takes the value as it is.
+                if (this.lstsnColumns.Count == 0)
+                {
+                    base.IsEnabled = value;
+                    return;
+                }
                 DataElement de = this.lstsnColumns[0].DataElement;  // Letting the first column speak for the whole grid
                 if (de.IsPaged == true)
                 {
@@ -1293,14 +1299,25 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         }
 
         /// <summary>
-        /// When true, the add and delete buttons stay disabled after rows are added and in
-        /// SetButtonState.
+        /// When true, the add and delete buttons are disabled, and stay disabled after rows are
+        /// added and in SetButtonState.
         /// </summary>
         public Boolean RowAdditionDeletionHandledInternally
         {
-            get;
-            set;
+            get { return bRowAdditionDeletionHandledInternally; }
+            set
+            {
+                bRowAdditionDeletionHandledInternally = value;
+                if (value)
+                {
+                    this.btnAddRow.IsEnabled = false;
+                    this.SetButtonDisplayState(this.btnAddRow, this.lblAddRow, false);
+                    this.btnDeleteRow.IsEnabled = false;
+                    this.SetButtonDisplayState(this.btnDeleteRow, this.lblDeleteRow, false);
+                }
+            }
         }
+        private Boolean bRowAdditionDeletionHandledInternally;
 
         #endregion
     }

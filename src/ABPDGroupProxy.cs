@@ -62,13 +62,12 @@ private string RecurseSchemeNodes(SchemeNode snParent)
             sReturn += RecurseSchemeNodes(snChild);
     }
     else if (snParent.Type.StartsWith("Group"))
+    {
+        // The group heading is added once, before its children.
+        sReturn += "\nGroup: " + snParent.Name;  
         foreach (SchemeNode snChild in snParent.Children)
-        {
-            // The group heading is added once per child, so a group with three children repeats it
-            // three times, and an empty group adds nothing.
-            sReturn += "\nGroup: " + snParent.Name;  
             sReturn += RecurseSchemeNodes(snChild);
-        }
+    }
 
     return sReturn;
 }

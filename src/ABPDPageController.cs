@@ -497,7 +497,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 			if (this.TextBoxFirstNumeric == true)
 			{
 				this.DataElement.ErrorMessages_Clear("PageControllerInputValidation", CommandEvents.High);
-				if (DataElement.ErrorMessages_Count() > 0)
+				if (DataElement.ErrorMessages_Count() == 0)
 				{
 					this.dash.ABPDDisplayModifier_Remove(Adornments.Error);
 				}
@@ -516,12 +516,11 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 					try
 					{
 						permissibleConversion = Convert.ToDouble(this.tb.Text);
-						if (this.TextBoxGreaterThanZero == true && permissibleConversion < 1.0)
+						if (this.TextBoxGreaterThanZero == true && permissibleConversion <= 0.0)
 						{
 							// Throwing here sends an out-of-range number into the same catch as a
 							// failed parse. Because permissibleConversion is already set by then,
-							// the catch can tell the two cases apart. The bound is 1.0, so 0.5 is
-							// rejected with the "greater than 0" message, while 1 passes.
+							// the catch can tell the two cases apart.
 							throw new Exception();
 						}
 						bDisableButton = false;
@@ -554,7 +553,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
 		private void SecondaryCombobox_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			if (cb.Text != null && cb.Text != " " && e.AddedItems[0] != null && (string)e.AddedItems[0] != "")
+			if (cb.Text != null && cb.Text != " " && e.AddedItems.Count > 0 && e.AddedItems[0] != null && (string)e.AddedItems[0] != "")
 			{
 				btnAdd.IsEnabled = true;
 			}

@@ -105,7 +105,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface {
 
         public double ViewSize {
             get { return fdr.FontSize; }
-            set { fdr.FontSize = value; }
+            set { fdr.FontSize = fdrComments.FontSize = value; }
         }
 
         public void EndEdits() {
@@ -376,7 +376,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface {
                 // Label treats "_" as an access-key marker. Doubling it shows a literal
                 // underscore, so "A_B" is stored as "A__B", and the Text getter returns the
                 // doubled form.
-                sAmpDouble = sAmpDouble.Replace("_", "__");
+                if (sAmpDouble != null) sAmpDouble = sAmpDouble.Replace("_", "__");
 
                 l.Content = sAmpDouble;
             }
@@ -701,14 +701,14 @@ namespace BelneLia.BatchPlus.Operations.UserInterface {
                 deDataElement.RowIndex = RowIndex;
 
                 if (deDataElement.InternalListName != null) {
-                    l.Content = deDataElement.SelectedListItem;
+                    Text = deDataElement.SelectedListItem;
                 } else {
                     string sFormattedValue = ABPDRecipeTextControl.LanguageManager.FormatDoubleForDisplay(deDataElement.Value);
 
                     if (AppendPercent)
-                        l.Content = sFormattedValue + "%";
+                        Text = sFormattedValue + "%";
                     else
-                        l.Content = sFormattedValue;
+                        Text = sFormattedValue;
                 }
             }
 
@@ -737,9 +737,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface {
                 // The raw value is shown here without number formatting. EndEdit formats it when
                 // editing finishes.
                 if (AppendPercent)
-                    l.Content = deDataElement.Value + "%";
+                    Text = deDataElement.Value + "%";
                 else
-                    l.Content = deDataElement.Value;
+                    Text = deDataElement.Value;
 
                 deDataElement.SchemeNode.ABPDControlContainer().Form_Perform_Validation();
             }

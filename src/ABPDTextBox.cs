@@ -624,8 +624,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 {
                     ABPDComboBox abpdcb = deAssociatedUOM.SchemeNode.Control as ABPDComboBox;
 
-                    // OnTheFlyRowIndex is compared here even for editors that are not on the fly.
-                    if (this.OnTheFlyRowIndex == (abpdcb.EditViewIndex))
+                    // The unit combo shows the user cue when it shows the row edited here.
+                    if (GetRowIndex() == (abpdcb.EditViewIndex))
                     {
                         abpdcb.SetUICuesUserValue();
                     }
@@ -816,8 +816,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
                 if(tb.Text.Length > 0)
                 {
-                    // The caret goes to just before the last character, not after it.
-                    tb.CaretIndex = tb.Text.Length - 1;
+                    // The caret goes after the last character.
+                    tb.CaretIndex = tb.Text.Length;
                 }
 
                 bAllowTransform = false;
@@ -1041,7 +1041,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 dash.ABPDDisplayModifier_Add(Adornments.Error);
             }
 
-            if (this.DataElementConnection.HasErrors)
+            if (this.DataElementConnection.HasWarnings)
             {
                 dash.ABPDDisplayModifier_Add(Adornments.Warning);
             }

@@ -423,9 +423,10 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             if (GroupFocused != null)
             {
                 // Otherwise the nearest ancestor with a help ID is used.
-                if (!String.IsNullOrEmpty(sTopic = getGroupHelpID(GroupFocused.SchemeNode)))
+                string sGroupTopic = getGroupHelpID(GroupFocused.SchemeNode);
+                if (!String.IsNullOrEmpty(sGroupTopic))
                 {
-                    HTMLHelp.displayHelp(null, int.Parse(sTopic));
+                    HTMLHelp.displayHelp(null, int.Parse(sGroupTopic));
                     return;
                 }
             }
@@ -655,6 +656,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 ABPDTextBox tbTarget = FieldFocused.Control as ABPDTextBox;
                 if (null != tbTarget && !tbTarget.IsReadOnly)
                 {
+                    // The value goes to the row the box shows.
+                    SetDataElementCurrentRowIndexToEditViewedIndex();
                     if (null != tbTarget.DataElementConnection.AssociatedUOM)
                     {
                         ABPDComboBox cbUOM = tbTarget.DataElementConnection.AssociatedUOM.SchemeNode.Control as ABPDComboBox;
@@ -664,6 +667,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                         {
                             // The unit is set before the value so that the value is read in the
                             // new unit when validated.
+                            cbUOM.DataElementConnection.RowIndex = tbTarget.DataElementConnection.RowIndex;
                             cbUOM.DataElementConnection.Value = sUOM;
                             cbUOM.DataElementConnection.IsUserValue = true;
                             cbUOM.DataElementConnection.IsDefaultValue = false;
@@ -672,7 +676,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
                             // "G9" keeps up to 9 significant digits. Example: 1/3 becomes
                             // 0.333333333.
-                            tbTarget.DataElementConnection.Value = dConverted.ToString("G9");
+                            tbTarget.DataElementConnection.Value = dConverted.ToString("G9", LanguageManager.CultureInfoInternal);
                             tbTarget.DataElementConnection.IsUserValue = true;
                             tbTarget.DataElementConnection.IsDefaultValue = false;
                             tbTarget.DataElementConnection.IsLoadedValue = false;
@@ -690,7 +694,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     {
                         // Without an associated unit the value is written with default formatting
                         // and no unit check.
-                        tbTarget.DataElementConnection.Value = dConverted.ToString();
+                        tbTarget.DataElementConnection.Value = dConverted.ToString(LanguageManager.CultureInfoInternal);
                         tbTarget.DataElementConnection.IsUserValue = true;
                         tbTarget.DataElementConnection.IsDefaultValue = false;
                         tbTarget.DataElementConnection.IsLoadedValue = false;
@@ -705,7 +709,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 else
                 {
                     ABPDGridControl gcTarget = FieldFocused.Control as ABPDGridControl;
-                    if (null != gcTarget && null != FieldFocused.DataElement.AssociatedUOM && null != gcTarget.Rows[gcTarget.CurrentRowIndex].Cells[FieldFocused.DataElement.ColumnIndex].tbEditor)
+                    if (null != gcTarget && null != FieldFocused.DataElement.AssociatedUOM && gcTarget.CurrentRowIndex < gcTarget.Rows.Count && null != gcTarget.Rows[gcTarget.CurrentRowIndex].Cells[FieldFocused.DataElement.ColumnIndex].tbEditor)
                     {
                         // Row indexes of the value and unit elements are moved to the grid's
                         // current row before writing, so the paste goes to that row.
@@ -722,7 +726,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                             deUOM.IsUserValue = true;
                             deUOM.IsDefaultValue = false;
                             deUOM.IsLoadedValue = false;
-                            gcTarget.Rows[gcTarget.CurrentRowIndex].Cells[FieldFocused.DataElement.ColumnIndex].tbEditor.Text = Convert.ToString(dConverted);
+                            gcTarget.Rows[gcTarget.CurrentRowIndex].Cells[FieldFocused.DataElement.ColumnIndex].tbEditor.Text = dConverted.ToString(LanguageManager.CultureInfoInternal);
                             gcTarget.ShuttleDataValues(DataShuttleDirection.BusinessObjectToUserInterface);
                             Notification_EditOccurred(FieldFocused);
                             this.Form_Perform_Validation();
@@ -2121,9 +2125,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             // section.
             sn.SectionHeader = bpshToProcess;   // Point back to controlling section.
 
-            // Only nodes that carry a data element are added to the roll call. Children are added
-            // before parents.
-            if (sn.DataEGO is DataElement)
+            // Only nodes that carry a data element are added to the roll call, each element once.
+            // Children are added before parents.
+            if (sn.DataEGO is DataElement && !lstde.Contains(sn.DataElement))
             {
                 lstde.Add(sn.DataElement);
             }

@@ -30,7 +30,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
        public string ItemToDelete
        {
            get { return (String)this.lblItemBeingDeleted.Content; }
-           set { this.lblItemBeingDeleted.Content = value; }
+           set { this.lblItemBeingDeleted.Content = value.Replace("_", "__"); }
        }
        private void btnYes_Click(object sender, System.Windows.RoutedEventArgs e)
        {

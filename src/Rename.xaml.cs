@@ -32,7 +32,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
            get { return tbRename.Text  ; }
            // Fills both the edit box and the label, so the prompt shows the old name while the
            // user edits it.
-           set { tbRename.Text = value;   lblItemBeingRenamed.Content = value; }
+           set { tbRename.Text = value;   lblItemBeingRenamed.Content = value.Replace("_", "__"); }
        }
        private void btnRename_Click(object sender, System.Windows.RoutedEventArgs e)
        {

@@ -155,8 +155,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         }
 
         /// <summary>
-        /// Restores the background stored at construction, which replaces any enabled/disabled
-        /// brush set later.
+        /// Restores the background stored at construction or by the last selected/unselected state.
         /// </summary>
         void ABPDSectionHeader_MouseLeave(object sender, MouseEventArgs e)
         {
@@ -354,7 +353,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             this.lSectionName.FontStyle = FontStyles.Oblique;
 
             this.ln1.Stroke = this.ln2.Stroke = ABPDMediaResources.scbSubHeaderDisabled;
-            this.Background = ABPDMediaResources.lgbSubsectionDisabled;
+            this.Background = bhOriginalBackground = ABPDMediaResources.lgbSubsectionDisabled;
         }
 
         public void Display_SelectedState()
@@ -363,7 +362,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             this.lSectionName.FontStyle = FontStyles.Normal;
 
             this.ln1.Stroke = this.ln2.Stroke = ABPDMediaResources.scbSubHeaderForeground;
-            this.Background = ABPDMediaResources.lgbSubsectionEnabled;
+            this.Background = bhOriginalBackground = ABPDMediaResources.lgbSubsectionEnabled;
         }
 
        

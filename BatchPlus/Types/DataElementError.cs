@@ -1,22 +1,30 @@
-using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
 using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// One error message of a data element row, recorded under a key and an event so the one
+    /// who recorded it can clear it again.
+    /// </summary>
     public class DataElementError
     {
-        public string Message { get; }
-        public IEnumerable<DataElement> AssociatedDataElements { get; }
+        internal DataElementError(string sKey, CommandEvents ce, string sMessage)
+        {
+            ErrorKey = sKey;
+            Event = ce;
+            Message = sMessage;
+        }
+
+        public string Message { get; private set; }
+
+        /// <summary>
+        /// Other elements implicated by the message; null when none.
+        /// </summary>
+        public IEnumerable<DataElement> AssociatedDataElements { get; private set; }
+
+        internal string ErrorKey { get; private set; }
+
+        internal CommandEvents Event { get; private set; }
     }
 }

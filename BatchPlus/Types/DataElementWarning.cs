@@ -1,22 +1,25 @@
-using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// One warning message of a data element row, recorded under a key.
+    /// </summary>
     public class DataElementWarning
     {
-        public string Message { get; }
-        public IEnumerable<DataElement> AssociatedDataElements { get; }
+        internal DataElementWarning(string sKey, string sMessage)
+        {
+            WarningKey = sKey;
+            Message = sMessage;
+        }
+
+        public string Message { get; private set; }
+
+        /// <summary>
+        /// Other elements implicated by the message; null when none.
+        /// </summary>
+        public IEnumerable<DataElement> AssociatedDataElements { get; private set; }
+
+        internal string WarningKey { get; private set; }
     }
 }

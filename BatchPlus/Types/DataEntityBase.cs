@@ -1,21 +1,13 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
-
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// The base of the data entities a scheme node can hold.
+    /// </summary>
     public class DataEntityBase
     {
+        /// <summary>
+        /// The UI node bound to this entity (back link); null while the entity has no node.
+        /// </summary>
         public SchemeNode SchemeNode { get; set; }
     }
 }

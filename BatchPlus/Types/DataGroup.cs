@@ -1,23 +1,39 @@
-using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// The data group a data element belongs to.
+    /// </summary>
     public class DataGroup
     {
-        public int GroupID { get; }
-        public string Name { get; }
-        public IEnumerable<DataElement> DataElements { get; }
+        private List<DataElement> lstDataElements = new List<DataElement>();
+
+        public DataGroup(int nGroupID, string sName)
+        {
+            GroupID = nGroupID;
+            Name = sName;
+        }
+
+        public int GroupID { get; private set; }
+
+        public string Name { get; private set; }
+
+        public IEnumerable<DataElement> DataElements
+        {
+            get
+            {
+                return lstDataElements;
+            }
+        }
+
+        /// <summary>
+        /// Adds the element to the group and makes the group the element's DataGroup.
+        /// </summary>
+        public void Add(DataElement de)
+        {
+            lstDataElements.Add(de);
+            de.DataGroup = this;
+        }
     }
 }

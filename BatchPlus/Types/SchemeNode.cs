@@ -1,34 +1,93 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// A node of the form's UI tree (one per section, group, set and element). It links the
+    /// control, the data element, the definitions and the owning form.
+    /// </summary>
     public class SchemeNode
     {
-        public SchemeNode() { throw null; }
+        private DataEntityBase debDataEGO;
+
+        /// <summary>
+        /// A new node with an empty list of children.
+        /// </summary>
+        public SchemeNode()
+        {
+            Children = new List<SchemeNode>();
+        }
+
         public object Owner { get; set; }
+
         public string Name { get; set; }
+
         public string Type { get; set; }
+
         public UIElement Control { get; set; }
+
         public SchemeNode Parent { get; set; }
-        public List<SchemeNode> Children { get; }
+
+        public List<SchemeNode> Children { get; private set; }
+
         public object SectionHeader { get; set; }
-        public DataEntityBase DataEGO { get; set; }
-        public DataElement DataElement { get; set; }
+
+        /// <summary>
+        /// The data entity of the node. Assigning it also points the entity back at this node.
+        /// </summary>
+        public DataEntityBase DataEGO
+        {
+            get
+            {
+                return debDataEGO;
+            }
+            set
+            {
+                debDataEGO = value;
+                if (value != null)
+                {
+                    value.SchemeNode = this;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The same storage as DataEGO, typed as a data element (null when the entity is not one).
+        /// </summary>
+        public DataElement DataElement
+        {
+            get
+            {
+                return debDataEGO as DataElement;
+            }
+            set
+            {
+                DataEGO = value;
+            }
+        }
+
         public TypeDefinitionBase TypeDefintionUI { get; set; }
+
         public TypeDataElement TypeDefinitionData { get; set; }
+
         public SchemeNode Predicate { get; set; }
-        public void Clear() { throw null; }
+
+        /// <summary>
+        /// Drops every reference the node holds, so the tree and its controls can be collected.
+        /// </summary>
+        public void Clear()
+        {
+            Owner = null;
+            Control = null;
+            Parent = null;
+            Predicate = null;
+            SectionHeader = null;
+            debDataEGO = null;
+            TypeDefintionUI = null;
+            TypeDefinitionData = null;
+            Children.Clear();
+        }
     }
 }

@@ -80,6 +80,14 @@ namespace OperationsUICWPF.Tests
             deSingle.RowIndex = 0;
             Assert.Equal("s", deSingle.Value);
             Assert.Equal(1, deSingle.Count);
+
+            // An unchecked box and the bare header of an emptied comment are no data.
+            deSingle.Value = "{CheckBoxFalse}";
+            Assert.False(deSingle.HasData);
+            deSingle.Value = "{\\rtf1 }";
+            Assert.False(deSingle.HasData);
+            deSingle.IsLoadedValue = true;
+            Assert.True(deSingle.HasData);
         }
 
         [Fact]

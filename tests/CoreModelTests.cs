@@ -37,7 +37,7 @@ namespace OperationsUICWPF.Tests
             Assert.Equal(100301, k.DataElementTypeID);
             Assert.Equal("Check", k.Type);
             Assert.Equal(67788878142108485UL, k.EncodedKey);
-            Assert.Equal(67788877588460357UL, k.EncodedKeySegmentType);
+            Assert.Equal(67788878125331269UL, k.EncodedKeySegmentType);
             Assert.Throws<ArgumentException>(() => k.Type = "Unknown");
 
             DataOperation dop = new DataOperation(7, null, null);
@@ -52,11 +52,7 @@ namespace OperationsUICWPF.Tests
             Key kUnit = new Key(deValue.Key.EncodedKeySegmentType);
             kUnit.Type = "UOM";
             Assert.Same(deUnit, dop.DataElements[kUnit.EncodedKeySegmentType]);
-
-            // A later element whose full key is that type-level key takes it over.
-            DataElement deGroupZero = new DataElement(MakeKey(0, 100, "Value"), "Amount0", TypeValues.NUMERIC);
-            dop.AddDataElement(deGroupZero);
-            Assert.Same(deGroupZero, dop.DataElements[deValue.Key.EncodedKeySegmentType]);
+            Assert.Equal(2, dop.DataElements.Count);
         }
 
         [Fact]

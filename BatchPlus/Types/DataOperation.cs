@@ -39,7 +39,7 @@ namespace BelneLia.BatchPlus.Types
 
         /// <summary>
         /// Every element under its EncodedKey, and also under its EncodedKeySegmentType when no
-        /// other element holds that key. Values therefore lists an element once or twice.
+        /// other element holds that key (the two are equal for subgroup index 0).
         /// </summary>
         public Dictionary<ulong, DataElement> DataElements { get; private set; }
 

@@ -34,7 +34,7 @@ namespace BelneLia.BatchPlus.Types
 
         /// <summary>
         /// Decodes an encoded key. Both EncodedKey and EncodedKeySegmentType decode; the latter gives
-        /// group index and subgroup index 0.
+        /// subgroup index 0.
         /// </summary>
         public Key(ulong ulEncodedKey)
         {
@@ -69,13 +69,14 @@ namespace BelneLia.BatchPlus.Types
         }
 
         /// <summary>
-        /// The type-level key: the same as EncodedKey with group index and subgroup index 0.
+        /// The type-level key: the same as EncodedKey with subgroup index 0. Elements carry
+        /// subgroup index 0, so for them both forms are the same key.
         /// </summary>
         public ulong EncodedKeySegmentType
         {
             get
             {
-                return Encode(0, 0);
+                return Encode(GroupIndex, 0);
             }
         }
 

@@ -1,22 +1,25 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
 using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.ABPDUnmanagedInterface
 {
+    /// <summary>
+    /// Tells whether the editor runs inside the unmanaged (native) application.
+    /// </summary>
     public static class ABPDUnmanagedAccessManager
     {
-        public static bool IsUnmanagedRuntimeEnvironment { get { throw null; } }
+        private static readonly bool bUnmanagedHost = Assembly.GetEntryAssembly() == null;
+
+        /// <summary>
+        /// True when the process was started by unmanaged code: a native host has no managed
+        /// entry assembly.
+        /// </summary>
+        public static bool IsUnmanagedRuntimeEnvironment
+        {
+            get
+            {
+                return bUnmanagedHost;
+            }
+        }
     }
 }

@@ -1,22 +1,11 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
-
 namespace BelneLia.BatchPlus.ABPDUnmanagedInterface
 {
+    /// <summary>
+    /// Marks the operation editor that the unmanaged application opens for a step. The
+    /// application drives the editor through its public methods (Form_Initialize, Form_Edit,
+    /// Form_Close, Form_Finalize); nothing calls through this interface.
+    /// </summary>
     public interface OperationsUserInterfaceClientInterface
     {
-
     }
 }

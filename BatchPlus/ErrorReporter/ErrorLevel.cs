@@ -1,26 +1,19 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
-
 namespace BelneLia.BatchPlus.ErrorReporter
 {
+    /// <summary>
+    /// Severity of a reported message.
+    /// </summary>
     public enum ErrorLevel
     {
+        /// <summary>A plain notice to the user (copy/move, rename).</summary>
         Information,
+        /// <summary>An action the editor refused (stream editor).</summary>
         MediumHigh,
+        /// <summary>An unexpected failure (save failed, missing facility).</summary>
         High,
+        /// <summary>Feedback of the copy-values button.</summary>
         Application,
+        /// <summary>A logged, non-fatal problem.</summary>
         Manageable
     }
 }

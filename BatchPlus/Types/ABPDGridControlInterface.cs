@@ -1,21 +1,9 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
-
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// Marks the editable grid control.
+    /// </summary>
     public interface ABPDGridControlInterface
     {
-
     }
 }

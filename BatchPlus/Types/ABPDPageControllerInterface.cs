@@ -1,22 +1,13 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
-
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// A control bound to a paged element: the page controller tells it when the page changes.
+    /// </summary>
     public interface ABPDPageControllerInterface
     {
+        /// <summary>The page changed: reload from the element for the current page.</summary>
         void PageController_IndexUpdate();
+        /// <summary>Switches on input validation of type sType for field sField.</summary>
         void SetInputValidation(string sField, string sType);
     }
 }

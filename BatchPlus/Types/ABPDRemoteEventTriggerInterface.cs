@@ -1,22 +1,13 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
-
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// Entry points through which the data layer tells a control that something happened.
+    /// </summary>
     public interface ABPDRemoteEventTriggerInterface
     {
+        /// <summary>(sic) An edit occurred: the owning form reloads its recipe text.</summary>
         void RETI_Notification_EditOccured();
+        /// <summary>Runs the form validation, with command functions blocked when asked.</summary>
         void RETI_Form_Perform_Validation(bool bBlockCommandFunctions);
     }
 }

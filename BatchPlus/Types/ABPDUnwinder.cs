@@ -1,21 +1,14 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
-
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// Teardown of a control: it releases its references, handlers and children so a closed form
+    /// can be collected.
+    /// </summary>
     public interface ABPDUnwinder
     {
+        /// <summary>
+        /// Releases references and handlers and unwinds the children; a second call does nothing.
+        /// </summary>
         void Unwind();
     }
 }

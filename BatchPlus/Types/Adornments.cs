@@ -1,25 +1,19 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
-
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// Marks that a control can show on a field (drawn by ABPDDisplayAdornamentsServiceHandler).
+    /// </summary>
     public enum Adornments
     {
+        /// <summary>Error glow; wins over Warning.</summary>
         Error,
+        /// <summary>Focus glow of the field being edited.</summary>
         Focus,
+        /// <summary>Highlight (focus look), independent of the focus mark.</summary>
         Highlight,
+        /// <summary>Pulse on a search hit; wins over Focus.</summary>
         Search,
+        /// <summary>Warning glow.</summary>
         Warning
     }
 }

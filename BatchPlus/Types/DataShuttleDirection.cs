@@ -1,22 +1,13 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
-
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// Direction in which a control moves a value between its DataElement and itself.
+    /// </summary>
     public enum DataShuttleDirection
     {
+        /// <summary>Show the element's current value in the control.</summary>
         BusinessObjectToUserInterface,
+        /// <summary>Write the control's value into the element.</summary>
         UserInterfaceToBusinessObject
     }
 }

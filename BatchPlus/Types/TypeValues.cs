@@ -1,23 +1,15 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
-
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// Value type of a data element.
+    /// </summary>
     public enum TypeValues
     {
+        /// <summary>Text (names, list values).</summary>
         String,
+        /// <summary>A number.</summary>
         NUMERIC,
+        /// <summary>A number that matters for the simulation: it gets a range button.</summary>
         Critical
     }
 }

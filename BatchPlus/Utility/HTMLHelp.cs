@@ -1,22 +1,45 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
+using System.Diagnostics;
+using System.IO;
 
 namespace BelneLia.BatchPlus.Utility
 {
+    /// <summary>
+    /// Opens compiled HTML help (.chm) files at a topic.
+    /// </summary>
     public static class HTMLHelp
     {
-        public static void displayHelp(string sHelpFile, long lTopicID) { throw null; }
+        /// <summary>
+        /// Hands sHelpFile and lTopicID to the Windows HTML Help viewer (hh.exe -mapid). A relative
+        /// file name is looked up beside the application. A null or empty file name opens nothing.
+        /// A viewer that cannot be started is reported to the user, not logged.
+        /// </summary>
+        public static void displayHelp(string sHelpFile, long lTopicID)
+        {
+            if (String.IsNullOrEmpty(sHelpFile))
+            {
+                return;
+            }
+            string sPath = sHelpFile;
+            if (!Path.IsPathRooted(sPath))
+            {
+                sPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, sPath);
+            }
+            try
+            {
+                ProcessStartInfo psi = new ProcessStartInfo("hh.exe", "-mapid " + lTopicID.ToString() + " \"" + sPath + "\"");
+                psi.UseShellExecute = false;
+                Process p = Process.Start(psi);
+                if (p != null)
+                {
+                    p.Dispose();
+                }
+            }
+            catch (Exception ex)
+            {
+                ErrorReporter.ErrorReporter.ReportError("Help", ErrorReporter.ErrorLevel.MediumHigh,
+                    "The help viewer could not be started for " + sPath + ": " + ex.Message, true, false, false);
+            }
+        }
     }
 }

@@ -1,22 +1,27 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
 using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.Utility
 {
+    /// <summary>
+    /// String comparison for sorting lists shown to the user.
+    /// </summary>
     public static class SortHelper
     {
-        public static int Compare(string a, string b) { throw null; }
+        /// <summary>
+        /// Compares a and b by the current culture, ignoring case; null sorts first.
+        /// </summary>
+        public static int Compare(string a, string b)
+        {
+            if (a == null)
+            {
+                return b == null ? 0 : -1;
+            }
+            if (b == null)
+            {
+                return 1;
+            }
+            return String.Compare(a, b, CultureInfo.CurrentCulture, CompareOptions.IgnoreCase);
+        }
     }
 }

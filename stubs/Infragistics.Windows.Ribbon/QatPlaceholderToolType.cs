@@ -1,19 +1,12 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-
+// Stand-in for the third-party ribbon library: kinds of quick-access placeholder targets.
 namespace Infragistics.Windows.Ribbon
 {
+    /// <summary>
+    /// What a quick-access placeholder stands for.
+    /// </summary>
     public enum QatPlaceholderToolType
     {
+        /// <summary>A tool, found by its Id.</summary>
         Tool
     }
 }

@@ -1,19 +1,19 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
+// Stand-in for the third-party ribbon library: the quick-access toolbar.
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
 
 namespace Infragistics.Windows.Ribbon
 {
+    /// <summary>
+    /// The quick-access toolbar: its items (placeholders) side by side.
+    /// </summary>
     public class QuickAccessToolbar : ItemsControl
     {
-
+        public QuickAccessToolbar()
+        {
+            FrameworkElementFactory fefPanel = new FrameworkElementFactory(typeof(StackPanel));
+            fefPanel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            ItemsPanel = new ItemsPanelTemplate(fefPanel);
+        }
     }
 }

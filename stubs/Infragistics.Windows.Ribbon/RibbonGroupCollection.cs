@@ -1,19 +1,15 @@
-using System;
-using System.Collections.Generic;
+// Stand-in for the third-party ribbon library: the groups of a tab.
 using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
 
 namespace Infragistics.Windows.Ribbon
 {
+    /// <summary>
+    /// The groups of a ribbon tab, assigned as the tab's Content; the tab shows them side by side.
+    /// </summary>
     public class RibbonGroupCollection : ObservableCollection<RibbonGroup>
     {
-        public RibbonGroupCollection() { throw null; }
+        public RibbonGroupCollection()
+        {
+        }
     }
 }

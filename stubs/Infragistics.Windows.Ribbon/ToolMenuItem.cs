@@ -1,19 +1,15 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
+// Stand-in for the third-party ribbon library: an application-menu item.
 using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
 
 namespace Infragistics.Windows.Ribbon
 {
+    /// <summary>
+    /// An item of the application menu: a menu item with header, icon and Click.
+    /// </summary>
     public class ToolMenuItem : MenuItem
     {
-        public ToolMenuItem() { throw null; }
+        public ToolMenuItem()
+        {
+        }
     }
 }

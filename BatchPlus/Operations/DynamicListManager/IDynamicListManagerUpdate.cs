@@ -1,22 +1,13 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
-
 namespace BelneLia.BatchPlus.Operations.DynamicListManager
 {
+    /// <summary>
+    /// A control that shows a dynamic list and wants to hear when it changes.
+    /// </summary>
     public interface IDynamicListManagerUpdate
     {
+        /// <summary>
+        /// List sListName changed: reload the items and clear values no longer in the list.
+        /// </summary>
         void UpdateDynamicLists(string sListName);
     }
 }

@@ -11,16 +11,13 @@ namespace BelneLia.BatchPlus.Utility
     {
         /// <summary>
         /// Hands sHelpFile and lTopicID to the Windows HTML Help viewer (hh.exe -mapid). A relative
-        /// file name is looked up beside the application. A null or empty file name opens nothing.
-        /// A viewer that cannot be started is reported to the user, not logged.
+        /// file name is looked up beside the application. A null or empty file name opens the
+        /// application's main help file. A viewer that cannot be started is reported to the user,
+        /// not logged.
         /// </summary>
         public static void displayHelp(string sHelpFile, long lTopicID)
         {
-            if (String.IsNullOrEmpty(sHelpFile))
-            {
-                return;
-            }
-            string sPath = sHelpFile;
+            string sPath = String.IsNullOrEmpty(sHelpFile) ? "BatchPlus.chm" : sHelpFile;
             if (!Path.IsPathRooted(sPath))
             {
                 sPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, sPath);

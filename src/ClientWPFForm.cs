@@ -275,8 +275,6 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     if (nCurrentTrackingErrorNumber >= abperSections[nCurrentTackingErrorSectionNumber].SectionHeader.Errors_Count)
                     {
                         nCurrentTackingErrorSectionNumber++;
-                        // A section index of 7, left by a backward search that found nothing,
-                        // skips the forward scan and goes straight to the wrap-around search.
                         if (nCurrentTackingErrorSectionNumber < 7)
                         {
                             for (int i = nCurrentTackingErrorSectionNumber; i < 7; i++)
@@ -312,7 +310,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 if (bErrorFound)
                 {
                     // The error entry's scheme node control is the widget that produced the error.
-                    // Display_FindErrorState is given that control so the user is taken to it.
+                    // It is revealed and Display_FindErrorState is given it so the user is taken to it.
+                    ABPDUitlities.RestoreExpandAndBringIntoView(abperSections[nCurrentTackingErrorSectionNumber].SectionHeader.Errors_Entry(nCurrentTrackingErrorNumber).SchemeNode);
                     ABPDUitlities.Display_FindErrorState(abperSections[nCurrentTackingErrorSectionNumber].SectionHeader.Errors_Entry(nCurrentTrackingErrorNumber).SchemeNode.Control);
                 }
                 else
@@ -381,15 +380,15 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 }
                 if (bErrorFound)
                 {
+                    ABPDUitlities.RestoreExpandAndBringIntoView(abperSections[nCurrentTackingErrorSectionNumber].SectionHeader.Errors_Entry(nCurrentTrackingErrorNumber).SchemeNode);
                     ABPDUitlities.Display_FindErrorState(abperSections[nCurrentTackingErrorSectionNumber].SectionHeader.Errors_Entry(nCurrentTrackingErrorNumber).SchemeNode.Control);
                 }
                 else
                 {
                     String strMessage = "No more errors.";
                     MessageBox.Show(strMessage, "Information", MessageBoxButton.OK, MessageBoxImage.Information);
-                    // 7 is one past the last section, so the next F8 goes straight to the
-                    // wrap-around search.
-                    nCurrentTackingErrorSectionNumber = 7;
+                    // Resetting to -1 makes the next F7 or F8 restart the search.
+                    nCurrentTackingErrorSectionNumber = -1;
                 }
             }
         }
@@ -424,9 +423,10 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             if (GroupFocused != null)
             {
                 // Otherwise the nearest ancestor with a help ID is used.
-                if (!String.IsNullOrEmpty(sTopic = getGroupHelpID(GroupFocused.SchemeNode)))
+                string sGroupTopic = getGroupHelpID(GroupFocused.SchemeNode);
+                if (!String.IsNullOrEmpty(sGroupTopic))
                 {
-                    HTMLHelp.displayHelp(null, int.Parse(sTopic));
+                    HTMLHelp.displayHelp(null, int.Parse(sGroupTopic));
                     return;
                 }
             }
@@ -656,6 +656,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 ABPDTextBox tbTarget = FieldFocused.Control as ABPDTextBox;
                 if (null != tbTarget && !tbTarget.IsReadOnly)
                 {
+                    // The value goes to the row the box shows.
+                    SetDataElementCurrentRowIndexToEditViewedIndex();
                     if (null != tbTarget.DataElementConnection.AssociatedUOM)
                     {
                         ABPDComboBox cbUOM = tbTarget.DataElementConnection.AssociatedUOM.SchemeNode.Control as ABPDComboBox;
@@ -665,6 +667,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                         {
                             // The unit is set before the value so that the value is read in the
                             // new unit when validated.
+                            cbUOM.DataElementConnection.RowIndex = tbTarget.DataElementConnection.RowIndex;
                             cbUOM.DataElementConnection.Value = sUOM;
                             cbUOM.DataElementConnection.IsUserValue = true;
                             cbUOM.DataElementConnection.IsDefaultValue = false;
@@ -673,7 +676,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
                             // "G9" keeps up to 9 significant digits. Example: 1/3 becomes
                             // 0.333333333.
-                            tbTarget.DataElementConnection.Value = dConverted.ToString("G9");
+                            tbTarget.DataElementConnection.Value = dConverted.ToString("G9", LanguageManager.CultureInfoInternal);
                             tbTarget.DataElementConnection.IsUserValue = true;
                             tbTarget.DataElementConnection.IsDefaultValue = false;
                             tbTarget.DataElementConnection.IsLoadedValue = false;
@@ -691,7 +694,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     {
                         // Without an associated unit the value is written with default formatting
                         // and no unit check.
-                        tbTarget.DataElementConnection.Value = dConverted.ToString();
+                        tbTarget.DataElementConnection.Value = dConverted.ToString(LanguageManager.CultureInfoInternal);
                         tbTarget.DataElementConnection.IsUserValue = true;
                         tbTarget.DataElementConnection.IsDefaultValue = false;
                         tbTarget.DataElementConnection.IsLoadedValue = false;
@@ -706,7 +709,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 else
                 {
                     ABPDGridControl gcTarget = FieldFocused.Control as ABPDGridControl;
-                    if (null != gcTarget && null != FieldFocused.DataElement.AssociatedUOM && null != gcTarget.Rows[gcTarget.CurrentRowIndex].Cells[FieldFocused.DataElement.ColumnIndex].tbEditor)
+                    if (null != gcTarget && null != FieldFocused.DataElement.AssociatedUOM && gcTarget.CurrentRowIndex < gcTarget.Rows.Count && null != gcTarget.Rows[gcTarget.CurrentRowIndex].Cells[FieldFocused.DataElement.ColumnIndex].tbEditor)
                     {
                         // Row indexes of the value and unit elements are moved to the grid's
                         // current row before writing, so the paste goes to that row.
@@ -723,7 +726,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                             deUOM.IsUserValue = true;
                             deUOM.IsDefaultValue = false;
                             deUOM.IsLoadedValue = false;
-                            gcTarget.Rows[gcTarget.CurrentRowIndex].Cells[FieldFocused.DataElement.ColumnIndex].tbEditor.Text = Convert.ToString(dConverted);
+                            gcTarget.Rows[gcTarget.CurrentRowIndex].Cells[FieldFocused.DataElement.ColumnIndex].tbEditor.Text = dConverted.ToString(LanguageManager.CultureInfoInternal);
                             gcTarget.ShuttleDataValues(DataShuttleDirection.BusinessObjectToUserInterface);
                             Notification_EditOccurred(FieldFocused);
                             this.Form_Perform_Validation();
@@ -1131,7 +1134,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             Image applyToImage = new Image();
             applyToImage.Source = applyToImageBitmapImage;
             applyToMenuItem.Icon = applyToImage;
-            applyToMenuItem.Click += new RoutedEventHandler(Event_Save_Click);
+            // Like the quick-access Apply, the menu Apply keeps the form open, so it resets the completed flag.
+            applyToMenuItem.Click += delegate { Event_Save_Click(null, null); this.bSaveCompleted = false; };
             xrMainFormRibbon.ApplicationMenu.Items.Add(applyToMenuItem);
 
             // Create the Cancel menu item
@@ -1873,8 +1877,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             abpdcc.LogMethodCall(MethodBase.GetCurrentMethod());
             // Don't ask about changes if we've saved already.
             DataElement deChanged = null;
-            // Once a save has completed, the change prompt is skipped entirely, even if values
-            // were edited after that save via Apply then OK.
+            // Once a closing save has completed (OK), the change prompt is skipped; Apply resets
+            // the flag, so edits made after an Apply are still prompted for.
             if (!bSaveCompleted)
             {
                 bool bDataChanged = false;
@@ -1882,11 +1886,13 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 {
                     foreach (DataElement de in section.SummaryRollCallElements)
                     {
-                        // The first element in section order that has rows and holds a
-                        // user-entered value is the one named in the prompt. Deleted rows leave no
+                        // The first element in section order that holds a user-entered value in
+                        // any row or page is the one named in the prompt. Deleted rows leave no
                         // such element, so DataChangedNegativeCase covers that case with the
                         // generic "deleted data" name.
-                        if (de.Count > 0 && de.IsUserValue)
+                        bool bUserValue = false;
+                        de.IterateItems(delegate { bUserValue = bUserValue || de.IsUserValue; });
+                        if (bUserValue)
                         {
                             bDataChanged = true;
                             deChanged = de;
@@ -2106,6 +2112,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 if (ConfiguratorManager.IsCollpased(ccgbgou.Name, ccgbgou.OperationID, ccgbgou.SectionID, ccgbgou.SubsectionID, ccgbgou.GroupID, ccgbgou.GroupIndex))
                 {
                     ccgbgou.Display_Collapsed(false);
+                    ccgbgou.IsCollapsed = true;
                     ccgbgou.OriginalHeight = ConfiguratorManager.GetHeight(ccgbgou.Name, ccgbgou.OperationID, ccgbgou.SectionID, ccgbgou.SubsectionID, ccgbgou.GroupID, ccgbgou.GroupIndex);
                     ccgbgou.OrigianlWidth = ConfiguratorManager.GetWidth(ccgbgou.Name, ccgbgou.OperationID, ccgbgou.SectionID, ccgbgou.SubsectionID, ccgbgou.GroupID, ccgbgou.GroupIndex);
                 }
@@ -2118,9 +2125,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             // section.
             sn.SectionHeader = bpshToProcess;   // Point back to controlling section.
 
-            // Only nodes that carry a data element are added to the roll call. Children are added
-            // before parents.
-            if (sn.DataEGO is DataElement)
+            // Only nodes that carry a data element are added to the roll call, each element once.
+            // Children are added before parents.
+            if (sn.DataEGO is DataElement && !lstde.Contains(sn.DataElement))
             {
                 lstde.Add(sn.DataElement);
             }

@@ -1,24 +1,51 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
 using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.ABPDUnmanagedInterface
 {
+    /// <summary>
+    /// Unit conversion for the field controls (singleton). Converts like ABPDConversion, but a
+    /// blank or unknown unit leaves the value as it is, so a unit change on a field without a
+    /// previous unit does not stop the editor.
+    /// </summary>
     public class UnmanagedBPMaterial
     {
-        public static UnmanagedBPMaterial GetUnManagedBPMaterialSingleton() { throw null; }
-        public double UserToInternal(string sUOM, double dValue, int n1, int n2) { throw null; }
-        public double InternalToUser(string sUOM, double dValue, int n1, int n2) { throw null; }
+        private static UnmanagedBPMaterial ubpmSingleton = null;
+
+        /// <summary>
+        /// Returns the one instance.
+        /// </summary>
+        public static UnmanagedBPMaterial GetUnManagedBPMaterialSingleton()
+        {
+            if (ubpmSingleton == null)
+            {
+                ubpmSingleton = new UnmanagedBPMaterial();
+            }
+            return ubpmSingleton;
+        }
+
+        /// <summary>
+        /// Converts a value in unit sUOM to the internal unit.
+        /// </summary>
+        public double UserToInternal(string sUOM, double dValue, int n1, int n2)
+        {
+            if (!ABPDConversion.IsKnownUnit(sUOM))
+            {
+                return dValue;
+            }
+            return ABPDConversion.UserToInternal(sUOM, dValue, n1, n2);
+        }
+
+        /// <summary>
+        /// Converts a value in the internal unit to unit sUOM.
+        /// </summary>
+        public double InternalToUser(string sUOM, double dValue, int n1, int n2)
+        {
+            if (!ABPDConversion.IsKnownUnit(sUOM))
+            {
+                return dValue;
+            }
+            return ABPDConversion.InternalToUser(sUOM, dValue, n1, n2);
+        }
     }
 }

@@ -1,22 +1,28 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.Types;
 using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.ApplicationABPD
 {
+    /// <summary>
+    /// Material helper of a project (one per project). The editor only keeps it.
+    /// </summary>
     public class MaterialManager
     {
-        public static MaterialManager GetMaterialManager(BelneLia.BatchPlus.DataAccessLayer.Project project) { throw null; }
+        private static Dictionary<Project, MaterialManager> dicManagers = new Dictionary<Project, MaterialManager>();
+
+        /// <summary>
+        /// Returns the material manager of the project.
+        /// </summary>
+        public static MaterialManager GetMaterialManager(BelneLia.BatchPlus.DataAccessLayer.Project project)
+        {
+            MaterialManager mm;
+            if (!dicManagers.TryGetValue(project, out mm))
+            {
+                mm = new MaterialManager();
+                dicManagers[project] = mm;
+            }
+            return mm;
+        }
     }
 }

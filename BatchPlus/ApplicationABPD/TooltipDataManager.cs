@@ -1,22 +1,20 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
 using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.ApplicationABPD
 {
+    /// <summary>
+    /// Loads the tooltip data of a project into its TooltipManager, which holds it.
+    /// </summary>
     public static class TooltipDataManager
     {
-        public static void ConstructTooltipDataManager(ABPDProjectNamesLocations pnl) { throw null; }
+        /// <summary>
+        /// Prepares the project's tooltip manager for a new form: its headers are read again from
+        /// the definitions on first use.
+        /// </summary>
+        public static void ConstructTooltipDataManager(ABPDProjectNamesLocations pnl)
+        {
+            TooltipManager.GetTooltipManager(pnl).Reload();
+        }
     }
 }

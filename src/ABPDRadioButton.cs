@@ -18,7 +18,7 @@ using ABPDMR = ABPDMediaResources;
 using BelneLia.BatchPlus.Operations.Commands;
 namespace BelneLia.BatchPlus.Operations.UserInterface
 {
-    public class ABPDRadioButton : Border, ABPDDisplayModifier, ABPDCommandControlInterface, ABPDUnwinder
+    public class ABPDRadioButton : Border, ABPDDisplayModifier, ABPDCommandControlInterface, ABPDPageControllerInterface, ABPDUnwinder
     {
         ABPDDisplayAdornamentsServiceHandler dash;
         public List<ABPDRadioButton> AssociatedButtons { get; set; }
@@ -102,9 +102,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                         if (sn.Children[i] == SchemeNode)
                         {
                             // Takes the node right after this one among the parent's children; the
-                            // ++ also ends the loop because snvalue is set. If this node is the
-                            // last child, the index runs past the end and the indexer throws.
-                            snvalue = sn.Children[++i];
+                            // loop ends because snvalue is set, or, for the last child, because the
+                            // index has reached the end and there is no dependent node.
+                            if (++i < sn.Children.Count) snvalue = sn.Children[i];
                         }
                         else
                         {
@@ -164,7 +164,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     {
                         if (sn.Children[i] == SchemeNode)
                         {
-                            snvalue = sn.Children[++i];
+                            if (++i < sn.Children.Count) snvalue = sn.Children[i];
                         }
                         else
                         {
@@ -505,6 +505,18 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         public int CCIGetCurrentIndex()
         {
             return EditViewIndex;
+        }
+
+        /// <summary>
+        /// The page changed: the button is checked when the page's stored value is its selection value.
+        /// </summary>
+        public void PageController_IndexUpdate()
+        {
+            rbCore.IsChecked = (SchemeNode.DataElement.Value == SelectionValue);
+        }
+
+        void ABPDPageControllerInterface.SetInputValidation(string sField, string sType)
+        {
         }
 
         #region "ABPDUnwinder Members"

@@ -141,7 +141,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
         private void StreamsEditor_Click(object sender, RoutedEventArgs e)
         {
-            SchemeNode.ABPDControlContainer().Event_Streams_Click(DataElementConnection, null);
+            SchemeNode.ABPDControlContainer().Event_Streams_Click(this, null);
         }
 
         private WrapPanel wp = new WrapPanel();
@@ -390,7 +390,15 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             // back only when it loses focus, not on every keystroke that empties it.
             bRestoreDefaultTime = true;
             this.DataElementConnection.RowIndex = GetRowIndex();
-            ShuttleDataValue(DataShuttleDirection.UserInterfaceToBusinessObject);
+            if (this.DataElementConnection.IsPaged)
+            {
+                this.DataElementConnection.PageManager.PageIndex = OnTheFlyEditor ? this.OnTheFlyPageIndex : (this.DataElementConnection.PageManager.ManagerElement.SchemeNode.Control as ABPDPageController).EditViewIndex;
+            }
+            // Only a changed or emptied text is written, so passing through a field is not an edit.
+            if (this.Text == "" || this.Text != this.DataElementConnection.Value)
+            {
+                ShuttleDataValue(DataShuttleDirection.UserInterfaceToBusinessObject);
+            }
             bRestoreDefaultTime = false;
 
             this.DataElementConnection.ValidateValue();
@@ -616,8 +624,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 {
                     ABPDComboBox abpdcb = deAssociatedUOM.SchemeNode.Control as ABPDComboBox;
 
-                    // OnTheFlyRowIndex is compared here even for editors that are not on the fly.
-                    if (this.OnTheFlyRowIndex == (abpdcb.EditViewIndex))
+                    // The unit combo shows the user cue when it shows the row edited here.
+                    if (GetRowIndex() == (abpdcb.EditViewIndex))
                     {
                         abpdcb.SetUICuesUserValue();
                     }
@@ -808,8 +816,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
                 if(tb.Text.Length > 0)
                 {
-                    // The caret goes to just before the last character, not after it.
-                    tb.CaretIndex = tb.Text.Length - 1;
+                    // The caret goes after the last character.
+                    tb.CaretIndex = tb.Text.Length;
                 }
 
                 bAllowTransform = false;
@@ -855,9 +863,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
         public void SetUICuesDefaultValue()
         {
-            // The on-the-fly editor also resets the form's own text box. It does this with events
-            // suppressed, so the default value is not taken as a user edit.
-            if (OnTheFlyEditor)
+            // The on-the-fly editor also resets the form's own text box, where the field is one. It
+            // does this with events suppressed, so the default value is not taken as a user edit.
+            if (OnTheFlyEditor && this.SchemeNode.Control is ABPDTextBox)
             {
                 (this.SchemeNode.Control as ABPDTextBox).IgnoreTextChangedEvents = true;
                 (this.SchemeNode.Control as ABPDTextBox).Text = SchemeNode.DataElement.Value;
@@ -1033,7 +1041,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 dash.ABPDDisplayModifier_Add(Adornments.Error);
             }
 
-            if (this.DataElementConnection.HasErrors)
+            if (this.DataElementConnection.HasWarnings)
             {
                 dash.ABPDDisplayModifier_Add(Adornments.Warning);
             }

@@ -155,8 +155,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         }
 
         /// <summary>
-        /// Restores the background stored at construction, which replaces any enabled/disabled
-        /// brush set later.
+        /// Restores the background stored at construction or by the last selected/unselected state.
         /// </summary>
         void ABPDSectionHeader_MouseLeave(object sender, MouseEventArgs e)
         {
@@ -354,7 +353,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             this.lSectionName.FontStyle = FontStyles.Oblique;
 
             this.ln1.Stroke = this.ln2.Stroke = ABPDMediaResources.scbSubHeaderDisabled;
-            this.Background = ABPDMediaResources.lgbSubsectionDisabled;
+            this.Background = bhOriginalBackground = ABPDMediaResources.lgbSubsectionDisabled;
         }
 
         public void Display_SelectedState()
@@ -363,7 +362,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             this.lSectionName.FontStyle = FontStyles.Normal;
 
             this.ln1.Stroke = this.ln2.Stroke = ABPDMediaResources.scbSubHeaderForeground;
-            this.Background = ABPDMediaResources.lgbSubsectionEnabled;
+            this.Background = bhOriginalBackground = ABPDMediaResources.lgbSubsectionEnabled;
         }
 
        
@@ -425,26 +424,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         /// </summary>
         private void ABPDErrorTreeViewItem_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            SchemeNode sn = ((DataElement)this.Tag).SchemeNode;
-
-            // Ancestors are walked from the field upward, so the stack yields the outermost
-            // collapsed group first; groups are restored from the outside in.
-            Stack<ABPDGroupProxy> stackgroupProxies = new Stack<ABPDGroupProxy>();
-            for (SchemeNode snParent = sn; snParent != null; snParent = snParent.Parent)
-            {
-                ABPDConvertableConfigurableGroupBox gbParent = snParent.Control as ABPDConvertableConfigurableGroupBox;
-                if (null != gbParent && gbParent.IsCollapsed)
-                {
-                    stackgroupProxies.Push(gbParent.ABPDGroupProxy);
-                }
-            }
-
-            while (stackgroupProxies.Count > 0)
-            {
-                stackgroupProxies.Pop().Event_CollapsedRestore_Click(null, null);
-            }
-
-            ABPDUitlities.ExpandAndBringIntoView(((DataElement)this.Tag).SchemeNode);
+            ABPDUitlities.RestoreExpandAndBringIntoView(((DataElement)this.Tag).SchemeNode);
             // Grids mark their first cell, while other controls show the find-error styling
             // directly.
             if (((DataElement)this.Tag).SchemeNode.Control is ABPDGridControl)

@@ -46,7 +46,7 @@ namespace OperationsUICWPF.Tests
             key.OperationTypeID = 1;
             key.GroupTypeID = 5;
             key.GroupIndex = nGroupIndex;
-            key.DataElementTypeID = 900001;
+            key.DataElementTypeID = 200001;
             key.Type = sType;
             DataElement de = new DataElement(key, sName, TypeValues.String);
             dop.AddDataElement(de);
@@ -69,7 +69,7 @@ namespace OperationsUICWPF.Tests
             Assert.Equal("Yes", dlm.GetRootNameColumn("StaticList:YesNo", "1", true));
             Assert.Null(dlm.GetRootNameColumn("StaticList:YesNo", "5", true));
             Assert.Null(dlm.GetDisplayNameColumn("NoSuchList", "1"));
-            Assert.Equal(0, dlm.GetList("NoSuchList", null).Tables.Count);
+            Assert.Empty(dlm.GetList("NoSuchList", null).Tables);
             Assert.True(dlm.GetAllLists().Tables.Contains("StaticList:PressureUOM"));
             Assert.Equal(4, dlm.GetCommentList("CommentTypes").Tables["CommentTypes"].Rows.Count);
         }
@@ -193,7 +193,7 @@ namespace OperationsUICWPF.Tests
         public void DefaultValue_ComesFromTheProjectRowOfTheElementType()
         {
             ABPDProjectNamesLocations pnl = NewProject();
-            AddRow(Project.GetProject(pnl).Data.Tables["UserDefault"], "DataElementTypeID", 900001, "Type", "Value", "Value", "42");
+            AddRow(Project.GetProject(pnl).Data.Tables["UserDefault"], "DataElementTypeID", 200001, "Type", "Value", "Value", "42");
             DataOperation dop = new DataOperation(5, null, pnl);
             DataElement deValue = AddElement(dop, "ListsTestValue", 0, "Value", null);
             DataElement deUnit = AddElement(dop, "ListsTestValueUnit", 0, "UOM", null);

@@ -25,10 +25,12 @@ namespace BelneLia.BatchPlus.ApplicationABPD
         }
 
         /// <summary>
-        /// Rereads the stream names of every manager of this step, after the step's data changed.
+        /// Rereads the stream names of every manager of this step after the step's data changed, and
+        /// makes the step's list manager read its lists again.
         /// </summary>
         public static void StepDatabaseUpdated(ABPDProjectNamesLocations pnl, long lStepID)
         {
+            BelneLia.BatchPlus.Operations.DynamicListManager.DynamicListManager.ForgetLists(pnl, lStepID);
             foreach (StreamManager sm in dicManagers.Values)
             {
                 if (sm.dop.StepID == lStepID && sm.dop.ABPDProjectNamesLocations.ProjectFolder == pnl.ProjectFolder)

@@ -55,6 +55,20 @@ namespace BelneLia.BatchPlus.Operations.DynamicListManager
         }
 
         /// <summary>
+        /// Drops the loaded lists of this project and step, so that they are read again from their
+        /// sources (called when the step's data changed).
+        /// </summary>
+        internal static void ForgetLists(ABPDProjectNamesLocations pnl, long lStepID)
+        {
+            DynamicListManager dlm;
+            if (dicManagers.TryGetValue(pnl.ProjectFolder + "|" + lStepID.ToString(CultureInfo.InvariantCulture), out dlm))
+            {
+                dlm.dsAll.Tables.Clear();
+                dlm.bAllLoaded = false;
+            }
+        }
+
+        /// <summary>
         /// Adds a client to the ones told about rebuilt lists; a client is held once.
         /// </summary>
         public static void RegisterForUpdates(IDynamicListManagerUpdate client)

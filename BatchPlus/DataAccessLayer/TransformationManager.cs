@@ -1,21 +1,49 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
 using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
 using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.DataAccessLayer
 {
+    /// <summary>
+    /// Maps between list entries and the rows of data elements.
+    /// </summary>
     public static class TransformationManager
     {
-        public static int GetCommentRowIndex(DataElement deType, int nCommentTypeID) { throw null; }
+        /// <summary>
+        /// The row of the comment elements (type, text, RTF share their rows) that holds the comment of
+        /// that type: the row whose type element holds the type ID. When no row does, one is appended
+        /// to each of the elements and the type ID is written into the new row of the type element.
+        /// </summary>
+        public static int GetCommentRowIndex(DataElement deType, int nCommentTypeID)
+        {
+            string sCommentTypeID = nCommentTypeID.ToString(CultureInfo.InvariantCulture);
+            for (int nRow = 0; nRow < deType.Count; nRow++)
+            {
+                deType.RowIndex = nRow;
+                if (deType.Value == sCommentTypeID)
+                {
+                    return nRow;
+                }
+            }
+
+            int nNewRow = deType.Count;
+            // An element that shares its rows may already have got the new row from another's Add.
+            if (deType.AssociatedElements != null)
+            {
+                foreach (DataElement de in deType.AssociatedElements)
+                {
+                    if (de.Count <= nNewRow)
+                    {
+                        de.Add();
+                    }
+                }
+            }
+            if (deType.Count <= nNewRow)
+            {
+                deType.Add();
+            }
+            deType.RowIndex = nNewRow;
+            deType.Value = sCommentTypeID;
+            return nNewRow;
+        }
     }
 }

@@ -1,21 +1,37 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
+using System.IO;
 
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// Names the files of a project: a project is a folder holding Project.xml (the project data) and
+    /// Settings.xml (the editor settings). The language database is the one shipped beside this
+    /// assembly.
+    /// </summary>
     public class ABPDProjectNamesLocations
     {
-        public string FullPathLanguageDatabase { get { throw null; } }
+        public ABPDProjectNamesLocations(string sProjectFolder)
+        {
+            ProjectFolder = sProjectFolder;
+        }
+
+        /// <summary>
+        /// The project folder; per-project singletons are keyed by it.
+        /// </summary>
+        public string ProjectFolder { get; private set; }
+
+        public string FullPathProjectDatabase
+        {
+            get { return Path.Combine(ProjectFolder, "Project.xml"); }
+        }
+
+        public string FullPathSettings
+        {
+            get { return Path.Combine(ProjectFolder, "Settings.xml"); }
+        }
+
+        public string FullPathLanguageDatabase
+        {
+            get { return Path.Combine(Path.GetDirectoryName(typeof(ABPDProjectNamesLocations).Assembly.Location), "Data", "LanguageDatabase.xml"); }
+        }
     }
 }

@@ -1,21 +1,20 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
-
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// Definition of a group: a set with a group type ID, the GroupTypeID of the keys of its elements.
+    /// </summary>
     public class TypeGroup : TypeSet
     {
-        public int GroupID { get; }
+        public int GroupID { get; internal set; }
+
+        /// <summary>
+        /// Name of the page manager whose page controller is a member of this group; null when none.
+        /// </summary>
+        internal string PageManager { get; set; }
+
+        /// <summary>
+        /// Name of the page manager that pages the elements of this group; null when not paged.
+        /// </summary>
+        internal string PagedBy { get; set; }
     }
 }

@@ -1,39 +1,58 @@
-using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// One member line of a section, subsection, group, group set or set: a group, group set, set or
+    /// element, with the attributes that decide how the form shows it.
+    /// </summary>
     public class TypeMember : TypeDefinitionBase
     {
-        public string MemberType { get; }
-        public string GroupType { get; }
-        public string GroupSetType { get; }
-        public string SetType { get; }
+        internal List<TypeCommand> lstCommands = new List<TypeCommand>();
+
+        /// <summary>
+        /// "Group", "GroupSet", "Set"; anything else is an element.
+        /// </summary>
+        public string MemberType { get; internal set; }
+
+        public string GroupType { get; internal set; }
+        public string GroupSetType { get; internal set; }
+        public string SetType { get; internal set; }
         public int GroupIndex { get; set; }
-        public string Collapsible { get; }
-        public string Border { get; }
-        public IEnumerable<TypeCommand> Commands { get; }
-        public string DataType { get; }
-        public string DataTypeSecond { get; }
-        public string ReferenceElement { get; }
-        public string Name { get; }
-        public string Text { get; }
-        public TypeUIs UITypeInternal { get; }
-        public string UITypeUserDefined { get; }
-        public string UIHeight { get; }
-        public bool IsRangeExcluded { get; }
-        public string RangeUOM { get; }
-        public TypeMember CreateCopy() { throw null; }
+        public string Collapsible { get; internal set; }
+        public string Border { get; internal set; }
+        public IEnumerable<TypeCommand> Commands { get { return lstCommands; } }
+        public string DataType { get; internal set; }
+
+        /// <summary>
+        /// Data type of the second foreign key of a page controller.
+        /// </summary>
+        public string DataTypeSecond { get; internal set; }
+
+        /// <summary>
+        /// Data type of an element that a button refers to (utility loader, copy values).
+        /// </summary>
+        public string ReferenceElement { get; internal set; }
+
+        public string Name { get; internal set; }
+        public string Text { get; internal set; }
+        public TypeUIs UITypeInternal { get; internal set; }
+        public string UITypeUserDefined { get; internal set; }
+        public string UIHeight { get; internal set; }
+        public bool IsRangeExcluded { get; internal set; }
+
+        /// <summary>
+        /// Element type ID (text) of the unit element that supplies the unit of this member's ranges.
+        /// </summary>
+        public string RangeUOM { get; internal set; }
+
+        /// <summary>
+        /// A shallow copy, so a caller can change the copy's GroupIndex and the shared definition
+        /// keeps its own.
+        /// </summary>
+        public TypeMember CreateCopy()
+        {
+            return (TypeMember)this.MemberwiseClone();
+        }
     }
 }

@@ -1,23 +1,22 @@
-using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// Definition of an operation type: its sections and its recipe sentence template.
+    /// </summary>
     public class TypeOperation
     {
-        public int OperationID { get; }
-        public string Name { get; }
-        public IEnumerable<TypeSection> Sections { get; }
+        internal List<TypeSection> lstSections = new List<TypeSection>();
+        private List<TypeRecipeSentence> lstRecipeSentences = new List<TypeRecipeSentence>();
+
+        public int OperationID { get; internal set; }
+        public string Name { get; internal set; }
+        public IEnumerable<TypeSection> Sections { get { return lstSections; } }
+
+        /// <summary>
+        /// The sentences of the recipe text, in order.
+        /// </summary>
+        public List<TypeRecipeSentence> RecipeSentences { get { return lstRecipeSentences; } }
     }
 }

@@ -1,24 +1,20 @@
-using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// Definition of a form section: its kind (ModelValues, AncillaryInformation, Emissions,
+    /// Documentation, Costing, Scheduling; anything else is the recipe text section), its groups and
+    /// group sets, and its subsections.
+    /// </summary>
     public class TypeSection
     {
-        public string Type { get; }
-        public string Name { get; }
-        public IEnumerable<TypeMember> Members { get; }
-        public List<TypeSubsection> Subsections { get; }
+        internal List<TypeMember> lstMembers = new List<TypeMember>();
+        private List<TypeSubsection> lstSubsections = new List<TypeSubsection>();
+
+        public string Type { get; internal set; }
+        public string Name { get; internal set; }
+        public IEnumerable<TypeMember> Members { get { return lstMembers; } }
+        public List<TypeSubsection> Subsections { get { return lstSubsections; } }
     }
 }

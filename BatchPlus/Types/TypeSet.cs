@@ -1,26 +1,33 @@
-using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// Definition of a set: a named list of members laid out together, with an optional built-in UI
+    /// (grid, comments, comment line, radio tabs). Groups and group sets derive from it.
+    /// </summary>
     public class TypeSet : TypeDefinitionBase
     {
-        public string Name { get; }
-        public string Layout { get; }
-        public TypeUIs UIType { get; }
-        public IEnumerable<TypeMember> Members { get; }
-        public int MaximumRows { get; }
-        public string DataType { get; }
+        internal List<TypeMember> lstMembers = new List<TypeMember>();
+
+        public string Name { get; internal set; }
+
+        /// <summary>
+        /// "Horizontal", "Vertical" or null.
+        /// </summary>
+        public string Layout { get; internal set; }
+
+        public TypeUIs UIType { get; internal set; }
+        public IEnumerable<TypeMember> Members { get { return lstMembers; } }
+
+        /// <summary>
+        /// Grid row limit: 0 = grid default, -1 = no limit, -2 = rows handled by the grid.
+        /// </summary>
+        public int MaximumRows { get; internal set; }
+
+        /// <summary>
+        /// Data type of the set's selection element (radio tabs).
+        /// </summary>
+        public string DataType { get; internal set; }
     }
 }

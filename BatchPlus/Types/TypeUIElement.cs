@@ -1,22 +1,15 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
-
 namespace BelneLia.BatchPlus.Types
 {
+    /// <summary>
+    /// A user-defined UI element type that members name in UITypeUserDefined.
+    /// </summary>
     public class TypeUIElement : TypeDefinitionBase
     {
-        public string Type { get; }
-        public string Name { get; }
+        /// <summary>
+        /// "PageController", "ComboBox", "ListBox", "SingleListValueTextboxDisplay" or "Checkbox".
+        /// </summary>
+        public string Type { get; internal set; }
+
+        public string Name { get; internal set; }
     }
 }

@@ -52,8 +52,7 @@ namespace OperationsUICWPF.Tests
             foreach (Key k in FormLookups(dop.OperationType))
             {
                 DataElement de = dop.DataElements[k.EncodedKey];
-                // The type-level key finds the element, or the one of another group index.
-                Assert.Equal(k.EncodedKeySegmentType, dop.DataElements[k.EncodedKeySegmentType].Key.EncodedKeySegmentType);
+                Assert.Same(de, dop.DataElements[k.EncodedKeySegmentType]);
                 Assert.Same(de, de.SchemeNode.DataElement);
                 Assert.Equal(otm.GetDataElementType(de.Name).DisplayName, opm.GetDataElementDisplayName(k.EncodedKey));
                 Assert.Equal(opm.GetDataElementDisplayName(k.EncodedKey), opm.GetDataElementDisplayName(k.EncodedKeySegmentType));

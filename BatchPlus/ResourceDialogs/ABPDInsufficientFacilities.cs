@@ -1,22 +1,15 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.ResourceDialogs
 {
+    /// <summary>
+    /// Thrown when equipment is edited in a project that has no facility yet.
+    /// </summary>
     public class ABPDInsufficientFacilities : Exception
     {
-
+        public ABPDInsufficientFacilities()
+            : base("A facility must first be created prior to working with equipment.")
+        {
+        }
     }
 }

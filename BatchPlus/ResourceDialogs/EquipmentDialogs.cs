@@ -1,22 +1,20 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
 using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.ResourceDialogs
 {
-    public class EquipmentDialogs : Window
+    /// <summary>
+    /// Modal editor of the project's equipment.
+    /// </summary>
+    public class EquipmentDialogs : ResourceEditorWindow
     {
-        public EquipmentDialogs(Window owner, ABPDProjectNamesLocations pnl, DataOperation dop, bool b1, long lEquipmentID, int n1, int n2, bool b2) { throw null; }
+        /// <summary>
+        /// Opens on the given equipment (-1: none); the flags are not used. Throws
+        /// ABPDInsufficientFacilities when the project has no facility.
+        /// </summary>
+        public EquipmentDialogs(Window owner, ABPDProjectNamesLocations pnl, DataOperation dop, bool b1, long lEquipmentID, int n1, int n2, bool b2)
+            : base(owner, new ResourceEditor(pnl, dop, "Equipment"), "Equipment", lEquipmentID)
+        {
+        }
     }
 }

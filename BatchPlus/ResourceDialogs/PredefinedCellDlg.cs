@@ -1,22 +1,19 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
 using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.ResourceDialogs
 {
-    public class PredefinedCellDlg : Window
+    /// <summary>
+    /// Modal editor of the project's predefined cells.
+    /// </summary>
+    public class PredefinedCellDlg : ResourceEditorWindow
     {
-        public PredefinedCellDlg(ABPDProjectNamesLocations pnl, DataOperation dop, long lCellID, bool b) { throw null; }
+        /// <summary>
+        /// Opens on the given cell (-1: none); the flag is not used.
+        /// </summary>
+        public PredefinedCellDlg(ABPDProjectNamesLocations pnl, DataOperation dop, long lCellID, bool b)
+            : base(null, new ResourceEditor(pnl, dop, "Cell"), "Predefined Cells", lCellID)
+        {
+        }
     }
 }

@@ -1,22 +1,19 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
 using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.ResourceDialogs
 {
-    public class PureComponentDlg : Window
+    /// <summary>
+    /// Modal editor of the project's pure components (materials).
+    /// </summary>
+    public class PureComponentDlg : ResourceEditorWindow
     {
-        public PureComponentDlg(ABPDProjectNamesLocations pnl, DataOperation dop, bool b1, bool b2, bool b3, long lMaterialID, long[] alExisting) { throw null; }
+        /// <summary>
+        /// Opens on the given material (-1: none); the flags and the existing components are not used.
+        /// </summary>
+        public PureComponentDlg(ABPDProjectNamesLocations pnl, DataOperation dop, bool b1, bool b2, bool b3, long lMaterialID, long[] alExisting)
+            : base(null, new ResourceEditor(pnl, dop, "Material"), "Pure Components", lMaterialID)
+        {
+        }
     }
 }

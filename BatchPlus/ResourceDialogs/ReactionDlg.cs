@@ -1,22 +1,19 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
 using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.ResourceDialogs
 {
-    public class ReactionDlg : Window
+    /// <summary>
+    /// Modal editor of the project's reactions.
+    /// </summary>
+    public class ReactionDlg : ResourceEditorWindow
     {
-        public ReactionDlg(Window owner, long lReactionID, DataOperation dop, ABPDProjectNamesLocations pnl) { throw null; }
+        /// <summary>
+        /// Opens on the given reaction (-1: none) over the owner.
+        /// </summary>
+        public ReactionDlg(Window owner, long lReactionID, DataOperation dop, ABPDProjectNamesLocations pnl)
+            : base(owner, new ResourceEditor(pnl, dop, "Reaction"), "Reactions", lReactionID)
+        {
+        }
     }
 }

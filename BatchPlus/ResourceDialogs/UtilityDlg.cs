@@ -1,22 +1,19 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
-using System.Globalization;
-using System.Reflection;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
 using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
 
 namespace BelneLia.BatchPlus.ResourceDialogs
 {
-    public class UtilityDlg : Window
+    /// <summary>
+    /// Modal editor of the project's utilities. Only names are edited; a new utility gets temperature 0 C.
+    /// </summary>
+    public class UtilityDlg : ResourceEditorWindow
     {
-        public UtilityDlg(ABPDProjectNamesLocations pnl, bool b, DataOperation dop, long lFacilityID) { throw null; }
+        /// <summary>
+        /// Opens on the given utility (-1: none); the flag is not used.
+        /// </summary>
+        public UtilityDlg(ABPDProjectNamesLocations pnl, bool b, DataOperation dop, long lFacilityID)
+            : base(null, new ResourceEditor(pnl, dop, "Utility"), "Utilities", lFacilityID)
+        {
+        }
     }
 }

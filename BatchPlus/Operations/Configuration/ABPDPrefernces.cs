@@ -1,23 +1,71 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data;
 using System.Globalization;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.DataAccessLayer;
-using BelneLia.BatchPlus.Operations.Commands;
+using System.Xml;
 
 namespace BelneLia.BatchPlus.Operations.Configuration
 {
+    /// <summary>
+    /// The project preferences kept in the preferences part of the settings file. A value that is
+    /// missing or cannot be read keeps its default.
+    /// </summary>
     public class ABPDPrefernces
     {
-        public int DefalutCommentTypeID { get { throw null; } }
-        public int DefaultRangeTypeID { get { throw null; } }
+        /// <summary>
+        /// Defaults: comment type 1, range category 1, stored collapse states are used.
+        /// </summary>
+        internal ABPDPrefernces()
+        {
+            DefalutCommentTypeID = 1;
+            DefaultRangeTypeID = 1;
+            UseDefaultsDefault = false;
+        }
+
+        /// <summary>
+        /// Comment type preselected in the comments editor.
+        /// </summary>
+        public int DefalutCommentTypeID { get; private set; }
+
+        /// <summary>
+        /// Range category (value of "RangeDefinitionsList") seeded by the range editor.
+        /// </summary>
+        public int DefaultRangeTypeID { get; private set; }
+
+        /// <summary>
+        /// When true the form always applies its built-in expand and collapse defaults.
+        /// </summary>
+        internal bool UseDefaultsDefault { get; private set; }
+
+        /// <summary>
+        /// Reads the preferences from their element; a null element gives the defaults.
+        /// </summary>
+        internal static ABPDPrefernces FromXml(XmlElement xe)
+        {
+            ABPDPrefernces p = new ABPDPrefernces();
+            if (xe == null)
+            {
+                return p;
+            }
+            int n;
+            if (Int32.TryParse(xe.GetAttribute("DefaultCommentTypeID"), NumberStyles.Integer, CultureInfo.InvariantCulture, out n))
+            {
+                p.DefalutCommentTypeID = n;
+            }
+            if (Int32.TryParse(xe.GetAttribute("DefaultRangeTypeID"), NumberStyles.Integer, CultureInfo.InvariantCulture, out n))
+            {
+                p.DefaultRangeTypeID = n;
+            }
+            p.UseDefaultsDefault = xe.GetAttribute("UseDefaultsDefault") == "true";
+            return p;
+        }
+
+        /// <summary>
+        /// Writes the preferences as attributes of the given element.
+        /// </summary>
+        internal void ToXml(XmlElement xe)
+        {
+            xe.SetAttribute("DefaultCommentTypeID", DefalutCommentTypeID.ToString(CultureInfo.InvariantCulture));
+            xe.SetAttribute("DefaultRangeTypeID", DefaultRangeTypeID.ToString(CultureInfo.InvariantCulture));
+            xe.SetAttribute("UseDefaultsDefault", UseDefaultsDefault ? "true" : "false");
+        }
     }
 }

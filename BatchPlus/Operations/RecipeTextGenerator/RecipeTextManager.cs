@@ -108,7 +108,9 @@ namespace BelneLia.BatchPlus.Operations.RecipeTextGenerator
 
         /// <summary>
         /// One part per template sentence and value (every element of the sentence's data type,
-        /// every page, every row with a value), then one part per comment line.
+        /// every page, every row with a value), then one part per comment line. Consecutive
+        /// sentences on columns of one grid are taken row by row, so each row reads as one
+        /// sentence.
         /// </summary>
         private List<RecipePart> BuildParts()
         {
@@ -120,36 +122,58 @@ namespace BelneLia.BatchPlus.Operations.RecipeTextGenerator
 
             List<DataElement> lstElements = GetElements();
             List<TypeRecipeSentence> lstSentences = DOP.OperationType.RecipeSentences;
-            if (lstSentences != null)
+            if (lstSentences == null)
             {
-                OperationsTypeManager otm = OperationsTypeManager.GetOperationsTypeManagerSingleton();
-                foreach (TypeRecipeSentence trs in lstSentences)
-                {
-                    // A sentence without a data type is fixed text.
-                    if (string.IsNullOrEmpty(trs.DataType))
-                    {
-                        RecipePart rpText = new RecipePart();
-                        rpText.sPretext = EmptyToNull(trs.Pretext);
-                        rpText.sPosttext = EmptyToNull(trs.Posttext);
-                        lstParts.Add(rpText);
-                        continue;
-                    }
+                lstSentences = new List<TypeRecipeSentence>();
+            }
 
-                    TypeDataElement tde = otm.GetDataElementType(trs.DataType);
-                    if (tde == null)
-                    {
-                        continue;
-                    }
+            // The elements of each sentence's data type, in key order (all group indexes).
+            OperationsTypeManager otm = OperationsTypeManager.GetOperationsTypeManagerSingleton();
+            List<List<DataElement>> lstSentenceElements = new List<List<DataElement>>();
+            foreach (TypeRecipeSentence trs in lstSentences)
+            {
+                List<DataElement> lstMatches = new List<DataElement>();
+                TypeDataElement tde = otm.GetDataElementType(trs.DataType);
+                if (tde != null)
+                {
                     foreach (DataElement de in lstElements)
                     {
                         // The type text keeps the unit partner (same ID, Type "UOM") out.
-                        if (de.Key.DataElementTypeID == tde.DataElementID
-                            && (string.IsNullOrEmpty(tde.Type) || de.Key.Type == tde.Type))
+                        if (de.Key.DataElementTypeID == tde.DataElementID && de.Key.Type == tde.Type)
                         {
-                            AddValueParts(lstParts, trs, de);
+                            lstMatches.Add(de);
                         }
                     }
                 }
+                lstSentenceElements.Add(lstMatches);
+            }
+
+            int nSentence = 0;
+            while (nSentence < lstSentences.Count)
+            {
+                int nEnd = nSentence + 1;
+                List<DataElement> lstRowSpace = GetRowSpace(lstSentenceElements[nSentence]);
+                if (lstRowSpace != null)
+                {
+                    while (nEnd < lstSentences.Count && GetRowSpace(lstSentenceElements[nEnd]) == lstRowSpace)
+                    {
+                        nEnd++;
+                    }
+                }
+
+                if (nEnd - nSentence > 1)
+                {
+                    AddRowParts(lstParts, lstSentences, lstSentenceElements, nSentence, nEnd);
+                }
+                else
+                {
+                    foreach (DataElement de in lstSentenceElements[nSentence])
+                    {
+                        TypeRecipeSentence trs = lstSentences[nSentence];
+                        de.IterateItems(() => AddPart(lstParts, trs, de));
+                    }
+                }
+                nSentence = nEnd;
             }
 
             AddCommentParts(lstParts, lstElements);
@@ -157,67 +181,80 @@ namespace BelneLia.BatchPlus.Operations.RecipeTextGenerator
         }
 
         /// <summary>
-        /// Adds one part for every page and row of the element that has a value.
+        /// The shared rows of a sentence's one grid column, or null when the sentence does not
+        /// have exactly one element that is a column.
         /// </summary>
-        private void AddValueParts(List<RecipePart> lstParts, TypeRecipeSentence trs, DataElement de)
+        private static List<DataElement> GetRowSpace(List<DataElement> lstSentenceElements)
         {
-            ForEachRow(de, () =>
+            if (lstSentenceElements.Count != 1 || !lstSentenceElements[0].IsColumn)
             {
-                if (string.IsNullOrEmpty(de.Value))
-                {
-                    return;
-                }
+                return null;
+            }
+            return lstSentenceElements[0].AssociatedElements;
+        }
 
-                RecipePart rp = new RecipePart();
-                rp.sPretext = EmptyToNull(trs.Pretext);
-                rp.sValue = GetDisplayValue(de);
-                rp.KeyofValue = de.Key;
-                rp.sRangeText = GetRangeTexts(de);
-                rp.sPosttext = EmptyToNull(trs.Posttext);
-                rp.nRowIndex = de.RowIndex;
-                rp.nPageIndex = 0;
-                if (de.IsPaged)
+        /// <summary>
+        /// Adds the parts of the sentences nFirst to nEnd - 1, whose elements are columns of one
+        /// grid, row by row: for each page and row, each sentence in turn.
+        /// </summary>
+        private void AddRowParts(List<RecipePart> lstParts, List<TypeRecipeSentence> lstSentences, List<List<DataElement>> lstSentenceElements, int nFirst, int nEnd)
+        {
+            DataElement deFirst = lstSentenceElements[nFirst][0];
+            deFirst.IterateItems(() =>
+            {
+                for (int i = nFirst; i < nEnd; i++)
                 {
-                    rp.nPageIndex = de.PageManager.PageIndex;
-                }
-
-                DataElement deUOM = de.AssociatedUOM;
-                if (deUOM != null && rp.nRowIndex < deUOM.Count)
-                {
-                    int nOldUOMRowIndex = deUOM.RowIndex;
-                    deUOM.RowIndex = rp.nRowIndex;
-                    if (!string.IsNullOrEmpty(deUOM.Value))
+                    DataElement de = lstSentenceElements[i][0];
+                    int nOldRowIndex = de.RowIndex;
+                    if (deFirst.RowIndex < de.Count)
                     {
-                        rp.sUOM = GetDisplayValue(deUOM);
-                        rp.KeyofUOM = deUOM.Key;
+                        de.RowIndex = deFirst.RowIndex;
+                        AddPart(lstParts, lstSentences[i], de);
                     }
-                    deUOM.RowIndex = nOldUOMRowIndex;
+                    de.RowIndex = nOldRowIndex;
                 }
-
-                lstParts.Add(rp);
             });
         }
 
         /// <summary>
-        /// Runs the body with the element's cursors on each of its rows (every page when paged),
-        /// then puts its page and row cursors back.
+        /// Adds the part of the sentence for the element's current page and row when that row has
+        /// a value (HasData: not blank, not an unchecked box): the value (list text for a list
+        /// field), the unit of the same row, the range texts, and the sentence's texts.
         /// </summary>
-        private static void ForEachRow(DataElement de, Action a)
+        private void AddPart(List<RecipePart> lstParts, TypeRecipeSentence trs, DataElement de)
         {
-            int nOldRowIndex = de.RowIndex;
-            int nOldPageIndex = 0;
-            if (de.IsPaged)
+            if (!de.HasData)
             {
-                nOldPageIndex = de.PageManager.PageIndex;
+                return;
             }
 
-            de.IterateItems(a);
-
+            RecipePart rp = new RecipePart();
+            rp.sPretext = TrimToNull(trs.Pretext);
+            rp.sValue = GetDisplayValue(de);
+            rp.KeyofValue = de.Key;
+            rp.sRangeText = GetRangeTexts(de);
+            rp.sPosttext = TrimToNull(trs.Posttext);
+            rp.nRowIndex = de.RowIndex;
+            rp.nPageIndex = 0;
             if (de.IsPaged)
             {
-                de.PageManager.PageIndex = nOldPageIndex;
+                rp.nPageIndex = de.PageManager.PageIndex;
             }
-            de.RowIndex = nOldRowIndex;
+
+            DataElement deUOM = de.AssociatedUOM;
+            if (deUOM != null && rp.nRowIndex < deUOM.Count)
+            {
+                int nOldUOMRowIndex = deUOM.RowIndex;
+                deUOM.RowIndex = rp.nRowIndex;
+                if (deUOM.HasData)
+                {
+                    rp.sUOM = GetDisplayValue(deUOM);
+                    rp.KeyofUOM = deUOM.Key;
+                }
+                deUOM.RowIndex = nOldUOMRowIndex;
+            }
+
+            lstParts.Add(rp);
         }
 
         /// <summary>
@@ -312,7 +349,7 @@ namespace BelneLia.BatchPlus.Operations.RecipeTextGenerator
         }
 
         /// <summary>
-        /// One readable text per range of the current row, ordered by range ID; null when none.
+        /// One readable text per range of the element, ordered by range ID; null when none.
         /// </summary>
         private static string[] GetRangeTexts(DataElement de)
         {
@@ -332,9 +369,9 @@ namespace BelneLia.BatchPlus.Operations.RecipeTextGenerator
         }
 
         /// <summary>
-        /// Joins the parts into text. Numbers are formatted for display (a trailing "%" is kept);
-        /// a lone "." follows the previous word directly. The full text adds the range texts in
-        /// brackets after their value and the comment lines below the sentences.
+        /// Joins the parts into text. Numbers are formatted for display (a trailing "%" is kept).
+        /// The full text adds the range texts in brackets after their value and the comment lines
+        /// below the sentences; the pure text has neither.
         /// </summary>
         private string BuildText(List<RecipePart> lstParts, bool bFull)
         {
@@ -392,7 +429,8 @@ namespace BelneLia.BatchPlus.Operations.RecipeTextGenerator
         }
 
         /// <summary>
-        /// Appends a piece of text, separated from the text before it by one space.
+        /// Appends a piece of text, separated from the text before it by one space unless it
+        /// starts with a punctuation mark.
         /// </summary>
         private static void AppendWord(StringBuilder sbText, string sWord)
         {
@@ -400,7 +438,7 @@ namespace BelneLia.BatchPlus.Operations.RecipeTextGenerator
             {
                 return;
             }
-            if (sbText.Length > 0 && sWord != ".")
+            if (sbText.Length > 0 && ".,;:)".IndexOf(sWord[0]) < 0)
             {
                 sbText.Append(' ');
             }
@@ -426,7 +464,7 @@ namespace BelneLia.BatchPlus.Operations.RecipeTextGenerator
                     continue;
                 }
 
-                ForEachRow(de, () =>
+                de.IterateItems(() =>
                 {
                     if (!string.IsNullOrEmpty(de.Value) && !lstIDs.Contains(de.Value))
                     {
@@ -437,13 +475,17 @@ namespace BelneLia.BatchPlus.Operations.RecipeTextGenerator
             return string.Join(";", lstIDs.ToArray());
         }
 
-        private static string EmptyToNull(string s)
+        /// <summary>
+        /// The template text without surrounding blanks (the viewer and BuildText space the
+        /// pieces), or null when nothing is left.
+        /// </summary>
+        private static string TrimToNull(string s)
         {
-            if (string.IsNullOrEmpty(s))
+            if (s == null || s.Trim().Length == 0)
             {
                 return null;
             }
-            return s;
+            return s.Trim();
         }
     }
 }

@@ -82,16 +82,16 @@ namespace OperationsUICWPF.Tests
             Assert.Equal(".", rp.sPosttext);
             Assert.Null(lstParts[1].sUOM);
             Assert.Null(lstParts[1].sRangeText);
-            Assert.Equal("at", lstParts[1].sPretext);
+            Assert.Equal("Operate at", lstParts[1].sPretext);
 
-            string sFull = "Keep the jacket at 80 C (" + bpr.ToString() + "). at 2.";
+            string sFull = "Keep the jacket at 80 C (" + bpr.ToString() + "). Operate at 2.";
             Assert.Equal(sFull, rtm.CurrentString);
             string sRecipe;
             string sMaterialIDs;
             rtm.GetRecipe(out sRecipe, out sMaterialIDs);
             Assert.Equal(sFull, sRecipe);
             Assert.Equal("", sMaterialIDs);
-            Assert.Equal("Keep the jacket at 80 C. at 2.", rtm.GetPureRecipeText());
+            Assert.Equal("Keep the jacket at 80 C. Operate at 2.", rtm.GetPureRecipeText());
             // Generating leaves the cursors where they were.
             Assert.Equal(0, deTemperature.RowIndex);
         }
@@ -110,6 +110,9 @@ namespace OperationsUICWPF.Tests
             deMaterial.Value = "13";
             deMass.RowIndex = 0;
             deMass.Value = "10";
+            DataElement deUnit = Find(dop, "ChargeMassUnit", 0);
+            deUnit.RowIndex = 0;
+            deUnit.Value = "kg";
             deMaterial.RowIndex = 0;
             // One element per subsection (group indexes 1 and 2).
             Find(dop, "FlowStream", 1).Value = "S1";
@@ -117,11 +120,12 @@ namespace OperationsUICWPF.Tests
 
             List<RecipePart> lstParts = rtm.GetRecipePartList(null);
 
-            Assert.Equal(5, lstParts.Count);
+            Assert.Equal(6, lstParts.Count);
             object[][] aExpected = new object[][]
             {
                 new object[] { "Water", deMaterial, 0 },
                 new object[] { "10", deMass, 0 },
+                new object[] { "kg", deUnit, 0 },
                 new object[] { "Ethanol", deMaterial, 1 },
                 new object[] { "S1", Find(dop, "FlowStream", 1), 0 },
                 new object[] { "S2", Find(dop, "FlowStream", 2), 0 },
@@ -133,7 +137,7 @@ namespace OperationsUICWPF.Tests
                 Assert.Equal((int)aExpected[i][2], lstParts[i].nRowIndex);
                 Assert.Equal(0, lstParts[i].nPageIndex);
             }
-            Assert.Equal("Charge Water, 10 per charge. Charge Ethanol Transfer through S1. Transfer through S2.", rtm.CurrentString);
+            Assert.Equal("Charge Water. Amount: 10 kg. Charge Ethanol. Transfer through S1. Transfer through S2.", rtm.CurrentString);
 
             string sRecipe;
             string sMaterialIDs;

@@ -125,8 +125,10 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     bTmpIsUser          = de.IsUserValue;
                     bTmpIsLoaded        = de.IsLoadedValue;
                     bTmpIsDefault       = de.IsDefaultValue;
+                    string sTmpItem     = de.SelectedListItem;
                     de.RowIndex         = iC;
                     de.Value            = sTmp;
+                    de.SelectedListItem = sTmpItem;
                     de.IsUserValue      = bTmpIsUser;
                     de.IsLoadedValue    = bTmpIsLoaded;
                     de.IsDefaultValue   = bTmpIsDefault;

@@ -128,7 +128,7 @@ namespace BelneLia.BatchPlus.ApplicationABPD
         }
 
         /// <summary>
-        /// Renames a stream of this step or a custom one, also in the stored values of other steps,
+        /// Renames a stream of this step or a custom one, also in the stored values of every step,
         /// and saves the project. False (nothing changes) when the old name is not a stream of this
         /// step or the new name is empty or already used.
         /// </summary>
@@ -148,7 +148,7 @@ namespace BelneLia.BatchPlus.ApplicationABPD
             Project project = Project.GetProject(dop.ABPDProjectNamesLocations);
             foreach (DataRow drValue in project.Data.Tables["ElementValue"].Rows)
             {
-                if (ToLong(drValue["StepID"]) != dop.StepID && Convert.ToString(drValue["Value"]) == sOldName)
+                if (Convert.ToString(drValue["Value"]) == sOldName)
                 {
                     drValue["Value"] = sNewName;
                 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using BelneLia.BatchPlus.Types;
+using BelneLia.BatchPlus.Operations.DynamicListManager;
 
 namespace BelneLia.BatchPlus.DataAccessLayer
 {
@@ -94,6 +95,11 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 de.IsUserValue = false;
                 de.IsDefaultValue = bDefault && de.Value != null;
                 de.IsLoadedValue = !bDefault && de.Value != null;
+                // A list field also gets the display text of its value, which grid cells show.
+                if (de.InternalListName != null && de.Value != null)
+                {
+                    de.SelectedListItem = DynamicListManager.GetDynamicListManagerSingleton(pnl, lStepID).GetDisplayNameColumn(de.InternalListName, de.Value);
+                }
             }
 
             foreach (DataRow dr in prj.Data.Tables["Range"].Rows)

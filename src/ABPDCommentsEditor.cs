@@ -581,9 +581,11 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         /// <param name="e">routed event args</param>
         public void Event_LostFocus(object sender, System.Windows.RoutedEventArgs e)
         {
-            // deal with comment type selection area
-            if (this.lbCommentTypes.SelectedIndex != -1)
+            // deal with comment type selection area; only an edited comment is stored, so leaving
+            // an unedited one changes nothing
+            if (this.lbCommentTypes.SelectedIndex != -1 && this.bEdited)
             {
+                this.bEdited = false;
                 // extract the placement of this item in the validity ranking
                 ListBoxItem lbi         = (ListBoxItem) this.lbCommentTypes.SelectedItem;
                 // The tag holds the list position set in the constructor, and anEntryMap converts
@@ -708,11 +710,16 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         /// as a text change.
         /// </summary>
         private bool IgnoreTextChnage { get; set; }
+        /// <summary>
+        /// Set by a text change that is not a load, cleared when the comment is stored.
+        /// </summary>
+        private bool bEdited;
         private void rtb_TextChanged(object sender, TextChangedEventArgs e)
         {
             // if a comment type is selected and changes are not suppressed
             if ((this.lbCommentTypes.SelectedIndex != -1) & ! this.IgnoreSelectedIndexChanges & ! this.IgnoreTextChnage)
             {
+                if (!this.BlockDataStatusChange) this.bEdited = true;
                 // extract the placement of this item in the validity ranking
                 ListBoxItem lbi         = (ListBoxItem) this.lbCommentTypes.SelectedItem;
                 int iDieIndex           = (int) lbi.Tag;

@@ -81,8 +81,9 @@ namespace OperationsUICWPF.Tests
             deSingle.Value = "{CheckBoxFalse}";
             Assert.False(deSingle.HasData);
             deSingle.Value = "{\\rtf1 }";
-            Assert.False(deSingle.HasData);
             deSingle.IsLoadedValue = true;
+            Assert.False(deSingle.HasData);
+            deSingle.Value = "{\\rtf1 Note.}";
             Assert.True(deSingle.HasData);
         }
 

@@ -114,20 +114,19 @@ namespace OperationsUICWPF.Tests
             deUnit.RowIndex = 0;
             deUnit.Value = "kg";
             deMaterial.RowIndex = 0;
-            // One element per subsection (group indexes 1 and 2).
+            // One element per subsection (group indexes 1 and 2); only the chosen subsection counts.
             Find(dop, "FlowStream", 1).Value = "S1";
             Find(dop, "FlowStream", 2).Value = "S2";
+            Find(dop, "ActiveInterval", 0).Value = "2";
 
             List<RecipePart> lstParts = rtm.GetRecipePartList(null);
 
-            Assert.Equal(6, lstParts.Count);
+            Assert.Equal(4, lstParts.Count);
             object[][] aExpected = new object[][]
             {
                 new object[] { "Water", deMaterial, 0 },
                 new object[] { "10", deMass, 0 },
-                new object[] { "kg", deUnit, 0 },
                 new object[] { "Ethanol", deMaterial, 1 },
-                new object[] { "S1", Find(dop, "FlowStream", 1), 0 },
                 new object[] { "S2", Find(dop, "FlowStream", 2), 0 },
             };
             for (int i = 0; i < aExpected.Length; i++)
@@ -137,7 +136,8 @@ namespace OperationsUICWPF.Tests
                 Assert.Equal((int)aExpected[i][2], lstParts[i].nRowIndex);
                 Assert.Equal(0, lstParts[i].nPageIndex);
             }
-            Assert.Equal("Charge Water. Amount: 10 kg. Charge Ethanol. Transfer through S1. Transfer through S2.", rtm.CurrentString);
+            Assert.Equal("kg", lstParts[1].sUOM);
+            Assert.Equal("Charge Water. Amount: 10 kg. Charge Ethanol. Transfer through S2.", rtm.CurrentString);
 
             string sRecipe;
             string sMaterialIDs;

@@ -4,6 +4,7 @@ using System.Data;
 using System.Globalization;
 using BelneLia.BatchPlus.Types;
 using BelneLia.BatchPlus.Operations.DynamicListManager;
+using BelneLia.BatchPlus.ApplicationABPD;
 
 namespace BelneLia.BatchPlus.DataAccessLayer
 {
@@ -95,11 +96,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 de.IsUserValue = false;
                 de.IsDefaultValue = bDefault && de.Value != null;
                 de.IsLoadedValue = !bDefault && de.Value != null;
-                // A list field also gets the display text of its value, which grid cells show.
-                if (de.InternalListName != null && de.Value != null)
-                {
-                    de.SelectedListItem = DynamicListManager.GetDynamicListManagerSingleton(pnl, lStepID).GetDisplayNameColumn(de.InternalListName, de.Value);
-                }
+                SetListItem(de, pnl, lStepID);
             }
 
             foreach (DataRow dr in prj.Data.Tables["Range"].Rows)
@@ -121,6 +118,18 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 if (!de.Ranges.ContainsKey(bpr.RangeNameID))
                 {
                     de.Ranges.Add(bpr.RangeNameID, bpr);
+                }
+            }
+
+            // Single-value fields with no stored value start from their default.
+            DefaultValuesManager dvm = DefaultValuesManager.GetDefaultValuesManager(pnl);
+            foreach (DataElement de in dop.DataElements.Values)
+            {
+                if (!de.IsColumn && !IsPagedElement(de) && de.Value == null)
+                {
+                    de.Value = dvm.GetDefaultValue(de, dop, pnl);
+                    de.IsDefaultValue = de.Value != null;
+                    SetListItem(de, pnl, lStepID);
                 }
             }
 
@@ -181,7 +190,35 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                     dtRanges.Rows.Add(dop.StepID, sKey, bpr.RangeNameID, bpr.RangeName, bpr.RangeFormat, bpr.LowValue, bpr.HighValue, bpr.LowUOM, bpr.HighUOM);
                 }
             }
-            return prj.Save();
+            if (!prj.Save())
+            {
+                return false;
+            }
+            // Saved user values now count as stored ones, so the close prompt sees no unsaved edit.
+            foreach (DataElement de in dop.DataElements.Values)
+            {
+                DataElement deSaved = de;
+                de.IterateItems(delegate
+                {
+                    if (deSaved.IsUserValue)
+                    {
+                        deSaved.IsUserValue = false;
+                        deSaved.IsLoadedValue = true;
+                    }
+                });
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// A list field also gets the display text of its value, which grid cells show.
+        /// </summary>
+        private static void SetListItem(DataElement de, ABPDProjectNamesLocations pnl, long lStepID)
+        {
+            if (de.InternalListName != null && de.Value != null)
+            {
+                de.SelectedListItem = DynamicListManager.GetDynamicListManagerSingleton(pnl, lStepID).GetDisplayNameColumn(de.InternalListName, de.Value);
+            }
         }
 
         private static void WriteRows(DataTable dtValues, long lStepID, string sKey, int nPage, DataElement de)

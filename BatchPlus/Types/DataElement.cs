@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using BelneLia.BatchPlus.Operations.Commands;
+using BelneLia.BatchPlus.Utility;
 
 namespace BelneLia.BatchPlus.Types
 {
@@ -189,10 +190,12 @@ namespace BelneLia.BatchPlus.Types
                 {
                     return false;
                 }
-                if (rd.Value.StartsWith("{\\rtf", StringComparison.Ordinal)
-                    && !rd.bIsUserValue && !rd.bIsLoadedValue && !rd.bIsDefaultValue)
+                if (rd.Value.StartsWith("{\\rtf", StringComparison.Ordinal))
                 {
-                    return false;
+                    // Rich text counts as data only when it holds some text.
+                    string sRtf = rd.Value;
+                    string sText = "";
+                    return General.RtfToText(ref sRtf, ref sText) && sText.Trim().Length > 0;
                 }
                 return true;
             }

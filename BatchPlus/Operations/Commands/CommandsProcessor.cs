@@ -158,10 +158,8 @@ namespace BelneLia.BatchPlus.Operations.Commands
             {
                 return true;
             }
-            if (sValue == null)
-            {
-                sValue = "";
-            }
+            // A blank list entry (" ") counts as empty.
+            sValue = (sValue == null) ? "" : sValue.Trim();
             if (sCondition.StartsWith("Equals:", StringComparison.Ordinal))
             {
                 return sValue == sCondition.Substring("Equals:".Length);

@@ -11,7 +11,7 @@ namespace BelneLia.BatchPlus.Operations.DynamicListManager
     /// <summary>
     /// The named lists of one operation step (one instance per project folder and step ID). Each
     /// list is a DataTable named after the list with the string columns DisplayNameColumn,
-    /// ValueColumn and RootNameColumn (the language independent name). Lists come from the
+    /// ValueColumn and RootNameColumn (the name shown for a chosen entry). Lists come from the
     /// language database, the project's resource tables, the values of form fields and the form
     /// itself. Registered clients hear about every list that is rebuilt from its source.
     /// </summary>
@@ -234,11 +234,32 @@ namespace BelneLia.BatchPlus.Operations.DynamicListManager
         }
 
         /// <summary>
-        /// Rebuilds and returns the list of the project's equipment that is an emission source.
+        /// Rebuilds and returns the list of the project's equipment that is an emission source and
+        /// that the operation's equipment fields hold (the entries its page controller can list).
         /// </summary>
         public DataSet GetEmissionsEquipmentList(string sListName, DataOperation dop)
         {
-            Store(BuildEmissionsList(sListName));
+            DataTable dt = BuildEmissionsList(sListName);
+            if (dop != null)
+            {
+                List<string> lstHeld = new List<string>();
+                foreach (DataElement de in dop.DataElements.Values)
+                {
+                    if (de.InternalListName == "Equipment")
+                    {
+                        DataElement deHolder = de;
+                        de.IterateItems(delegate { lstHeld.Add(deHolder.Value); });
+                    }
+                }
+                for (int i = dt.Rows.Count - 1; i >= 0; i--)
+                {
+                    if (!lstHeld.Contains(Convert.ToString(dt.Rows[i][sValueColumn])))
+                    {
+                        dt.Rows.RemoveAt(i);
+                    }
+                }
+            }
+            Store(dt);
             return CopyToDataSet(dsAll.Tables[sListName], sListName);
         }
 
@@ -319,7 +340,7 @@ namespace BelneLia.BatchPlus.Operations.DynamicListManager
             DataTable dtStatic = NewListTable(sListName);
             foreach (StaticListItem sli in lstItems)
             {
-                dtStatic.Rows.Add(sli.DisplayText, sli.Value, sli.Key);
+                dtStatic.Rows.Add(sli.DisplayText, sli.Value, sli.DisplayText);
             }
             return dtStatic;
         }

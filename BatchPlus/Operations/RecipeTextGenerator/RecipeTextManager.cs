@@ -218,12 +218,13 @@ namespace BelneLia.BatchPlus.Operations.RecipeTextGenerator
 
         /// <summary>
         /// Adds the part of the sentence for the element's current page and row when that row has
-        /// a value (HasData: not blank, not an unchecked box): the value (list text for a list
-        /// field), the unit of the same row, the range texts, and the sentence's texts.
+        /// a value (HasData: not blank, not an unchecked box) and its option is chosen (for a grid
+        /// row, on that row): the value (list text for a list field), the unit of the same row, the
+        /// range texts, and the sentence's texts.
         /// </summary>
         private void AddPart(List<RecipePart> lstParts, TypeRecipeSentence trs, DataElement de)
         {
-            if (!de.HasData)
+            if (!de.HasData || !IsChosen(de))
             {
                 return;
             }
@@ -479,6 +480,19 @@ namespace BelneLia.BatchPlus.Operations.RecipeTextGenerator
         /// The template text without surrounding blanks (the viewer and BuildText space the
         /// pieces), or null when nothing is left.
         /// </summary>
+        private static bool IsChosen(DataElement de)
+        {
+            if (de.Predicate == null || !de.Predicate.IsColumn)
+            {
+                return de.AllPredicatesSelected;
+            }
+            int nPredicateRow = de.Predicate.RowIndex;
+            de.Predicate.RowIndex = de.RowIndex;
+            bool bChosen = de.AllPredicatesSelected;
+            de.Predicate.RowIndex = nPredicateRow;
+            return bChosen;
+        }
+
         private static string TrimToNull(string s)
         {
             if (s == null || s.Trim().Length == 0)

@@ -1115,6 +1115,11 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 {
                     DataElementConnection.Value = sNewValue;
                 }
+                // The box shows the new value, as a user value.
+                DataElementConnection.IsUserValue = true;
+                DataElementConnection.IsLoadedValue = false;
+                DataElementConnection.IsDefaultValue = false;
+                ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
 
                 return true;
             }

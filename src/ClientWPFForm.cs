@@ -3712,12 +3712,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             else if (tm.UITypeInternal == TypeUIs.UtilityLoader)
             {
                 sn.Type = "UtilityLoader";
-                // The button's node carries the referenced element for the button only; the
-                // element keeps its own field's node.
-                SchemeNode snRefTarget = deRefTarget.SchemeNode;
                 sn.DataElement = deRefTarget;
                 ABPDUtilityLoader bpul = new ABPDUtilityLoader(sn, tm.Value);
-                deRefTarget.SchemeNode = snRefTarget;
                 bpul.Margin = new Thickness(0);
                 bpul.Name = tde_TypeImpl.Name;
                 bpul.VerticalAlignment = System.Windows.VerticalAlignment.Center;
@@ -3787,10 +3783,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             else if (tm.UITypeInternal == TypeUIs.CopyValues)
             {
                 sn.Type = "CopyValues";
-                SchemeNode snRefTarget = deRefTarget.SchemeNode;
                 sn.DataElement = deRefTarget;
                 ABPDCopyValues bpcv = new ABPDCopyValues(sn, tm.Value);
-                deRefTarget.SchemeNode = snRefTarget;
                 bpcv.Margin = new Thickness(20, 0, 0, 0);
                 bpcv.Name = tde_TypeImpl.Name;
                 bpcv.VerticalAlignment = System.Windows.VerticalAlignment.Top;

@@ -35,7 +35,8 @@ namespace BelneLia.BatchPlus.Types
         public object SectionHeader { get; set; }
 
         /// <summary>
-        /// The data entity of the node. Assigning it also points the entity back at this node.
+        /// The data entity of the node. The entity's own link back to a node is set by whoever
+        /// registers a node on it (the data layer, a selector, a grid column), not here.
         /// </summary>
         public DataEntityBase DataEGO
         {
@@ -46,10 +47,6 @@ namespace BelneLia.BatchPlus.Types
             set
             {
                 debDataEGO = value;
-                if (value != null)
-                {
-                    value.SchemeNode = this;
-                }
             }
         }
 

@@ -16,7 +16,7 @@ using ABPDDAL = BelneLia.BatchPlus.DAL;
 namespace BelneLia.BatchPlus.Operations.UserInterface
 {
     /// <summary>
-    /// Static helpers that set and animate the outer-glow bitmap effect used to mark focus, search
+    /// Static helpers that set and animate the glow effect used to mark focus, search
     /// hits, errors and warnings on form controls.
     /// </summary>
     public static class ABPDUitlities
@@ -65,7 +65,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             while (qGlowSizeWarning.Count > 0)
             {
                 UIElement uie = qGlowSizeWarning.Dequeue();
-                uie.BitmapEffect = null;
+                uie.Effect = null;
 
                 Display_WarningState(uie);
             }
@@ -82,7 +82,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             while (qGlowSizeError.Count > 0)
             {
                 uie = qGlowSizeError.Dequeue();
-                uie.BitmapEffect = null;
+                uie.Effect = null;
 
                 Display_ErrorState(uie);
 
@@ -101,7 +101,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             while (qGlowSize.Count > 0)
             {
                 UIElement uie = qGlowSize.Dequeue();
-                uie.BitmapEffect = null;
+                uie.Effect = null;
             }
         }
 
@@ -160,60 +160,60 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
         public static void Display_NormalState(UIElement uie)
         {
-            uie.BitmapEffect = null;
+            uie.Effect = null;
         }
 
         public static void Display_FocusState(UIElement uie)
         {
-            uie.BitmapEffect = ABPDMediaResources.ogbeFocus;
+            uie.Effect = ABPDMediaResources.ogbeFocus;
         }
 
 
 
         public static void Display_FindWarningState(UIElement uie)
         {
-            uie.BitmapEffect = ABPDMediaResources.ogbeLocateWarning;
+            uie.Effect = ABPDMediaResources.ogbeLocateWarning;
             // The glow effect object is shared, so starting it restarts the pulse for every
             // element already using it.
-            ABPDMediaResources.ogbeLocateWarning.BeginAnimation(OuterGlowBitmapEffect.GlowSizeProperty, ABPDMediaResources.daGlowSizeWarning);
+            ABPDMediaResources.ogbeLocateWarning.BeginAnimation(DropShadowEffect.BlurRadiusProperty, ABPDMediaResources.daGlowSizeWarning);
 
             qGlowSizeWarning.Enqueue(uie);
         }
 
         public static void Display_FindErrorState(UIElement uie)
         {
-            uie.BitmapEffect = ABPDMediaResources.ogbeLocateError;
-            ABPDMediaResources.ogbeLocateError.BeginAnimation(OuterGlowBitmapEffect.GlowSizeProperty, ABPDMediaResources.daGlowSizeError);
+            uie.Effect = ABPDMediaResources.ogbeLocateError;
+            ABPDMediaResources.ogbeLocateError.BeginAnimation(DropShadowEffect.BlurRadiusProperty, ABPDMediaResources.daGlowSizeError);
 
             qGlowSizeError.Enqueue(uie);
         }
 
         public static void Display_SearchState(UIElement uie)
         {
-            uie.BitmapEffect = ABPDMediaResources.ogbeSearch;
-            ABPDMediaResources.ogbeSearch.BeginAnimation(OuterGlowBitmapEffect.GlowSizeProperty, ABPDMediaResources.daGlowSize);
+            uie.Effect = ABPDMediaResources.ogbeSearch;
+            ABPDMediaResources.ogbeSearch.BeginAnimation(DropShadowEffect.BlurRadiusProperty, ABPDMediaResources.daGlowSize);
 
             qGlowSize.Enqueue(uie);
         }
 
         public static void Display_ErrorState(UIElement uie)
         {
-            uie.BitmapEffect = ABPDMediaResources.ogbeError;
+            uie.Effect = ABPDMediaResources.ogbeError;
 
-            ABPDMediaResources.ogbeError.BeginAnimation(OuterGlowBitmapEffect.GlowSizeProperty, ABPDMediaResources.daGlowError);
+            ABPDMediaResources.ogbeError.BeginAnimation(DropShadowEffect.BlurRadiusProperty, ABPDMediaResources.daGlowError);
         }
 
         public static void Display_WarningState(UIElement uie)
         {
-            uie.BitmapEffect = ABPDMediaResources.ogbeWarning;
+            uie.Effect = ABPDMediaResources.ogbeWarning;
 
-            ABPDMediaResources.ogbeWarning.BeginAnimation(OuterGlowBitmapEffect.GlowSizeProperty, ABPDMediaResources.daGlowWarning);
+            ABPDMediaResources.ogbeWarning.BeginAnimation(DropShadowEffect.BlurRadiusProperty, ABPDMediaResources.daGlowWarning);
         }
 
         public static void Display_ExpandingCollapsing(UIElement uie)
         {
-            uie.BitmapEffect = ABPDMediaResources.ogbeExpandCollapse;
-            ABPDMediaResources.ogbeExpandCollapse.BeginAnimation(OuterGlowBitmapEffect.GlowSizeProperty, ABPDMediaResources.daGlowSize);
+            uie.Effect = ABPDMediaResources.ogbeExpandCollapse;
+            ABPDMediaResources.ogbeExpandCollapse.BeginAnimation(DropShadowEffect.BlurRadiusProperty, ABPDMediaResources.daGlowSize);
 
             qGlowSize.Enqueue(uie);
         }

@@ -186,13 +186,13 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 {
                     this.sErrorTerm = "Required";
                     ABPDMediaResources.scbError.Color = ABPDMediaResources.clrRequired;
-                    ABPDMediaResources.ogbeError.GlowColor = ABPDMediaResources.clrRequired;
+                    ABPDMediaResources.ogbeError.Color = ABPDMediaResources.clrRequired;
                 }
                 else
                 {
                     this.sErrorTerm = "Error";
                     ABPDMediaResources.scbError.Color = ABPDMediaResources.clrError;
-                    ABPDMediaResources.ogbeError.GlowColor = ABPDMediaResources.clrError;
+                    ABPDMediaResources.ogbeError.Color = ABPDMediaResources.clrError;
                 }
             }
         }

@@ -278,37 +278,37 @@ public static class ABPDMediaResources
     /// <summary>
     /// Steady glow of a field with an error.
     /// </summary>
-    public static OuterGlowBitmapEffect ogbeError { get; }
+    public static DropShadowEffect ogbeError { get; }
 
     /// <summary>
     /// Steady glow of a field with a warning.
     /// </summary>
-    public static OuterGlowBitmapEffect ogbeWarning { get; }
+    public static DropShadowEffect ogbeWarning { get; }
 
     /// <summary>
     /// Glow of the focused or highlighted field.
     /// </summary>
-    public static OuterGlowBitmapEffect ogbeFocus { get; }
+    public static DropShadowEffect ogbeFocus { get; }
 
     /// <summary>
     /// Pulse on a search hit.
     /// </summary>
-    public static OuterGlowBitmapEffect ogbeSearch { get; }
+    public static DropShadowEffect ogbeSearch { get; }
 
     /// <summary>
     /// Pulse on the error found by F7/F8.
     /// </summary>
-    public static OuterGlowBitmapEffect ogbeLocateError { get; }
+    public static DropShadowEffect ogbeLocateError { get; }
 
     /// <summary>
     /// Pulse on a located warning.
     /// </summary>
-    public static OuterGlowBitmapEffect ogbeLocateWarning { get; }
+    public static DropShadowEffect ogbeLocateWarning { get; }
 
     /// <summary>
     /// Pulse while a group expands or collapses.
     /// </summary>
-    public static OuterGlowBitmapEffect ogbeExpandCollapse { get; }
+    public static DropShadowEffect ogbeExpandCollapse { get; }
 
     /// <summary>
     /// Glow-size pulse of search hits and expanding groups.
@@ -359,11 +359,15 @@ public static class ABPDMediaResources
         gb.GradientStops[1].Color = ColorFromArgb(uBottom);
     }
 
-    private static OuterGlowBitmapEffect CreateGlow(Color clr, double dSize)
+    /// <summary>
+    /// A glow around an element: a shadow with no offset, whose blur radius is the glow size.
+    /// </summary>
+    private static DropShadowEffect CreateGlow(Color clr, double dSize)
     {
-        OuterGlowBitmapEffect ogbe = new OuterGlowBitmapEffect();
-        ogbe.GlowColor = clr;
-        ogbe.GlowSize = dSize;
+        DropShadowEffect ogbe = new DropShadowEffect();
+        ogbe.Color = clr;
+        ogbe.ShadowDepth = 0;
+        ogbe.BlurRadius = dSize;
         ogbe.Opacity = 0.8;
         return ogbe;
     }

@@ -129,6 +129,8 @@ namespace OperationsUICWPF.Tests
             Assert.True(CommandsProcessor.IsConditionMet("HasValue", "0"));
             Assert.False(CommandsProcessor.IsConditionMet("HasValue", ""));
             Assert.False(CommandsProcessor.IsConditionMet("IsEmpty", "0"));
+            // The blank list entry counts as empty.
+            Assert.True(CommandsProcessor.IsConditionMet("IsEmpty", " "));
             Assert.False(CommandsProcessor.IsConditionMet("Whatever", "0"));
         }
 

@@ -105,6 +105,10 @@ namespace OperationsUICWPF.Tests
             deFactor.Value = "0.7";
             deFactor.IsUserValue = true;
             Assert.True(odm.SaveDataValues(dop, pnl));
+            // Saved user values count as stored ones afterwards.
+            deMaterial.RowIndex = 1;
+            Assert.False(deMaterial.IsUserValue);
+            Assert.True(deMaterial.IsLoadedValue);
             Assert.True(odm.SaveDataValues(dop, pnl));
 
             // A copy of the written file is read from disk by a project of another folder.
@@ -121,6 +125,17 @@ namespace OperationsUICWPF.Tests
             deMaterial.RowIndex = 0;
             Assert.Null(deMaterial.Value);
             Assert.False(deMaterial.IsLoadedValue);
+            // A single-value field with nothing stored starts from its default.
+            DataElement deMode = null;
+            foreach (DataElement de in dopLoaded.DataElements.Values)
+            {
+                if (de.Name == "HeatingMode")
+                {
+                    deMode = de;
+                }
+            }
+            Assert.Equal("1", deMode.Value);
+            Assert.True(deMode.IsDefaultValue);
             deMass = dopLoaded.DataElements[31759668252642369UL];
             deMass.RowIndex = 1;
             Assert.Equal("2.5", deMass.Value);

@@ -51,11 +51,6 @@ namespace BelneLia.BatchPlus.ApplicationABPD
         /// </summary>
         public object ConstructToolTip(SchemeNode sn, System.Windows.DependencyObject owner)
         {
-            return BuildToolTipText(sn);
-        }
-
-        internal string BuildToolTipText(SchemeNode sn)
-        {
             if (sn == null)
             {
                 return "";

@@ -479,7 +479,6 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                         PageManager pm = GetPageManager(tg.PageManager != null ? tg.PageManager : de.Name);
                         de.IsColumn = true;
                         de.IsPageController = true;
-                        de.PageManager = pm;
                         pm.ManagerElement = de;
                         if (tm.DataTypeSecond != null)
                         {
@@ -519,7 +518,6 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                     sc.Columns.Add(de);
                     de.AssociatedElements = sc.Columns;
                 }
-                de.DataElementID = tde.DataElementID;
                 de.IsRequired = tde.Required;
                 de.AffectsSimulation = tde.AffectsSimulation;
                 de.TrueValue = tde.TrueValue;
@@ -532,8 +530,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 {
                     dicDataGroups.Add(sGroupKey, new DataGroup(tg.GroupID, tg.Name));
                 }
-                de.DataGroup = dicDataGroups[sGroupKey];
-                de.DataGroup.Add(de);
+                dicDataGroups[sGroupKey].Add(de);
 
                 if (sc.Predicate != null)
                 {

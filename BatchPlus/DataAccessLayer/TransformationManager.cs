@@ -27,14 +27,11 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 
             int nNewRow = deType.Count;
             // An element that shares its rows may already have got the new row from another's Add.
-            if (deType.AssociatedElements != null)
+            foreach (DataElement de in deType.AssociatedElements)
             {
-                foreach (DataElement de in deType.AssociatedElements)
+                if (de.Count <= nNewRow)
                 {
-                    if (de.Count <= nNewRow)
-                    {
-                        de.Add();
-                    }
+                    de.Add();
                 }
             }
             if (deType.Count <= nNewRow)

@@ -45,13 +45,13 @@ namespace BelneLia.BatchPlus.Types
             lstPages.Add(new PageData());
         }
 
-        public string Name { get; set; }
+        public string Name { get; private set; }
 
-        public int DataElementID { get; set; }
+        public int DataElementID { get; private set; }
 
         public Key Key { get; private set; }
 
-        public TypeValues Type { get; set; }
+        public TypeValues Type { get; private set; }
 
         public DataGroup DataGroup { get; set; }
 

@@ -88,7 +88,7 @@ namespace BelneLia.BatchPlus.Types
 
         public int GroupIndex { get; set; }
 
-        public int SubgroupIndex { get; set; }
+        public int SubgroupIndex { get; private set; }
 
         /// <summary>
         /// The type text; one of the fixed table ("" or null, "Value", "UOM", "String", "List",

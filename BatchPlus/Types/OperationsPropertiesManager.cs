@@ -48,7 +48,7 @@ namespace BelneLia.BatchPlus.Types
             {
                 return null;
             }
-            return tde.HelpID;
+            return tde.HelpId;
         }
 
         /// <summary>

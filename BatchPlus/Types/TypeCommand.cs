@@ -11,32 +11,32 @@ namespace BelneLia.BatchPlus.Types
         /// <summary>
         /// The event that runs the command.
         /// </summary>
-        public CommandEvents Event { get; set; }
+        public CommandEvents Event { get; internal set; }
 
         /// <summary>
         /// "High" or "Normal": every high-priority command runs before any normal one.
         /// </summary>
-        public string Priority { get; set; }
+        public string Priority { get; internal set; }
 
         /// <summary>
         /// SetEnabled, SetDisabled, SetValue, SetExclusionList, SetSourceList, SetMaximumRows or SetMinimumRows.
         /// </summary>
-        public string Function { get; set; }
+        public string Function { get; internal set; }
 
         /// <summary>
         /// The data type name of the element whose control the function acts on.
         /// </summary>
-        public string Target { get; set; }
+        public string Target { get; internal set; }
 
         /// <summary>
         /// The function's argument (a value, a row limit, a list of names separated by semicolons).
         /// </summary>
-        public string Argument { get; set; }
+        public string Argument { get; internal set; }
 
         /// <summary>
         /// The condition on the source element's value: empty (always), "Equals:v", "NotEquals:v",
         /// "HasValue" or "IsEmpty".
         /// </summary>
-        public string Condition { get; set; }
+        public string Condition { get; internal set; }
     }
 }

@@ -16,11 +16,6 @@ namespace BelneLia.BatchPlus.Types
         public string Name { get; internal set; }
         public string DisplayName { get; internal set; }
 
-        /// <summary>
-        /// Help topic ID of the element type (the same text as HelpId).
-        /// </summary>
-        public string HelpID { get { return HelpId; } }
-
         public string Tooltip { get; internal set; }
         public string DefaultValue { get; internal set; }
 

@@ -6,8 +6,8 @@ namespace BelneLia.BatchPlus.Types
     /// </summary>
     public class TypeRecipeSentence
     {
-        public string Pretext { get; set; }
-        public string DataType { get; set; }
-        public string Posttext { get; set; }
+        public string Pretext { get; internal set; }
+        public string DataType { get; internal set; }
+        public string Posttext { get; internal set; }
     }
 }

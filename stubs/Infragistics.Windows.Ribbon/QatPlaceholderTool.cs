@@ -14,10 +14,6 @@ namespace Infragistics.Windows.Ribbon
     {
         private ButtonTool btCopy;
 
-        public QatPlaceholderTool()
-        {
-        }
-
         /// <summary>
         /// Id of the tool this placeholder shows.
         /// </summary>

@@ -8,8 +8,5 @@ namespace Infragistics.Windows.Ribbon
     /// </summary>
     public class RibbonGroupCollection : ObservableCollection<RibbonGroup>
     {
-        public RibbonGroupCollection()
-        {
-        }
     }
 }

@@ -8,8 +8,5 @@ namespace Infragistics.Windows.Ribbon
     /// </summary>
     public class ToolMenuItem : MenuItem
     {
-        public ToolMenuItem()
-        {
-        }
     }
 }

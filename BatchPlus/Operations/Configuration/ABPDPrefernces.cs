@@ -17,7 +17,6 @@ namespace BelneLia.BatchPlus.Operations.Configuration
         {
             DefalutCommentTypeID = 1;
             DefaultRangeTypeID = 1;
-            UseDefaultsDefault = false;
         }
 
         /// <summary>

@@ -35,9 +35,9 @@ namespace BelneLia.BatchPlus.ApplicationABPD
         public List<DataElement> GetEmissionSourceDataElements(DataOperation dop)
         {
             List<DataElement> lst = new List<DataElement>();
-            foreach (DataElement de in dop.DataElements.Values)
+            foreach (DataElement de in dop.Elements)
             {
-                if (de.InternalListName == "Equipment" && !lst.Contains(de))
+                if (de.InternalListName == "Equipment")
                 {
                     lst.Add(de);
                 }

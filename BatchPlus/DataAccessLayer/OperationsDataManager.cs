@@ -54,8 +54,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             }
 
             DataOperation dop = new DataOperation(lStepID, to, pnl);
-            DataOperationBuilder dob = new DataOperationBuilder(dop, to.OperationID);
-            dob.Build(to);
+            DataOperationBuilder dob = new DataOperationBuilder(dop);
+            dob.Build();
 
             foreach (DataRow dr in prj.Data.Tables["ElementValue"].Rows)
             {
@@ -277,20 +277,18 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         private class DataOperationBuilder
         {
             private DataOperation dop;
-            private int nOperationID;
             private OperationsTypeManager otm = OperationsTypeManager.GetOperationsTypeManagerSingleton();
             private Dictionary<string, DataGroup> dicDataGroups = new Dictionary<string, DataGroup>();
             private Dictionary<string, PageManager> dicPageManagers = new Dictionary<string, PageManager>();
 
-            public DataOperationBuilder(DataOperation dopArg, int nOperationIDArg)
+            public DataOperationBuilder(DataOperation dopArg)
             {
                 dop = dopArg;
-                nOperationID = nOperationIDArg;
             }
 
-            public void Build(TypeOperation to)
+            public void Build()
             {
-                foreach (TypeSection ts in to.Sections)
+                foreach (TypeSection ts in dop.OperationType.Sections)
                 {
                     Scope sc = new Scope();
                     WalkGroups(ts.Members, sc);
@@ -501,7 +499,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             {
                 TypeDataElement tde = otm.GetDataElementType(sDataType);
                 Key k = new Key();
-                k.OperationTypeID = nOperationID;
+                k.OperationTypeID = dop.OperationID;
                 k.GroupTypeID = tg.GroupID;
                 k.GroupIndex = nGroupIndex;
                 k.DataElementTypeID = tde.DataElementID;

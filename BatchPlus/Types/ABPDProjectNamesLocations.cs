@@ -31,7 +31,7 @@ namespace BelneLia.BatchPlus.Types
 
         public string FullPathLanguageDatabase
         {
-            get { return Path.Combine(Path.GetDirectoryName(typeof(ABPDProjectNamesLocations).Assembly.Location), "Data", "LanguageDatabase.xml"); }
+            get { return StaticListDataManager.ShippedLanguageDatabase; }
         }
     }
 }

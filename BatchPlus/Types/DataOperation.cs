@@ -51,6 +51,17 @@ namespace BelneLia.BatchPlus.Types
         public ABPDProjectNamesLocations ABPDProjectNamesLocations { get; private set; }
 
         /// <summary>
+        /// Every element once, in the order they were added (DataElements holds each under two keys).
+        /// </summary>
+        internal IEnumerable<DataElement> Elements
+        {
+            get
+            {
+                return lstElements;
+            }
+        }
+
+        /// <summary>
         /// Registers the element under both key forms. A full key wins over the type-level key of
         /// another element.
         /// </summary>

@@ -45,29 +45,18 @@ namespace BelneLia.BatchPlus.Types
         /// </summary>
         public TypeGroup GetGroupType(string sGroupType)
         {
-            if (sGroupType != null && dicGroupTypes.ContainsKey(sGroupType))
-            {
-                return dicGroupTypes[sGroupType];
-            }
-            return GetGroupSetType(sGroupType);
+            TypeGroup tg = Find(dicGroupTypes, sGroupType);
+            return (tg != null) ? tg : GetGroupSetType(sGroupType);
         }
 
         public TypeGroupSet GetGroupSetType(string sGroupSetType)
         {
-            if (sGroupSetType != null && dicGroupSetTypes.ContainsKey(sGroupSetType))
-            {
-                return dicGroupSetTypes[sGroupSetType];
-            }
-            return null;
+            return Find(dicGroupSetTypes, sGroupSetType);
         }
 
         public TypeSet GetSetType(string sSetType)
         {
-            if (sSetType != null && dicSetTypes.ContainsKey(sSetType))
-            {
-                return dicSetTypes[sSetType];
-            }
-            return null;
+            return Find(dicSetTypes, sSetType);
         }
 
         /// <summary>
@@ -75,11 +64,7 @@ namespace BelneLia.BatchPlus.Types
         /// </summary>
         public TypeDataElement GetDataElementType(string sDataType)
         {
-            if (sDataType != null && dicDataElementTypes.ContainsKey(sDataType))
-            {
-                return dicDataElementTypes[sDataType];
-            }
-            return null;
+            return Find(dicDataElementTypes, sDataType);
         }
 
         /// <summary>
@@ -88,21 +73,12 @@ namespace BelneLia.BatchPlus.Types
         /// </summary>
         internal TypeDataElement GetDataElementType(int nDataElementTypeID, string sType)
         {
-            string sKey = nDataElementTypeID.ToString(CultureInfo.InvariantCulture) + ":" + sType;
-            if (dicDataElementTypesByKey.ContainsKey(sKey))
-            {
-                return dicDataElementTypesByKey[sKey];
-            }
-            return null;
+            return Find(dicDataElementTypesByKey, GetTypeKey(nDataElementTypeID, sType));
         }
 
         public TypeUIElement GetUIElementType(string sUIType)
         {
-            if (sUIType != null && dicUIElementTypes.ContainsKey(sUIType))
-            {
-                return dicUIElementTypes[sUIType];
-            }
-            return null;
+            return Find(dicUIElementTypes, sUIType);
         }
 
         /// <summary>
@@ -158,7 +134,7 @@ namespace BelneLia.BatchPlus.Types
                     tde.Maximum = Attr(xe, "Maximum");
                     tde.UOMPartner = Attr(xe, "UOM");
                     dicDataElementTypes.Add(tde.Name, tde);
-                    dicDataElementTypesByKey.Add(tde.DataElementID.ToString(CultureInfo.InvariantCulture) + ":" + tde.Type, tde);
+                    dicDataElementTypesByKey.Add(GetTypeKey(tde.DataElementID, tde.Type), tde);
                 }
                 else if (xe.Name == "GroupType")
                 {
@@ -293,6 +269,27 @@ namespace BelneLia.BatchPlus.Types
             tdb.ReadOnly = Attr(xe, "ReadOnly");
             tdb.UIWidth = Attr(xe, "UIWidth");
             tdb.Value = Attr(xe, "Value");
+        }
+
+        /// <summary>
+        /// The definition of that name; null when there is none (or no name).
+        /// </summary>
+        private static T Find<T>(Dictionary<string, T> dic, string sName) where T : class
+        {
+            T t;
+            if (sName == null || !dic.TryGetValue(sName, out t))
+            {
+                return null;
+            }
+            return t;
+        }
+
+        /// <summary>
+        /// The key of a data element definition by element type ID and type text.
+        /// </summary>
+        private static string GetTypeKey(int nDataElementTypeID, string sType)
+        {
+            return nDataElementTypeID.ToString(CultureInfo.InvariantCulture) + ":" + sType;
         }
 
         private static TypeUIs ReadUI(XmlElement xe, string sName)

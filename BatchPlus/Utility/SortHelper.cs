@@ -13,14 +13,6 @@ namespace BelneLia.BatchPlus.Utility
         /// </summary>
         public static int Compare(string a, string b)
         {
-            if (a == null)
-            {
-                return b == null ? 0 : -1;
-            }
-            if (b == null)
-            {
-                return 1;
-            }
             return String.Compare(a, b, CultureInfo.CurrentCulture, CompareOptions.IgnoreCase);
         }
     }

@@ -77,7 +77,7 @@ namespace BelneLia.BatchPlus.Operations.Commands
             {
                 return;
             }
-            foreach (DataElement deMember in GetDistinctElements(dop))
+            foreach (DataElement deMember in dop.Elements)
             {
                 if (deMember.Key.GroupTypeID == nGroupTypeID
                     && deMember.Key.GroupIndex == nGroupIndex
@@ -227,7 +227,7 @@ namespace BelneLia.BatchPlus.Operations.Commands
                 return null;
             }
             DataElement deFirst = null;
-            foreach (DataElement de in GetDistinctElements(dop))
+            foreach (DataElement de in dop.Elements)
             {
                 if (!IsOfDataType(de, tde))
                 {
@@ -261,24 +261,6 @@ namespace BelneLia.BatchPlus.Operations.Commands
                 return string.IsNullOrEmpty(sKeyType) && string.IsNullOrEmpty(sType);
             }
             return sKeyType == sType;
-        }
-
-        /// <summary>
-        /// The operation's elements, each once (DataElements holds an element under two keys), in
-        /// the order the operation added them.
-        /// </summary>
-        private static List<DataElement> GetDistinctElements(DataOperation dop)
-        {
-            List<DataElement> lstElements = new List<DataElement>();
-            HashSet<DataElement> hsSeen = new HashSet<DataElement>();
-            foreach (DataElement de in dop.DataElements.Values)
-            {
-                if (hsSeen.Add(de))
-                {
-                    lstElements.Add(de);
-                }
-            }
-            return lstElements;
         }
 
         /// <summary>

@@ -243,7 +243,7 @@ namespace BelneLia.BatchPlus.Operations.DynamicListManager
             if (dop != null)
             {
                 List<string> lstHeld = new List<string>();
-                foreach (DataElement de in dop.DataElements.Values)
+                foreach (DataElement de in dop.Elements)
                 {
                     if (de.InternalListName == "Equipment")
                     {
@@ -413,28 +413,21 @@ namespace BelneLia.BatchPlus.Operations.DynamicListManager
         {
             string sDataTypeName = sListName.StartsWith(sFormFieldPrefix) ? sListName.Substring(sFormFieldPrefix.Length) : sListName;
             List<string> lstValues = new List<string>();
-            List<DataElement> lstSeen = new List<DataElement>();
-            foreach (DataElement de in dop.DataElements.Values)
+            foreach (DataElement de in dop.Elements)
             {
-                if (de.Name != sDataTypeName || lstSeen.Contains(de))
+                if (de.Name != sDataTypeName)
                 {
                     continue;
                 }
-                lstSeen.Add(de);
-                if (de.IsPaged && de.PageManager != null)
+                DataElement deHolder = de;
+                de.IterateItems(delegate
                 {
-                    int nPageBackup = de.PageManager.PageIndex;
-                    for (int nPage = 0; nPage < de.PageManager.PageCount; nPage++)
+                    string s = deHolder.Value;
+                    if (s != null && s.Trim().Length > 0 && !lstValues.Contains(s))
                     {
-                        de.PageManager.PageIndex = nPage;
-                        CollectRowValues(de, lstValues);
+                        lstValues.Add(s);
                     }
-                    de.PageManager.PageIndex = nPageBackup;
-                }
-                else
-                {
-                    CollectRowValues(de, lstValues);
-                }
+                });
             }
             DataTable dt = NewListTable(sListName);
             foreach (string s in lstValues)
@@ -442,24 +435,6 @@ namespace BelneLia.BatchPlus.Operations.DynamicListManager
                 dt.Rows.Add(s, s, s);
             }
             return dt;
-        }
-
-        private static void CollectRowValues(DataElement de, List<string> lstValues)
-        {
-            int nRowBackup = de.RowIndex;
-            for (int i = 0; i < de.Count; i++)
-            {
-                de.RowIndex = i;
-                string s = de.Value;
-                if (s != null && s.Trim().Length > 0 && !lstValues.Contains(s))
-                {
-                    lstValues.Add(s);
-                }
-            }
-            if (de.Count > 0)
-            {
-                de.RowIndex = nRowBackup < de.Count ? nRowBackup : 0;
-            }
         }
 
         #endregion Building lists

@@ -89,19 +89,11 @@ namespace BelneLia.BatchPlus.Operations.RecipeTextGenerator
         }
 
         /// <summary>
-        /// Every element of DOP once (the dictionary also holds elements under their segment key),
-        /// in encoded key order.
+        /// Every element of DOP once, in encoded key order.
         /// </summary>
         private List<DataElement> GetElements()
         {
-            List<DataElement> lstElements = new List<DataElement>();
-            foreach (KeyValuePair<ulong, DataElement> kvp in DOP.DataElements)
-            {
-                if (kvp.Value != null && kvp.Key == kvp.Value.Key.EncodedKey)
-                {
-                    lstElements.Add(kvp.Value);
-                }
-            }
+            List<DataElement> lstElements = new List<DataElement>(DOP.Elements);
             lstElements.Sort(delegate(DataElement de1, DataElement de2) { return de1.Key.EncodedKey.CompareTo(de2.Key.EncodedKey); });
             return lstElements;
         }

@@ -1,4 +1,3 @@
-using System;
 using BelneLia.BatchPlus.Types;
 
 namespace BelneLia.BatchPlus.ABPDUnmanagedInterface

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using BelneLia.BatchPlus.DataAccessLayer;
 
@@ -14,7 +13,7 @@ namespace BelneLia.BatchPlus.ApplicationABPD
         /// <summary>
         /// Returns the material manager of the project.
         /// </summary>
-        public static MaterialManager GetMaterialManager(BelneLia.BatchPlus.DataAccessLayer.Project project)
+        public static MaterialManager GetMaterialManager(Project project)
         {
             MaterialManager mm;
             if (!dicManagers.TryGetValue(project, out mm))

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using BelneLia.BatchPlus.Types;
 using BelneLia.BatchPlus.DataAccessLayer;
+using BelneLia.BatchPlus.Operations.DynamicListManager;
 
 namespace BelneLia.BatchPlus.ApplicationABPD
 {
@@ -30,7 +31,7 @@ namespace BelneLia.BatchPlus.ApplicationABPD
         /// </summary>
         public static void StepDatabaseUpdated(ABPDProjectNamesLocations pnl, long lStepID)
         {
-            BelneLia.BatchPlus.Operations.DynamicListManager.DynamicListManager.ForgetLists(pnl, lStepID);
+            DynamicListManager.ForgetLists(pnl, lStepID);
             foreach (StreamManager sm in dicManagers.Values)
             {
                 if (sm.dop.StepID == lStepID && sm.dop.ABPDProjectNamesLocations.ProjectFolder == pnl.ProjectFolder)
@@ -98,15 +99,15 @@ namespace BelneLia.BatchPlus.ApplicationABPD
             {
                 return false;
             }
-            Project project = Project.GetProject(dop.ABPDProjectNamesLocations);
-            DataTable dt = project.Data.Tables["Stream"];
+            Project prj = Project.GetProject(dop.ABPDProjectNamesLocations);
+            DataTable dt = prj.Data.Tables["Stream"];
             DataRow dr = dt.NewRow();
-            dr["ID"] = project.NextID("Stream");
+            dr["ID"] = prj.NextID("Stream");
             dr["Name"] = sName;
             dr["StepID"] = dop.StepID;
             dt.Rows.Add(dr);
             lstStreamNames.Add(sName);
-            project.Save();
+            prj.Save();
             return true;
         }
 
@@ -145,15 +146,15 @@ namespace BelneLia.BatchPlus.ApplicationABPD
             {
                 lstStreamNames[nIndex] = sNewName;
             }
-            Project project = Project.GetProject(dop.ABPDProjectNamesLocations);
-            foreach (DataRow drValue in project.Data.Tables["ElementValue"].Rows)
+            Project prj = Project.GetProject(dop.ABPDProjectNamesLocations);
+            foreach (DataRow drValue in prj.Data.Tables["ElementValue"].Rows)
             {
                 if (Convert.ToString(drValue["Value"]) == sOldName)
                 {
                     drValue["Value"] = sNewName;
                 }
             }
-            project.Save();
+            prj.Save();
             return true;
         }
 

@@ -18,6 +18,9 @@ namespace BelneLia.BatchPlus.DataAccessLayer
     {
         private static OperationsDataManager odmSingleton = null;
 
+        /// <summary>
+        /// Returns the one data manager.
+        /// </summary>
         public static OperationsDataManager GetOperationsDataManagerSingleton()
         {
             if (odmSingleton == null)

@@ -18,6 +18,9 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 
         private string sFullPath;
 
+        /// <summary>
+        /// Returns the project of the folder, reading its file on first use.
+        /// </summary>
         public static Project GetProject(ABPDProjectNamesLocations pnl)
         {
             lock (dicProjects)

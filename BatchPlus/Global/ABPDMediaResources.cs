@@ -158,182 +158,182 @@ public static class ABPDMediaResources
     /// <summary>
     /// Width of a grid column (cells, headers and the grid's combo editor).
     /// </summary>
-    public static double dColumnWidth { get; }
+    public static double dColumnWidth { get; private set; }
 
     /// <summary>
     /// Font size of the form's text boxes.
     /// </summary>
-    public static double dFontSize { get; }
+    public static double dFontSize { get; private set; }
 
     /// <summary>
     /// Background of the editor window and its dialogs.
     /// </summary>
-    public static GradientBrush gbMainWindowBackground { get; }
+    public static GradientBrush gbMainWindowBackground { get; private set; }
 
     /// <summary>
     /// Background of an enabled grid header and of the add-row button.
     /// </summary>
-    public static LinearGradientBrush lgbGridHeader { get; }
+    public static LinearGradientBrush lgbGridHeader { get; private set; }
 
     /// <summary>
     /// Background of a section header under the mouse, and of a disabled grid header.
     /// </summary>
-    public static LinearGradientBrush lgbSectionRollover { get; }
+    public static LinearGradientBrush lgbSectionRollover { get; private set; }
 
     /// <summary>
     /// Background of an enabled subsection header.
     /// </summary>
-    public static LinearGradientBrush lgbSubsectionEnabled { get; }
+    public static LinearGradientBrush lgbSubsectionEnabled { get; private set; }
 
     /// <summary>
     /// Background of a disabled subsection header.
     /// </summary>
-    public static LinearGradientBrush lgbSubsectionDisabled { get; }
+    public static LinearGradientBrush lgbSubsectionDisabled { get; private set; }
 
     /// <summary>
     /// General border and line colour.
     /// </summary>
-    public static SolidColorBrush scbBorder { get; }
+    public static SolidColorBrush scbBorder { get; private set; }
 
     /// <summary>
     /// The border colour at half opacity, for the inner text and combo boxes.
     /// </summary>
-    public static SolidColorBrush scbBorderHalfOpacity { get; }
+    public static SolidColorBrush scbBorderHalfOpacity { get; private set; }
 
     /// <summary>
     /// Light border colour of check boxes, radio buttons and group-box chevrons.
     /// </summary>
-    public static SolidColorBrush scbBorderLight { get; }
+    public static SolidColorBrush scbBorderLight { get; private set; }
 
     /// <summary>
     /// The light border colour at half opacity, for page controllers and collapsed groups.
     /// </summary>
-    public static SolidColorBrush scbBorderLightHalfOpacity { get; }
+    public static SolidColorBrush scbBorderLightHalfOpacity { get; private set; }
 
     /// <summary>
     /// Error text of the section headers; its colour switches between clrRequired and clrError.
     /// </summary>
-    public static SolidColorBrush scbError { get; }
+    public static SolidColorBrush scbError { get; private set; }
 
     /// <summary>
     /// Warning text of the section headers.
     /// </summary>
-    public static SolidColorBrush scbWarning { get; }
+    public static SolidColorBrush scbWarning { get; private set; }
 
     /// <summary>
     /// Border colour of the group boxes.
     /// </summary>
-    public static SolidColorBrush scbGroupboxBorder { get; }
+    public static SolidColorBrush scbGroupboxBorder { get; private set; }
 
     /// <summary>
     /// Title colour of the group boxes.
     /// </summary>
-    public static SolidColorBrush scbGroupboxTitle { get; }
+    public static SolidColorBrush scbGroupboxTitle { get; private set; }
 
     /// <summary>
     /// Text and lines of the section headers, and the labels of the small dialogs.
     /// </summary>
-    public static SolidColorBrush scbHeaderForeground { get; }
+    public static SolidColorBrush scbHeaderForeground { get; private set; }
 
     /// <summary>
     /// Text of the form's labels and buttons.
     /// </summary>
-    public static SolidColorBrush scbLabelForeground { get; }
+    public static SolidColorBrush scbLabelForeground { get; private set; }
 
     /// <summary>
     /// Colour of the recipe text.
     /// </summary>
-    public static SolidColorBrush scbRecipeTextColor { get; }
+    public static SolidColorBrush scbRecipeTextColor { get; private set; }
 
     /// <summary>
     /// Enabled grid header text, grid lines and the selected-row mark.
     /// </summary>
-    public static SolidColorBrush scbSubHeaderForeground { get; }
+    public static SolidColorBrush scbSubHeaderForeground { get; private set; }
 
     /// <summary>
     /// Disabled grid header and label text.
     /// </summary>
-    public static SolidColorBrush scbSubHeaderDisabled { get; }
+    public static SolidColorBrush scbSubHeaderDisabled { get; private set; }
 
     /// <summary>
     /// Text colour of values the user entered or the project loaded.
     /// </summary>
-    public static SolidColorBrush scbValueUser { get; }
+    public static SolidColorBrush scbValueUser { get; private set; }
 
     /// <summary>
     /// Text colour of default values.
     /// </summary>
-    public static SolidColorBrush scbValueDefault { get; }
+    public static SolidColorBrush scbValueDefault { get; private set; }
 
     /// <summary>
     /// Colour of the "Required" wording and glow.
     /// </summary>
-    public static Color clrRequired { get; }
+    public static Color clrRequired { get; private set; }
 
     /// <summary>
     /// Colour of the "Error" wording and glow.
     /// </summary>
-    public static Color clrError { get; }
+    public static Color clrError { get; private set; }
 
     /// <summary>
     /// Steady glow of a field with an error.
     /// </summary>
-    public static DropShadowEffect ogbeError { get; }
+    public static DropShadowEffect ogbeError { get; private set; }
 
     /// <summary>
     /// Steady glow of a field with a warning.
     /// </summary>
-    public static DropShadowEffect ogbeWarning { get; }
+    public static DropShadowEffect ogbeWarning { get; private set; }
 
     /// <summary>
     /// Glow of the focused or highlighted field.
     /// </summary>
-    public static DropShadowEffect ogbeFocus { get; }
+    public static DropShadowEffect ogbeFocus { get; private set; }
 
     /// <summary>
     /// Pulse on a search hit.
     /// </summary>
-    public static DropShadowEffect ogbeSearch { get; }
+    public static DropShadowEffect ogbeSearch { get; private set; }
 
     /// <summary>
     /// Pulse on the error found by F7/F8.
     /// </summary>
-    public static DropShadowEffect ogbeLocateError { get; }
+    public static DropShadowEffect ogbeLocateError { get; private set; }
 
     /// <summary>
     /// Pulse on a located warning.
     /// </summary>
-    public static DropShadowEffect ogbeLocateWarning { get; }
+    public static DropShadowEffect ogbeLocateWarning { get; private set; }
 
     /// <summary>
     /// Pulse while a group expands or collapses.
     /// </summary>
-    public static DropShadowEffect ogbeExpandCollapse { get; }
+    public static DropShadowEffect ogbeExpandCollapse { get; private set; }
 
     /// <summary>
     /// Glow-size pulse of search hits and expanding groups.
     /// </summary>
-    public static DoubleAnimation daGlowSize { get; }
+    public static DoubleAnimation daGlowSize { get; private set; }
 
     /// <summary>
     /// Glow-size pulse of a located error.
     /// </summary>
-    public static DoubleAnimation daGlowSizeError { get; }
+    public static DoubleAnimation daGlowSizeError { get; private set; }
 
     /// <summary>
     /// Glow-size pulse of a located warning.
     /// </summary>
-    public static DoubleAnimation daGlowSizeWarning { get; }
+    public static DoubleAnimation daGlowSizeWarning { get; private set; }
 
     /// <summary>
     /// Slow, endless glow-size change of the steady error glow.
     /// </summary>
-    public static DoubleAnimation daGlowError { get; }
+    public static DoubleAnimation daGlowError { get; private set; }
 
     /// <summary>
     /// Slow, endless glow-size change of the steady warning glow.
     /// </summary>
-    public static DoubleAnimation daGlowWarning { get; }
+    public static DoubleAnimation daGlowWarning { get; private set; }
 
     private static Color ColorFromArgb(uint uArgb)
     {

@@ -1,4 +1,3 @@
-using System.Windows;
 using BelneLia.BatchPlus.Types;
 
 namespace BelneLia.BatchPlus.ResourceDialogs

@@ -1,8 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using BelneLia.BatchPlus.Types;
 using BelneLia.BatchPlus.DataAccessLayer;
+using BelneLia.BatchPlus.Operations.DynamicListManager;
 
 namespace BelneLia.BatchPlus.ResourceDialogs
 {
@@ -143,7 +143,7 @@ namespace BelneLia.BatchPlus.ResourceDialogs
             }
             if (dopOperation != null)
             {
-                Operations.DynamicListManager.DynamicListManager.GetDynamicListManagerSingleton(pnlProject, dopOperation.StepID).SourceDataListUpdateNotification(TableName, dopOperation);
+                DynamicListManager.GetDynamicListManagerSingleton(pnlProject, dopOperation.StepID).SourceDataListUpdateNotification(TableName, dopOperation);
             }
             return true;
         }

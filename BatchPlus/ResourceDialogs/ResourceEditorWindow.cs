@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows;
 using System.Windows.Controls;
-using BelneLia.BatchPlus.Types;
 
 namespace BelneLia.BatchPlus.ResourceDialogs
 {

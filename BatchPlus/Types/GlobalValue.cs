@@ -20,22 +20,22 @@ namespace BelneLia.BatchPlus.Types
         /// (sic) True under the UI-automation test harness (ABPD_SILKTEST): every section starts
         /// expanded and radio buttons run their click path when checked.
         /// </summary>
-        public static bool IsSilkTestEnvirnoment { get; }
+        public static bool IsSilkTestEnvirnoment { get; private set; }
 
         /// <summary>
         /// ABPD_NOTSHOWERROR: no error/warning roll call, field marks or section-header error lists.
         /// </summary>
-        public static bool NotShowError { get; }
+        public static bool NotShowError { get; private set; }
 
         /// <summary>
         /// ABPD_NOTSHOWRECIPE: the recipe viewer neither rebuilds nor stores the recipe text.
         /// </summary>
-        public static bool NotShowRecipe { get; }
+        public static bool NotShowRecipe { get; private set; }
 
         /// <summary>
         /// ABPD_NOTDISPLAYBITMAPEFFECT: field marks still change but no glow is drawn.
         /// </summary>
-        public static bool NotDisplayBitmapEffect { get; }
+        public static bool NotDisplayBitmapEffect { get; private set; }
 
         private static bool ReadSwitch(string sVariable)
         {

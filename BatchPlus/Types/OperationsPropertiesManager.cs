@@ -11,6 +11,9 @@ namespace BelneLia.BatchPlus.Types
     {
         private static OperationsPropertiesManager opmSingleton = null;
 
+        /// <summary>
+        /// Returns the one properties manager.
+        /// </summary>
         public static OperationsPropertiesManager GetOperationsPropertiesManagerSingleton()
         {
             if (opmSingleton == null)

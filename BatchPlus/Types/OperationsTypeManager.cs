@@ -25,6 +25,9 @@ namespace BelneLia.BatchPlus.Types
         private Dictionary<string, TypeUIElement> dicUIElementTypes = new Dictionary<string, TypeUIElement>();
         private List<TypeOperation> lstOperationTypes = new List<TypeOperation>();
 
+        /// <summary>
+        /// Returns the one registry, reading the definitions file on first use.
+        /// </summary>
         public static OperationsTypeManager GetOperationsTypeManagerSingleton()
         {
             lock (oLock)
@@ -49,11 +52,17 @@ namespace BelneLia.BatchPlus.Types
             return (tg != null) ? tg : GetGroupSetType(sGroupType);
         }
 
+        /// <summary>
+        /// Group set definition by name; null when the name is unknown.
+        /// </summary>
         public TypeGroupSet GetGroupSetType(string sGroupSetType)
         {
             return Find(dicGroupSetTypes, sGroupSetType);
         }
 
+        /// <summary>
+        /// Set definition by name; null when the name is unknown.
+        /// </summary>
         public TypeSet GetSetType(string sSetType)
         {
             return Find(dicSetTypes, sSetType);
@@ -76,6 +85,9 @@ namespace BelneLia.BatchPlus.Types
             return Find(dicDataElementTypesByKey, GetTypeKey(nDataElementTypeID, sType));
         }
 
+        /// <summary>
+        /// UI element definition by name; null when the name is unknown.
+        /// </summary>
         public TypeUIElement GetUIElementType(string sUIType)
         {
             return Find(dicUIElementTypes, sUIType);
@@ -96,6 +108,9 @@ namespace BelneLia.BatchPlus.Types
             return null;
         }
 
+        /// <summary>
+        /// Every operation type of the file, in file order.
+        /// </summary>
         public IEnumerable<TypeOperation> OperationTypes
         {
             get { return lstOperationTypes; }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Windows;
 
@@ -10,8 +9,6 @@ namespace BelneLia.BatchPlus.Types
     /// </summary>
     public class SchemeNode
     {
-        private DataEntityBase debDataEGO;
-
         /// <summary>
         /// A new node with an empty list of children.
         /// </summary>
@@ -38,17 +35,7 @@ namespace BelneLia.BatchPlus.Types
         /// The data entity of the node. The entity's own link back to a node is set by whoever
         /// registers a node on it (the data layer, a selector, a grid column), not here.
         /// </summary>
-        public DataEntityBase DataEGO
-        {
-            get
-            {
-                return debDataEGO;
-            }
-            set
-            {
-                debDataEGO = value;
-            }
-        }
+        public DataEntityBase DataEGO { get; set; }
 
         /// <summary>
         /// The same storage as DataEGO, typed as a data element (null when the entity is not one).
@@ -57,7 +44,7 @@ namespace BelneLia.BatchPlus.Types
         {
             get
             {
-                return debDataEGO as DataElement;
+                return DataEGO as DataElement;
             }
             set
             {
@@ -81,7 +68,7 @@ namespace BelneLia.BatchPlus.Types
             Parent = null;
             Predicate = null;
             SectionHeader = null;
-            debDataEGO = null;
+            DataEGO = null;
             TypeDefintionUI = null;
             TypeDefinitionData = null;
             Children.Clear();

@@ -26,10 +26,10 @@ namespace BelneLia.BatchPlus.Utility
             {
                 ProcessStartInfo psi = new ProcessStartInfo("hh.exe", "-mapid " + lTopicID.ToString() + " \"" + sPath + "\"");
                 psi.UseShellExecute = false;
-                Process p = Process.Start(psi);
-                if (p != null)
+                Process prc = Process.Start(psi);
+                if (prc != null)
                 {
-                    p.Dispose();
+                    prc.Dispose();
                 }
             }
             catch (Exception ex)

@@ -34,12 +34,12 @@ namespace Infragistics.Windows.Ribbon
             {
                 return;
             }
-            DependencyObject dop = VisualTreeHelper.GetParent(this);
-            while (dop != null && !(dop is XamRibbon))
+            DependencyObject dobj = VisualTreeHelper.GetParent(this);
+            while (dobj != null && !(dobj is XamRibbon))
             {
-                dop = VisualTreeHelper.GetParent(dop);
+                dobj = VisualTreeHelper.GetParent(dobj);
             }
-            XamRibbon xr = dop as XamRibbon;
+            XamRibbon xr = dobj as XamRibbon;
             if (xr == null)
             {
                 return;

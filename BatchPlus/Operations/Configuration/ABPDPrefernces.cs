@@ -39,22 +39,22 @@ namespace BelneLia.BatchPlus.Operations.Configuration
         /// </summary>
         internal static ABPDPrefernces FromXml(XmlElement xe)
         {
-            ABPDPrefernces p = new ABPDPrefernces();
+            ABPDPrefernces prefs = new ABPDPrefernces();
             if (xe == null)
             {
-                return p;
+                return prefs;
             }
             int n;
             if (Int32.TryParse(xe.GetAttribute("DefaultCommentTypeID"), NumberStyles.Integer, CultureInfo.InvariantCulture, out n))
             {
-                p.DefalutCommentTypeID = n;
+                prefs.DefalutCommentTypeID = n;
             }
             if (Int32.TryParse(xe.GetAttribute("DefaultRangeTypeID"), NumberStyles.Integer, CultureInfo.InvariantCulture, out n))
             {
-                p.DefaultRangeTypeID = n;
+                prefs.DefaultRangeTypeID = n;
             }
-            p.UseDefaultsDefault = xe.GetAttribute("UseDefaultsDefault") == "true";
-            return p;
+            prefs.UseDefaultsDefault = xe.GetAttribute("UseDefaultsDefault") == "true";
+            return prefs;
         }
 
         /// <summary>

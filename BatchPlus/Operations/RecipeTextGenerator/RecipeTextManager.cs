@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Text;
 using BelneLia.BatchPlus.Types;
@@ -469,8 +468,8 @@ namespace BelneLia.BatchPlus.Operations.RecipeTextGenerator
         }
 
         /// <summary>
-        /// The template text without surrounding blanks (the viewer and BuildText space the
-        /// pieces), or null when nothing is left.
+        /// True when every predicate up the element's chain holds the value that activates it; a
+        /// predicate that is a grid column is read on the element's row.
         /// </summary>
         private static bool IsChosen(DataElement de)
         {
@@ -485,6 +484,10 @@ namespace BelneLia.BatchPlus.Operations.RecipeTextGenerator
             return bChosen;
         }
 
+        /// <summary>
+        /// The template text without surrounding blanks (the viewer and BuildText space the
+        /// pieces), or null when nothing is left.
+        /// </summary>
         private static string TrimToNull(string s)
         {
             if (s == null || s.Trim().Length == 0)

@@ -60,6 +60,9 @@ namespace OperationsUICWPF.Tests
             // The copy button's targets are literal keys of the grid columns, which share their rows.
             DataElement deMaterial = dop.DataElements[31759668252642308UL];
             Assert.True(deMaterial.IsColumn);
+            // The required check of the form reads the definitions' flag.
+            Assert.True(deMaterial.IsRequired);
+            Assert.False(dop.DataElements[31759668252642369UL].IsRequired);
             Assert.Contains(dop.DataElements[31759668252642370UL], deMaterial.AssociatedElements);
             // The NoCalculation box sits in the page controller's group; the page manager pages its fields.
             PageManager pm = dop.GetPageManager("EmissionModel");

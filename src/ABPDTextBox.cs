@@ -989,6 +989,12 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
                     }
                 }
+
+                // A stream field may not take the name of a stream that another step defines.
+                if (bStreamsEditor)
+                {
+                    streamManager.CheckStreamName(this.DataElementConnection);
+                }
             }
             else
             {

@@ -165,12 +165,28 @@ namespace OperationsUICWPF.Tests
             }
         }
 
+        /// <summary>
+        /// The stored key of the element of that data type.
+        /// </summary>
+        private static string StoredKey(string sDataType)
+        {
+            TypeDataElement tde = OperationsTypeManager.GetOperationsTypeManagerSingleton().GetDataElementType(sDataType);
+            Key k = new Key();
+            k.OperationTypeID = 1;
+            k.DataElementTypeID = tde.DataElementID;
+            k.Type = tde.Type;
+            return k.EncodedKey.ToString(CultureInfo.InvariantCulture);
+        }
+
         [Fact]
         public void Streams_AreAddedRenamedAndDeleted()
         {
             ABPDProjectNamesLocations pnl = NewProject();
             AddRow(Project.GetProject(pnl).Data.Tables["Stream"], "ID", 1L, "Name", "Other", "StepID", 9L);
-            AddRow(Project.GetProject(pnl).Data.Tables["ElementValue"], "StepID", 9L, "Value", "A");
+            DataTable dtValues = Project.GetProject(pnl).Data.Tables["ElementValue"];
+            AddRow(dtValues, "StepID", 9L, "EncodedKey", StoredKey("FlowStream"), "Value", "A");
+            // A field that is not a stream field keeps a value equal to the name.
+            AddRow(dtValues, "StepID", 9L, "EncodedKey", StoredKey("HeatingMode"), "Value", "A");
             DataOperation dop = new DataOperation(4, null, pnl);
             StreamManager sm = StreamManager.GetStreamManager(dop);
 
@@ -183,10 +199,28 @@ namespace OperationsUICWPF.Tests
             Assert.True(sm.RenameStream("A", "B"));
             long? lLinkage;
             Assert.True(sm.IsStreamUsed("B", out lLinkage));
+            Assert.Equal("A", dtValues.Rows[1]["Value"]);
+            Assert.False(sm.IsStreamUsed("A", out lLinkage));
             Assert.Equal(new List<string> { "B" }, sm.StreamNames);
             Assert.True(sm.DeleteStream("B"));
             Assert.False(sm.DeleteStream(null));
             Assert.False(sm.Exists("B"));
+        }
+
+        [Fact]
+        public void StreamField_NamingAnotherStepsStream_HasTheErrorUntilGivenAFreeName()
+        {
+            ABPDProjectNamesLocations pnl = NewProject();
+            AddRow(Project.GetProject(pnl).Data.Tables["Stream"], "ID", 1L, "Name", "Other", "StepID", 9L);
+            DataOperation dop = new DataOperation(4, null, pnl);
+            DataElement de = AddElement(dop, "ListsTestStream", 0, "String", "Other");
+            StreamManager sm = StreamManager.GetStreamManager(dop);
+
+            sm.CheckStreamName(de);
+            Assert.Equal(1, de.ErrorMessages_Count("ErrorIfStreamNameUsed"));
+            de.Value = "Free";
+            sm.CheckStreamName(de);
+            Assert.Equal(0, de.ErrorMessages_Count());
         }
 
         [Fact]

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using BelneLia.BatchPlus.Types;
 using BelneLia.BatchPlus.DataAccessLayer;
+using BelneLia.BatchPlus.Operations.Commands;
 using BelneLia.BatchPlus.Operations.DynamicListManager;
 
 namespace BelneLia.BatchPlus.ApplicationABPD
@@ -129,8 +131,8 @@ namespace BelneLia.BatchPlus.ApplicationABPD
         }
 
         /// <summary>
-        /// Renames a stream of this step or a custom one, also in the stored values of every step,
-        /// and saves the project. False (nothing changes) when the old name is not a stream of this
+        /// Renames a stream of this step or a custom one, also in the stored values of the stream
+        /// fields of every step, and saves the project. False (nothing changes) when the old name is not a stream of this
         /// step or the new name is empty or already used.
         /// </summary>
         public bool RenameStream(string sOldName, string sNewName)
@@ -149,7 +151,7 @@ namespace BelneLia.BatchPlus.ApplicationABPD
             Project prj = Project.GetProject(dop.ABPDProjectNamesLocations);
             foreach (DataRow drValue in prj.Data.Tables["ElementValue"].Rows)
             {
-                if (Convert.ToString(drValue["Value"]) == sOldName)
+                if (Convert.ToString(drValue["Value"]) == sOldName && IsStreamField(drValue))
                 {
                     drValue["Value"] = sNewName;
                 }
@@ -159,7 +161,7 @@ namespace BelneLia.BatchPlus.ApplicationABPD
         }
 
         /// <summary>
-        /// True when a stored value of another step holds the stream name; lStreamLinkageID is then
+        /// True when a stream field of another step stores the stream name; lStreamLinkageID is then
         /// the ID of that step, else null.
         /// </summary>
         public bool IsStreamUsed(string sName, out long? lStreamLinkageID)
@@ -172,7 +174,7 @@ namespace BelneLia.BatchPlus.ApplicationABPD
             foreach (DataRow dr in Project.GetProject(dop.ABPDProjectNamesLocations).Data.Tables["ElementValue"].Rows)
             {
                 long lStepID = ToLong(dr["StepID"]);
-                if (lStepID != dop.StepID && Convert.ToString(dr["Value"]) == sName)
+                if (lStepID != dop.StepID && Convert.ToString(dr["Value"]) == sName && IsStreamField(dr))
                 {
                     lStreamLinkageID = lStepID;
                     return true;
@@ -193,6 +195,33 @@ namespace BelneLia.BatchPlus.ApplicationABPD
             }
             long lStepID = ToLong(dr["StepID"]);
             return lStepID != 0 && lStepID != dop.StepID;
+        }
+
+        /// <summary>
+        /// Records the error "ErrorIfStreamNameUsed" on the current row of a stream field whose value
+        /// is a stream that another step defines, and clears it for any other value.
+        /// </summary>
+        public void CheckStreamName(DataElement de)
+        {
+            de.ErrorMessages_Clear("ErrorIfStreamNameUsed", CommandEvents.OnEditValueChanged);
+            if (IsStreamDefinedInOtherOperation(de.Value))
+            {
+                de.ErrorMessages_Add("ErrorIfStreamNameUsed", CommandEvents.OnEditValueChanged, "The stream '" + de.Value + "' is defined by another operation step. Enter another name.");
+            }
+        }
+
+        /// <summary>
+        /// True when the stored value belongs to a stream field: an element type that the
+        /// definitions show as a streams editor.
+        /// </summary>
+        private static bool IsStreamField(DataRow drValue)
+        {
+            if (drValue["EncodedKey"] == DBNull.Value)
+            {
+                return false;
+            }
+            Key k = new Key(Convert.ToUInt64(drValue["EncodedKey"], CultureInfo.InvariantCulture));
+            return OperationsTypeManager.GetOperationsTypeManagerSingleton().IsStreamsEditorType(k.DataElementTypeID, k.Type);
         }
 
         /// <summary>

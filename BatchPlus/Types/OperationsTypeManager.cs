@@ -86,6 +86,29 @@ namespace BelneLia.BatchPlus.Types
         }
 
         /// <summary>
+        /// True when a member of a group or set shows the elements of this element type and type
+        /// text as a streams editor.
+        /// </summary>
+        internal bool IsStreamsEditorType(int nDataElementTypeID, string sType)
+        {
+            TypeDataElement tde = GetDataElementType(nDataElementTypeID, sType);
+            List<TypeSet> lstSets = new List<TypeSet>(dicSetTypes.Values);
+            lstSets.AddRange(dicGroupTypes.Values);
+            lstSets.AddRange(dicGroupSetTypes.Values);
+            foreach (TypeSet ts in lstSets)
+            {
+                foreach (TypeMember tm in ts.Members)
+                {
+                    if (tde != null && tm.UITypeInternal == TypeUIs.StreamEditor && tm.DataType == tde.Name)
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
         /// UI element definition by name; null when the name is unknown.
         /// </summary>
         public TypeUIElement GetUIElementType(string sUIType)

@@ -195,27 +195,32 @@ namespace OperationsUICWPF.Tests
             List<Key> lstKeys = new List<Key>();
             foreach (TypeSection ts in to.Sections)
             {
-                WalkMembers(ts.Members, null, lstKeys);
+                WalkMembers(ts.Members, null, true, lstKeys);
                 foreach (TypeSubsection tss in ts.Subsections)
                 {
                     if (tss.DataType != null)
                     {
                         lstKeys.Add(MakeKey(tss.DataType, otm.GetGroupType(tss.GroupType), 0));
                     }
-                    WalkMembers(tss.Members, null, lstKeys);
+                    WalkMembers(tss.Members, null, true, lstKeys);
                 }
             }
             return lstKeys;
         }
 
-        private void WalkMembers(IEnumerable<TypeMember> lstMembers, TypeMember tmGroup, List<Key> lstKeys)
+        /// <summary>
+        /// bCaptioned: the members are laid out one by one (a group or a plain or radio set), so a
+        /// field without a text of its own needs a caption.
+        /// </summary>
+        private void WalkMembers(IEnumerable<TypeMember> lstMembers, TypeMember tmGroup, bool bCaptioned, List<Key> lstKeys)
         {
+            TypeMember tmBefore = null;
             foreach (TypeMember tm in lstMembers)
             {
                 Assert.True(tm.UITypeUserDefined == null || otm.GetUIElementType(tm.UITypeUserDefined) != null);
                 if (tm.MemberType == "Group")
                 {
-                    WalkMembers(otm.GetGroupType(tm.GroupType).Members, tm, lstKeys);
+                    WalkMembers(otm.GetGroupType(tm.GroupType).Members, tm, true, lstKeys);
                 }
                 else if (tm.GroupSetType != null)
                 {
@@ -232,7 +237,7 @@ namespace OperationsUICWPF.Tests
                         {
                             tmLeader.GroupIndex = tm.GroupIndex;
                         }
-                        WalkMembers(new TypeMember[] { tmLeader }, null, lstKeys);
+                        WalkMembers(new TypeMember[] { tmLeader }, null, true, lstKeys);
                     }
                 }
                 else if (tm.MemberType == "Set")
@@ -242,10 +247,21 @@ namespace OperationsUICWPF.Tests
                     {
                         lstKeys.Add(MakeKey(ts.DataType, otm.GetGroupType(tmGroup.GroupType), tmGroup.GroupIndex));
                     }
-                    WalkMembers(ts.Members, tmGroup, lstKeys);
+                    WalkMembers(ts.Members, tmGroup, ts.UIType == TypeUIs.None || ts.UIType == TypeUIs.MultipleTabGroup, lstKeys);
                 }
                 else
                 {
+                    TypeDataElement tde = otm.GetDataElementType(tm.DataType);
+                    if (bCaptioned && tde != null && tm.Text == null && tm.UITypeInternal != TypeUIs.RecipeText)
+                    {
+                        // A field without a text of its own has a Label caption before it (before
+                        // its loader), and a text box holding text uses the type text String.
+                        Assert.Equal(TypeUIs.Label, tmBefore == null ? TypeUIs.None : tmBefore.UITypeInternal);
+                        if (tm.UITypeUserDefined == null && tde.ValueType == TypeValues.String && tde.ListName == null)
+                        {
+                            Assert.Equal("String", tde.Type);
+                        }
+                    }
                     foreach (string sDataType in new string[] { tm.DataType, tm.ReferenceElement, tm.DataTypeSecond })
                     {
                         if (sDataType != null)
@@ -253,6 +269,10 @@ namespace OperationsUICWPF.Tests
                             lstKeys.Add(MakeKey(sDataType, otm.GetGroupType(tmGroup.GroupType), tmGroup.GroupIndex));
                         }
                     }
+                }
+                if (tm.UITypeInternal != TypeUIs.UtilityLoader)
+                {
+                    tmBefore = tm;
                 }
             }
         }

@@ -14,7 +14,7 @@ namespace BelneLia.BatchPlus.Types
         /// <summary>
         /// The fixed table of type texts; the position in the table is the type index of the key.
         /// </summary>
-        private static readonly string[] asTypeTexts = new string[] { "", "Value", "UOM", "String", "List", "Check", "Selection", "Text", "Comment", "Page", "Recipe", "Path" };
+        private static readonly string[] asTypeTexts = new string[] { "", "Value", "UOM", "String", "List", "Check", "Selection", "Comment", "Page", "Recipe" };
 
         private const ulong ulOperationTypeRadix = 1024;
         private const ulong ulGroupTypeRadix = 262144;
@@ -92,7 +92,7 @@ namespace BelneLia.BatchPlus.Types
 
         /// <summary>
         /// The type text; one of the fixed table ("" or null, "Value", "UOM", "String", "List",
-        /// "Check", "Selection", "Text", "Comment", "Page", "Recipe", "Path"). Any other text throws
+        /// "Check", "Selection", "Comment", "Page", "Recipe"). Any other text throws
         /// ArgumentException.
         /// </summary>
         public string Type

@@ -253,6 +253,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 {
                     //cancel the edit, set the value back to what it was.... not perfect because
                     //does not really cancel the edit, just restocks the value
+                    SetCursorToShownRow(this.DataElementConnection);
                     tb.Text = this.DataElementConnection.Value;
                 }
 
@@ -379,6 +380,19 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             else
             {
                 return EditViewIndex;
+            }
+        }
+
+        /// <summary>
+        /// Puts the element's row, and its page when paged, on the ones this control shows; a
+        /// validation run leaves them on the last row.
+        /// </summary>
+        private void SetCursorToShownRow(DataElement de)
+        {
+            de.RowIndex = GetRowIndex();
+            if (de.IsPaged)
+            {
+                de.PageManager.PageIndex = OnTheFlyEditor ? this.OnTheFlyPageIndex : (de.PageManager.ManagerElement.SchemeNode.Control as ABPDPageController).EditViewIndex;
             }
         }
 
@@ -946,6 +960,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                         // List-backed units also have their display name looked up.
                         if (this.DataElementConnection.AssociatedUOM != null)
                         {
+                            SetCursorToShownRow(this.DataElementConnection.AssociatedUOM);
                             sDefValue = this.SchemeNode.ABPDControlContainer().Form_GetDefaultValue(this.DataElementConnection.AssociatedUOM);
 
                             if (sDefValue != null)

@@ -311,8 +311,11 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 {
                     // The error entry's scheme node control is the widget that produced the error.
                     // It is revealed and Display_FindErrorState is given it so the user is taken to it.
-                    ABPDUitlities.RestoreExpandAndBringIntoView(abperSections[nCurrentTackingErrorSectionNumber].SectionHeader.Errors_Entry(nCurrentTrackingErrorNumber).SchemeNode);
-                    ABPDUitlities.Display_FindErrorState(abperSections[nCurrentTackingErrorSectionNumber].SectionHeader.Errors_Entry(nCurrentTrackingErrorNumber).SchemeNode.Control);
+                    // The entry is read once: bringing it into view can end an edit, whose
+                    // validation resets the tracking counters.
+                    DataElement deError = abperSections[nCurrentTackingErrorSectionNumber].SectionHeader.Errors_Entry(nCurrentTrackingErrorNumber);
+                    ABPDUitlities.RestoreExpandAndBringIntoView(deError.SchemeNode);
+                    ABPDUitlities.Display_FindErrorState(deError.SchemeNode.Control);
                 }
                 else
                 {
@@ -380,8 +383,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 }
                 if (bErrorFound)
                 {
-                    ABPDUitlities.RestoreExpandAndBringIntoView(abperSections[nCurrentTackingErrorSectionNumber].SectionHeader.Errors_Entry(nCurrentTrackingErrorNumber).SchemeNode);
-                    ABPDUitlities.Display_FindErrorState(abperSections[nCurrentTackingErrorSectionNumber].SectionHeader.Errors_Entry(nCurrentTrackingErrorNumber).SchemeNode.Control);
+                    DataElement deError = abperSections[nCurrentTackingErrorSectionNumber].SectionHeader.Errors_Entry(nCurrentTrackingErrorNumber);
+                    ABPDUitlities.RestoreExpandAndBringIntoView(deError.SchemeNode);
+                    ABPDUitlities.Display_FindErrorState(deError.SchemeNode.Control);
                 }
                 else
                 {

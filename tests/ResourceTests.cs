@@ -1,7 +1,9 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using BelneLia.BatchPlus.DataAccessLayer;
+using BelneLia.BatchPlus.Operations.DynamicListManager;
 using BelneLia.BatchPlus.ResourceDialogs;
 using BelneLia.BatchPlus.Types;
 using Xunit;
@@ -62,6 +64,20 @@ namespace OperationsUICWPF.Tests
             Assert.True(re.Save());
             DataTable dt = Reload(pnl, "Equipment");
             Assert.Equal(5L, Convert.ToInt64(dt.Rows[0]["FacilityID"]));
+        }
+
+        [Fact]
+        public void NewUtilityHasNoTemperatureForTheLoader()
+        {
+            ABPDProjectNamesLocations pnl = NewProject();
+            ResourceEditor re = new ResourceEditor(pnl, null, "Utility");
+            long lSteam = re.Add("Steam");
+            Assert.True(re.Save());
+            DataTable dt = Reload(pnl, "Utility");
+            Assert.False(dt.Columns.Contains("Temperature") && dt.Rows[0]["Temperature"] != DBNull.Value);
+            // The loader skips a blank entry.
+            DynamicListManager dlm = DynamicListManager.GetDynamicListManagerSingleton(pnl, 1);
+            Assert.Equal(" ", dlm.GetValueColumn("InternalList:UtilityTemperature", lSteam.ToString(CultureInfo.InvariantCulture)));
         }
     }
 }

@@ -51,7 +51,8 @@ namespace BelneLia.BatchPlus.ResourceDialogs
 
         /// <summary>
         /// Adds an entry with the name and returns its ID; -1 when the name is empty or used.
-        /// A new equipment gets the first facility, a new utility temperature 0 C.
+        /// A new equipment gets the first facility; a new utility has no temperature until one is
+        /// given.
         /// </summary>
         public long Add(string sName)
         {
@@ -75,11 +76,6 @@ namespace BelneLia.BatchPlus.ResourceDialogs
             {
                 drNew["FacilityID"] = prjProject.Data.Tables["Facility"].Rows[0]["ID"];
                 drNew["EmissionSource"] = false;
-            }
-            else if (TableName == "Utility")
-            {
-                drNew["Temperature"] = "0";
-                drNew["TemperatureUOM"] = "C";
             }
             dtEntries.Rows.Add(drNew);
             return lID;

@@ -3,7 +3,7 @@ using BelneLia.BatchPlus.Types;
 namespace BelneLia.BatchPlus.ResourceDialogs
 {
     /// <summary>
-    /// Modal editor of the project's utilities. Only names are edited; a new utility gets temperature 0 C.
+    /// Modal editor of the project's utilities. Only names are edited; a new utility has no temperature.
     /// </summary>
     public class UtilityDlg : ResourceEditorWindow
     {

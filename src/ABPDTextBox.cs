@@ -403,11 +403,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             // Only this path sets bRestoreDefaultTime. That means a cleared field gets its default
             // back only when it loses focus, not on every keystroke that empties it.
             bRestoreDefaultTime = true;
-            this.DataElementConnection.RowIndex = GetRowIndex();
-            if (this.DataElementConnection.IsPaged)
-            {
-                this.DataElementConnection.PageManager.PageIndex = OnTheFlyEditor ? this.OnTheFlyPageIndex : (this.DataElementConnection.PageManager.ManagerElement.SchemeNode.Control as ABPDPageController).EditViewIndex;
-            }
+            SetCursorToShownRow(this.DataElementConnection);
             // Only a changed or emptied text is written, so passing through a field is not an edit.
             if (this.Text == "" || this.Text != this.DataElementConnection.Value)
             {

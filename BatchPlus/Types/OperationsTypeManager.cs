@@ -92,6 +92,10 @@ namespace BelneLia.BatchPlus.Types
         internal bool IsStreamsEditorType(int nDataElementTypeID, string sType)
         {
             TypeDataElement tde = GetDataElementType(nDataElementTypeID, sType);
+            if (tde == null)
+            {
+                return false;
+            }
             List<TypeSet> lstSets = new List<TypeSet>(dicSetTypes.Values);
             lstSets.AddRange(dicGroupTypes.Values);
             lstSets.AddRange(dicGroupSetTypes.Values);
@@ -99,7 +103,7 @@ namespace BelneLia.BatchPlus.Types
             {
                 foreach (TypeMember tm in ts.Members)
                 {
-                    if (tde != null && tm.UITypeInternal == TypeUIs.StreamEditor && tm.DataType == tde.Name)
+                    if (tm.UITypeInternal == TypeUIs.StreamEditor && tm.DataType == tde.Name)
                     {
                         return true;
                     }

@@ -198,8 +198,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
       SchemeNode = snArg;
 
-      // The list is fetched before bOnTheFlyEditor is set. The on-the-fly branch uses it without a
-      // null check.
+      // The list is fetched before bOnTheFlyEditor is set. Both branches fill the items only when
+      // the list and its table are there.
       DataSet ds = SchemeNode.ABPDControlContainer().GetList(
                          snArg.DataElement.InternalListName, SchemeNode.ABPDControlContainer().DOP);
 
@@ -213,9 +213,12 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
       // Changes are pushed back to the node's real control in Event_SelectionChanged.
       if (bOnTheFlyEditor)
       {
-        foreach (DataRow drCombo in ds.Tables[DataElementConnection.InternalListName].Rows)
+        if (ds != null && ds.Tables.Contains(DataElementConnection.InternalListName))
         {
-          cbCore.Items.Add(drCombo["DisplayNameColumn"]);
+          foreach (DataRow drCombo in ds.Tables[DataElementConnection.InternalListName].Rows)
+          {
+            cbCore.Items.Add(drCombo["DisplayNameColumn"]);
+          }
         }
         cbCore.SelectedItem = SchemeNode.ABPDControlContainer().GetDisplayNameColumn(DataElementConnection.InternalListName, DataElementConnection.Value);
         DataElementConnection.SelectedListItem = SchemeNode.ABPDControlContainer().GetRootNameColumn(DataElementConnection.InternalListName, DataElementConnection.Value, true);
@@ -494,7 +497,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
       // Dynamic Lists -- dynamically update the source lists combo box items
 
-      if (DataElementConnection.InternalListName.StartsWith("FormFieldSourcedList"))
+      if (DataElementConnection.InternalListName != null && DataElementConnection.InternalListName.StartsWith("FormFieldSourcedList"))
       {
         string sVal = (string)this.cbCore.SelectedItem;
         cbCore.Items.Clear();
@@ -839,7 +842,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 {
                   lstExclusionList.Remove(sOldDisplayName);
                 }
-                if (sNewValue != "")
+                if (!string.IsNullOrEmpty(sNewValue))
                   lstExclusionList.Add(sNewValue);
 
               }

@@ -500,7 +500,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     btnDeleteRow.IsEnabled = true;
                     this.SetButtonDisplayState(this.btnDeleteRow, this.lblDeleteRow, true);
                 }
-                if (this.lstVisualRows.Count < this.MaximumNumberOfRows || (this.lstsnColumns[0].DataElement != null && (this.lstsnColumns[0].DataElement.IsPaged == false && this.MaximumNumberOfRows == -1)))
+                if (RowAdditionDeletionHandledInternally == false && (this.lstVisualRows.Count < this.MaximumNumberOfRows || (this.lstsnColumns[0].DataElement != null && (this.lstsnColumns[0].DataElement.IsPaged == false && this.MaximumNumberOfRows == -1))))
                 {
                     btnAddRow.IsEnabled = true;
                     this.SetButtonDisplayState(this.btnAddRow, this.lblAddRow, true);
@@ -1015,7 +1015,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 if (de.IsPaged == true)
                 {
                     // If there are less rows in visual grid then rows in page then column wont get cleared. so by far the best solution is to clear based on grid rows
-                    int MAX = de.PageManager.PageCount;
+                    int MAX = de.PageManager.PageSize;
                     if (MAX > lstVisualRows.Count)
                     {
                         MAX = lstVisualRows.Count;
@@ -1210,9 +1210,6 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                 }
                             }
                         }
-                        // Shuttle down to the user interface
-                        this.ShuttleDataValues(DataShuttleDirection.BusinessObjectToUserInterface);
-
                         // Make a list of just values
                         List<String> lst = new List<String>();
                         // The list's table has the same name as the list, and its raw values are
@@ -1275,6 +1272,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                 }
                             }
                         }
+                        // Shuttle down to the user interface, once the values no longer in the
+                        // list are cleared
+                        this.ShuttleDataValues(DataShuttleDirection.BusinessObjectToUserInterface);
                     }
                 }
             }

@@ -191,9 +191,13 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 				topsp.Children.Add(this.cbSecond);
 				DynamicListManager.RegisterForUpdates(this);
 				DataSet dsTemp = this.dlm.GetAllLists();
-				foreach (DataRow dr in dsTemp.Tables[this.DataElementSecond.InternalListName].Rows)
+				// As for the first combo, a table not loaded yet leaves it empty.
+				if (dsTemp.Tables.Contains(this.DataElementSecond.InternalListName))
 				{
-					this.cbSecond.Items.Add(dr["DisplayNameColumn"]);
+					foreach (DataRow dr in dsTemp.Tables[this.DataElementSecond.InternalListName].Rows)
+					{
+						this.cbSecond.Items.Add(dr["DisplayNameColumn"]);
+					}
 				}
 			}
 			else if (this.DataElementSecond != null)

@@ -529,7 +529,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         {
             // The row index, and also the page index for paged fields, is set before the tooltip
             // is built, so the tooltip describes the row this control shows.
-            this.DataElementConnection.RowIndex = EditViewIndex;
+            this.DataElementConnection.RowIndex = GetRowIndex();
 
             if(DataElementConnection.IsPageController)
             {
@@ -839,9 +839,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             if (this.SchemeNode.Control != null)
             {
                 //go the gotfocus process:
-                //intent: need to go to the field
+                //intent: need to go to the field; a text box takes focus in its core text box
                 PendingFocusToMe = true;
-                (this.SchemeNode.Control as Control).Focus();
+                (this.SchemeNode.Control is ABPDTextBox ? (this.SchemeNode.Control as ABPDTextBox).CoreControl : this.SchemeNode.Control).Focus();
             }
         }
 

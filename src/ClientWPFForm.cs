@@ -2031,10 +2031,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             // Returns true when validation errors were found. Unlike the click handler, this path
             // still generates and saves the recipe text when errors exist.
             bool inError = fncEventSave();
-            // The closing handler is called directly with a null CancelEventArgs. Any path that
-            // sets e.Cancel needs a non-null argument, so this call only completes when no prompt
-            // is answered with Cancel or a failed save.
-            fncEvent_Closing(dop, null);
+            // The closing handler is called directly, so the prompt's Cancel or a failed save only
+            // sets Cancel on an argument that nothing reads.
+            fncEvent_Closing(dop, new System.ComponentModel.CancelEventArgs());
             abpdcc.LogMethodCall(MethodBase.GetCurrentMethod());
             return inError;
         }
@@ -2168,10 +2167,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             }
 
             // To differentiate columns for model values search.
-            if (bIsModelValuesSection)
+            if (bIsModelValuesSection && bpGroup != null)
             {
-                // This is applied to the last group added. If the section has no groups, bpGroup
-                // is null here.
+                // This is applied to the last member when it is a group or group set.
                 bpGroup.Margin = new Thickness(0, 0, 0, 10);
             }
             // Containerize the subsections
@@ -3357,7 +3355,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                         bpddm = de.SchemeNode.Control as ABPDDisplayModifier;
                                         if (bpddm != null)
                                         {
-                                            bpddm.ABPDDisplayModifier_Add(Adornments.Error, de, 0, de.RowIndex);
+                                            bpddm.ABPDDisplayModifier_Add(Adornments.Error, de, nPageIndex, de.RowIndex);
                                         }
 
                                         foreach (DataElementError ddmError in de.ErrorMessages_Messages())
@@ -3369,7 +3367,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                                     bpddm = associatedDE.SchemeNode.Control as ABPDDisplayModifier;
                                                     if (bpddm != null)
                                                     {
-                                                        bpddm.ABPDDisplayModifier_Add(Adornments.Error, associatedDE, 0, de.RowIndex);
+                                                        bpddm.ABPDDisplayModifier_Add(Adornments.Error, associatedDE, nPageIndex, de.RowIndex);
                                                     }
                                                 }
                                             }
@@ -3382,7 +3380,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                         bpddm = de.SchemeNode.Control as ABPDDisplayModifier;
                                         if (bpddm != null)
                                         {
-                                            bpddm.ABPDDisplayModifier_Add(Adornments.Warning, de, 0, de.RowIndex);
+                                            bpddm.ABPDDisplayModifier_Add(Adornments.Warning, de, nPageIndex, de.RowIndex);
                                         }
 
                                         foreach (DataElementWarning ddmWarnings in de.WarningMessages_Messages())
@@ -3394,7 +3392,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                                     bpddm = associatedDE.SchemeNode.Control as ABPDDisplayModifier;
                                                     if (bpddm != null)
                                                     {
-                                                        bpddm.ABPDDisplayModifier_Add(Adornments.Warning, de, 0, de.RowIndex);
+                                                        bpddm.ABPDDisplayModifier_Add(Adornments.Warning, associatedDE, nPageIndex, de.RowIndex);
                                                     }
                                                 }
                                             }
@@ -3411,7 +3409,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                     bpddm = de.SchemeNode.Control as ABPDDisplayModifier;
                                     if (bpddm != null)
                                     {
-                                        bpddm.ABPDDisplayModifier_Add(Adornments.Error, de, 0, de.RowIndex);
+                                        bpddm.ABPDDisplayModifier_Add(Adornments.Error, de, nPageIndex, de.RowIndex);
                                     }
                                     foreach (DataElementError ddmError in de.ErrorMessages_Messages())
                                     {
@@ -3422,7 +3420,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                                 bpddm = associatedDE.SchemeNode.Control as ABPDDisplayModifier;
                                                 if (bpddm != null)
                                                 {
-                                                    bpddm.ABPDDisplayModifier_Add(Adornments.Error, associatedDE, 0, de.RowIndex);
+                                                    bpddm.ABPDDisplayModifier_Add(Adornments.Error, associatedDE, nPageIndex, de.RowIndex);
                                                 }
                                             }
                                         }
@@ -3435,7 +3433,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                     bpddm = de.SchemeNode.Control as ABPDDisplayModifier;
                                     if (bpddm != null)
                                     {
-                                        bpddm.ABPDDisplayModifier_Add(Adornments.Warning, de, 0, de.RowIndex);
+                                        bpddm.ABPDDisplayModifier_Add(Adornments.Warning, de, nPageIndex, de.RowIndex);
                                     }
                                     foreach (DataElementWarning ddmWarnings in de.WarningMessages_Messages())
                                     {
@@ -3446,7 +3444,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                                 bpddm = associatedDE.SchemeNode.Control as ABPDDisplayModifier;
                                                 if (bpddm != null)
                                                 {
-                                                    bpddm.ABPDDisplayModifier_Add(Adornments.Warning, de, 0, de.RowIndex);
+                                                    bpddm.ABPDDisplayModifier_Add(Adornments.Warning, associatedDE, nPageIndex, de.RowIndex);
                                                 }
                                             }
                                         }
@@ -3529,7 +3527,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                                 bpddm = associatedDE.SchemeNode.Control as ABPDDisplayModifier;
                                                 if (bpddm != null)
                                                 {
-                                                    bpddm.ABPDDisplayModifier_Add(Adornments.Warning, de, 0, de.RowIndex);
+                                                    bpddm.ABPDDisplayModifier_Add(Adornments.Warning, associatedDE, 0, de.RowIndex);
                                                 }
                                             }
                                         }

@@ -356,8 +356,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             List<DataElement> toElementList = InputValidateOnlyPreviousSubSectionHasValue.GetDataElementInSection(toSection);
             this.CopyValue(fromElementList, toElementList);
             // The source section is cleared only after the copy, because CopyValue reads the
-            // source values; clearing it first would copy defaults.
-            if (this.currentActionType == ActionType.Move)
+            // source values; clearing it first would copy defaults. Sections of different shape
+            // copy nothing, so their source is kept.
+            if (this.currentActionType == ActionType.Move && fromElementList.Count == toElementList.Count)
             {
                 foreach (DataElement movedElement in fromElementList)
                 {

@@ -239,7 +239,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
                             // Marks the form as changed even though the field was emptied rather
                             // than given a value.
-                            de.SchemeNode.WPFForm().DataChangedNegativeCase = true;
+                            ((ClientWPFForm)this.Owner).DataChangedNegativeCase = true;
 
                             // The list item is removed only after the manager deletes the stream,
                             // so the list and StreamManager stay in step.

@@ -175,9 +175,6 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
         void Event_ToolTipOpening(object sender, ToolTipEventArgs e)
         {
-            TooltipManager ttm = TooltipManager.GetTooltipManager(SchemeNode.WPFForm().ABPDProjectNamesLocations);
-            cbCore.ToolTip = ttm.ConstructToolTip(SchemeNode, this);
-
             // On a page controller, hovering moves the page manager to this control's shown page,
             // so the tooltip text is built for that page.
             if (DataElement.IsPageController)
@@ -185,6 +182,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 ABPDPageController apc = DataElement.PageManager.ManagerElement.SchemeNode.Control as ABPDPageController;
                 DataElement.PageManager.PageIndex = apc.EditViewIndex;
             }
+
+            TooltipManager ttm = TooltipManager.GetTooltipManager(SchemeNode.WPFForm().ABPDProjectNamesLocations);
+            cbCore.ToolTip = ttm.ConstructToolTip(SchemeNode, this);
         }
         #endregion
         #region Get - Set

@@ -673,8 +673,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         {
             // extract out the placement
             ListBoxItem lbi             = (ListBoxItem) this.lbCommentTypes.SelectedItem;
-            // This assumes a selected item; if the selection were cleared to -1, lbi would be null
-            // and this cast would throw.
+            // With no selected item (no comment types, or a cleared selection) there is no text
+            // to show.
+            if (lbi == null) { return; }
             int         iDieIndex       = (int) lbi.Tag;
             // get internal comment type index
             int         iDieInternalIndex= this.anEntryMap[iDieIndex];

@@ -67,7 +67,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
       /// at the end.
       /// </summary>
       static ColorAnimation caBackgroundEmpty = new ColorAnimation(System.Windows.Media.Brushes.White.Color, new Duration(TimeSpan.FromMilliseconds(1500)), FillBehavior.HoldEnd);
-      static Brush bhBackground = null;
+      Brush bhBackground = null;
 
       public static ABPDConvertableConfigurableGroupBox ABPDGBActiveControlPanel { get; set; }
       public static ABPDConvertableConfigurableGroupBox ABPDActiveExpandCollapse { get; set; }
@@ -119,10 +119,12 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
          {
             bHasBorder = value;
             if (bHasBorder) {
-               // Adding an element that already belongs to a panel throws, so set this to true
-               // only while the labels are out of the header.
-               wpHeader.Children.Add(lblTitle);
-               wpHeader.Children.Add(lblDetail);
+               // Adding an element that already belongs to a panel throws, so the labels are
+               // added only when they are out of the header.
+               if (!wpHeader.Children.Contains(lblTitle)) {
+                  wpHeader.Children.Add(lblTitle);
+                  wpHeader.Children.Add(lblDetail);
+               }
                if (!wpHeader.Children.Contains(lnFiller)) {
                   wpHeader.Children.Add(lnFiller);
                }
@@ -243,7 +245,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
          daGroupExpandHeight.Completed += new EventHandler(Event_GroupExpandHeight_Completed);
          daGroupExpandWidth.Completed += new EventHandler(Event_GroupExpandWidth_Completed);
          daGroupContractWidth.Completed += new EventHandler(Event_GroupContractWidth_Completed);
-         daGroupContractWidth.Completed += new EventHandler(Event_GroupContractHeight_Completed);
+         daGroupContractHeight.Completed += new EventHandler(Event_GroupContractHeight_Completed);
       }
 
       /// <summary>
@@ -426,6 +428,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
          }
          SchemeNode = null;
 
+         // The shared toggle button no longer holds this box.
+         btnExpandCollapse.Click -= new RoutedEventHandler(Event_ExpandCollapse_Click);
+
          // Remove our internal references
          lblTitle = null;
          lblDetail = null;
@@ -524,8 +529,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
       /// <param name="e"></param>
       private void Event_AreaTop_MouseLeave(object sender, MouseEventArgs e)
       {
-         if (HighlightOnInteraction) {
-            // Uses the brush created on the last entry into the content area.
+         if (HighlightOnInteraction && bhBackground != null) {
+            // Uses the brush this box's content area got on its last entry.
             bhBackground.BeginAnimation(SolidColorBrush.ColorProperty, caBackgroundEmpty);
          }
       }
@@ -560,7 +565,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
       {
          // Height of control box group will always be 
          // the height of the title bar plus a little bit
-         if (bdr != null) {
+         if (bdr != null && double.IsNaN(bdr.Height)) {
             // Fixes the header height once, after first layout, at its measured height plus 10.
             // Later adding the 20-high control panel then does not change the header's height.
             bdr.Height = bdr.ActualHeight + 10;

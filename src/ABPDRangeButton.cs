@@ -46,6 +46,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 Panel panel = this.Parent as Panel;
                 if (panel is StackPanel)
                     (this.Parent as StackPanel).Children.Remove(this);
+                // A button left in the tree shows no tooltip once its node is dropped.
+                ToolTipOpening -= new ToolTipEventHandler(ABPDRangeButton_ToolTipOpening);
                 SchemeNode = null;
                 ABPDGridControl = null;
             }

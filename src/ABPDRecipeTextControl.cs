@@ -130,8 +130,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface {
         private void Event_Container_SizeChanged(object sender, SizeChangedEventArgs e) {
 
             // Keeps a 50 px gap to the container. Example: a 1000 px container gives a width of
-            // 950.
-            Width = wContainer.ActualWidth - 50;
+            // 950; a container narrower than 50 px gives 0.
+            Width = Math.Max(0, wContainer.ActualWidth - 50);
             // When limited, the text takes at most a quarter of the container height. A 800 px
             // container gives MaxHeight 200, and the ScrollViewer handles overflow.
             if (bMaximumLimit)
@@ -344,6 +344,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface {
         }
 
         void ABPDUnwinder.Unwind() {
+            wContainer.SizeChanged -= Event_Container_SizeChanged;
             DataOperation = null;
             SchemeNode = null;
             // Containers are dropped from the list but stay in fdr's inlines.

@@ -7,6 +7,7 @@ using System.Windows.Markup;
 using System.Reflection;
 using HelpButton;
 using BelneLia.BatchPlus.Types;
+using BelneLia.BatchPlus.Utility;
 using Colors = System.Windows.Media.Colors;
 using System.Security.Cryptography.X509Certificates;
 
@@ -77,6 +78,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             StackPanel sp = new StackPanel();
             Child = sp;
             Button btnManual = new Button();
+            btnManual.Click += new RoutedEventHandler(btn_Click);
             StackPanel spContent = new StackPanel();
             spContent.Children.Add(LoadImage("OperationsUICWPF.Resources.References.ico"));
             Label label = new Label();
@@ -92,6 +94,13 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             {
                 sTopicName = getTopic(ouicwpff.DOP.OperationID);
             }
+        }
+        /// <summary>
+        /// Opens the manual of the topic, the help file of that name, at its first topic.
+        /// </summary>
+        private void btn_Click(object sender, RoutedEventArgs e)
+        {
+            HTMLHelp.displayHelp(sTopicName + ".chm", 1);
         }
         /// <summary>
         /// Updates only the topic; the stored form is kept as it was.

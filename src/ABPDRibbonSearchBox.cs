@@ -162,8 +162,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     lstbxDropDown.Items.Add(key);
                 }
             }
-            // The filter step clears the sorted list just built and refills it in SortedList key
-            // order.
+            // The filter step clears the list just built and refills it in the same sorted order.
             Event_SearchInput_TextChanged(null, null);
         }
 
@@ -175,7 +174,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         {
             lstbxDropDown.Items.Clear();
             string txtbxInput = tbSearchInput.Text;
-            foreach (string key in this.slde.Keys)
+            List<string> keys = new List<string>(this.slde.Keys);
+            keys.Sort(SortHelper.Compare);
+            foreach (string key in keys)
             {
                 if (key.ToLower().Contains(txtbxInput.ToLower()) && this.IsSearchable(this.slde[key]))
                 {
@@ -308,6 +309,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             DataElement de = sn.DataElement;
             if (de != null)
             {
+                // The page and row cursor is put back afterwards, so the form keeps its shown position.
+                int nOldRowIndex = de.RowIndex;
+                int nOldPageIndex = de.IsPaged ? de.PageManager.PageIndex : 0;
                 typeDataElementName = " {" + opm.GetDataElementDisplayName(de.Key.EncodedKeySegmentType) + "}";
                 sRetvalue += typeDataElementName;
 				if(sn.Type != null && sn.Type.StartsWith("Element:Checkbox")) {
@@ -320,8 +324,6 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 {
                     for (int p = 0; p < de.PageManager.PageCount; p++)
                     {
-                        // Moves the element's page and row cursor, so it is left on the last page
-                        // and row read.
                         de.PageManager.PageIndex = p;
                         if (de.IsColumn)
                         {
@@ -384,6 +386,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
                     }
                 }
+                if (de.IsPaged) de.PageManager.PageIndex = nOldPageIndex;
+                de.RowIndex = nOldRowIndex;
             }
             return sRetvalue;
         }

@@ -110,8 +110,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs mbea)
         {
-            // Calls the base right-button handler from the left-button override.
-            base.OnMouseRightButtonUp(mbea);
+            base.OnMouseLeftButtonUp(mbea);
 
             if (IsMouseCaptured)
             {

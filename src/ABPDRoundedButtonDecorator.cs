@@ -34,10 +34,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             // Start with a 2-pixel size requirement for the Decorator alone
             Size sizeRequired = new Size(2, 2);
 
-            // Subtract the Decorator size for the child
-            sizeAvailable.Width -= sizeRequired.Width;
-            // The available size can go negative when less than 2 pixels are offered.
-            sizeAvailable.Height -= sizeRequired.Height;
+            // Subtract the Decorator size for the child; less than 2 pixels offered leaves none.
+            sizeAvailable.Width = Math.Max(0, sizeAvailable.Width - sizeRequired.Width);
+            sizeAvailable.Height = Math.Max(0, sizeAvailable.Height - sizeRequired.Height);
 
             // If there's a child
             if (Child != null)

@@ -115,14 +115,14 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 		}
 
         /// <summary>
-        /// Animations and the brush are static, so all panels share bhBackground. Entering a panel
-        /// replaces the brush, and leaving fades whichever panel was entered last.
+        /// Animations are static and shared by all panels. Entering a panel gives it a new brush,
+        /// and leaving fades that panel's own brush.
         /// </summary>
         private static ColorAnimation caBackgroundFill = new ColorAnimation(Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF),
             Color.FromArgb(0xFF, 0xF0, 0xF8, 0xFF), new Duration(TimeSpan.FromMilliseconds(1)),FillBehavior.HoldEnd);
         private static ColorAnimation caBackgroundEmpty = new ColorAnimation(Color.FromArgb(0xFF, 0xF0, 0xF8, 0xFF),
             Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF), new Duration(TimeSpan.FromMilliseconds(1500)), FillBehavior.HoldEnd);
-        private static Brush bhBackground = null;
+        private Brush bhBackground = null;
 
 		private void Event_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
 		{
@@ -135,10 +135,10 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 		}
 		private void Event_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
 		{
-			if(HighlightOnInteraction)
+			// bhBackground is still null if HighlightOnInteraction became true after the mouse
+			// entered; there is nothing to fade then.
+			if(HighlightOnInteraction && bhBackground != null)
 			{
-				// bhBackground is still null if HighlightOnInteraction became true after the mouse
-				// entered, which makes this throw.
 				bhBackground.BeginAnimation(SolidColorBrush.ColorProperty, caBackgroundEmpty);
 			}
 		}

@@ -79,14 +79,14 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 uw.Unwind();
         }
         /// <summary>
-        /// These are shared statics, like the stack panel's, so the last panel entered owns
+        /// The animations are shared statics, like the stack panel's; each panel fades its own
         /// bhBackground.
         /// </summary>
         private static ColorAnimation caBackgroundFill = new ColorAnimation(Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF),
             Color.FromArgb(0xFF, 0xF0, 0xF8, 0xFF), new Duration(TimeSpan.FromMilliseconds(1)), FillBehavior.HoldEnd);
         private static ColorAnimation caBackgroundEmpty = new ColorAnimation(Color.FromArgb(0xFF, 0xF0, 0xF8, 0xFF),
             Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF), new Duration(TimeSpan.FromMilliseconds(1500)), FillBehavior.HoldEnd);
-        private static Brush bhBackground = null;
+        private Brush bhBackground = null;
 
         private void Event_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
         {
@@ -99,10 +99,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         }
         private void Event_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            if (HighlightOnInteraction)
+            // Nothing to fade when no mouse-enter with highlighting came first.
+            if (HighlightOnInteraction && bhBackground != null)
             {
-                // Throws when no mouse-enter with highlighting came first, because bhBackground is
-                // still null.
                 bhBackground.BeginAnimation(SolidColorBrush.ColorProperty, caBackgroundEmpty);
             }
         }

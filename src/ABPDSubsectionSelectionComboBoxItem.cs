@@ -172,7 +172,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
                     if (bDataUpdated == true) 
                     {
-                        sscbi.SchemeNode.WPFForm().Notification_EditOccurred(SchemeNode);
+                        sscbi.SchemeNode.WPFForm().Notification_EditOccurred(sscbi.SchemeNode);
                         sscbi.SchemeNode.WPFForm().Form_Perform_Validation();
                     }
                 }

@@ -107,13 +107,13 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         /// Copies values between two sections of the same shape. Nothing is done when either list
         /// is null, both are the same list, or the counts differ, so a partial copy never happens.
         /// Elements are matched on group type, element type and key type, and a destination with no
-        /// match is left alone.
+        /// match is left alone. Returns false when nothing is done.
         /// </summary>
-        private void CopyValue(List<DataElement> fromList, List<DataElement> toList)
+        private bool CopyValue(List<DataElement> fromList, List<DataElement> toList)
         {
             if (fromList == null || toList == null || fromList == toList || fromList.Count != toList.Count)
             {
-                return;
+                return false;
             }
 
             foreach(DataElement toElement in toList)
@@ -179,6 +179,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 }
 
             }
+            return true;
         }
 
         /// <summary>
@@ -354,11 +355,11 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             this.currentActionType = (ActionType)this.GetTagFromSelectedItem(this.cmbCopyMove);
             List<DataElement> fromElementList = InputValidateOnlyPreviousSubSectionHasValue.GetDataElementInSection(fromSection);
             List<DataElement> toElementList = InputValidateOnlyPreviousSubSectionHasValue.GetDataElementInSection(toSection);
-            this.CopyValue(fromElementList, toElementList);
+            bool bCopied = this.CopyValue(fromElementList, toElementList);
             // The source section is cleared only after the copy, because CopyValue reads the
-            // source values; clearing it first would copy defaults. Sections of different shape
-            // copy nothing, so their source is kept.
-            if (this.currentActionType == ActionType.Move && fromElementList.Count == toElementList.Count)
+            // source values; clearing it first would copy defaults. A copy that did nothing keeps
+            // the source.
+            if (this.currentActionType == ActionType.Move && bCopied)
             {
                 foreach (DataElement movedElement in fromElementList)
                 {

@@ -319,8 +319,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 }
                 else
                 {
-                    String strMessage = "No more errors.";
-                    MessageBox.Show(strMessage, "Information", MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBox.Show("No more errors.", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
                     // Resetting to -1 makes the next F8 restart the search from the first section.
                     nCurrentTackingErrorSectionNumber = -1;
                 }
@@ -389,8 +388,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 }
                 else
                 {
-                    String strMessage = "No more errors.";
-                    MessageBox.Show(strMessage, "Information", MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBox.Show("No more errors.", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
                     // Resetting to -1 makes the next F7 or F8 restart the search.
                     nCurrentTackingErrorSectionNumber = -1;
                 }
@@ -615,9 +613,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 {
                     retHeight -= this.xrMainFormRibbon.ActualHeight;
                 }
-                if (null != abperSections[0])
+                if (null != abperSections[SECTION_RECIPE_TEXT])
                 {
-                    retHeight -= abperSections[0].ActualHeight;
+                    retHeight -= abperSections[SECTION_RECIPE_TEXT].ActualHeight;
                 }
                 retHeight -= SystemParameters.CaptionHeight;
                 retHeight -= SystemParameters.BorderWidth;
@@ -976,104 +974,104 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             bi.BeginInit();
             bi.StreamSource = this.GetType().Assembly.GetManifestResourceStream("OperationsUICWPF.Resources.TextRecipe.ico");
             bi.EndInit();
-            Image imgSection1 = new Image();
-            imgSection1.Source = bi;
-            imgSection1.Width = bi.Width;
-            imgSection1.Height = bi.Height;
-            imgSection1.ToolTip = "Text Recipe Section";
+            Image imgSection = new Image();
+            imgSection.Source = bi;
+            imgSection.Width = bi.Width;
+            imgSection.Height = bi.Height;
+            imgSection.ToolTip = "Text Recipe Section";
 
             this.svSections2to7.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
             this.svSections2to7.Content = spSections2To7;
 
-            this.spRecipeAndSections.Children.Add(abperSections[0] = new ABPDExpander(this, "1. Recipe Text", imgSection1, 0, -1, false));
+            this.spRecipeAndSections.Children.Add(abperSections[SECTION_RECIPE_TEXT] = new ABPDExpander(this, "1. Recipe Text", imgSection, SECTION_RECIPE_TEXT, -1, false));
 
-            agdSectionsConent[0] = abperSections[0].GroupsContainer.AreaContent;
+            agdSectionsConent[SECTION_RECIPE_TEXT] = abperSections[SECTION_RECIPE_TEXT].GroupsContainer.AreaContent;
 
             bi = new BitmapImage();
             bi.BeginInit();
             bi.StreamSource = this.GetType().Assembly.GetManifestResourceStream("OperationsUICWPF.Resources.ModelValues.ico");
             bi.EndInit();
-            imgSection1 = new Image();
-            imgSection1.Source = bi;
-            imgSection1.Width = bi.Width;
-            imgSection1.Height = bi.Height;
-            imgSection1.ToolTip = "Model Values Section";
-            this.spSections2To7.Children.Add(abperSections[1] = new ABPDExpander(this, "2. Model Values", imgSection1, 1, -1, false));
-            agdSectionsConent[1] = abperSections[1].GroupsContainer.AreaContent;
+            imgSection = new Image();
+            imgSection.Source = bi;
+            imgSection.Width = bi.Width;
+            imgSection.Height = bi.Height;
+            imgSection.ToolTip = "Model Values Section";
+            this.spSections2To7.Children.Add(abperSections[SECTION_MODEL_VALUES] = new ABPDExpander(this, "2. Model Values", imgSection, SECTION_MODEL_VALUES, -1, false));
+            agdSectionsConent[SECTION_MODEL_VALUES] = abperSections[SECTION_MODEL_VALUES].GroupsContainer.AreaContent;
 
             bi = new BitmapImage();
             bi.BeginInit();
             bi.StreamSource = this.GetType().Assembly.GetManifestResourceStream("OperationsUICWPF.Resources.AuxiliaryInfo.ico");
             bi.EndInit();
-            imgSection1 = new Image();
-            imgSection1.Source = bi;
-            imgSection1.Width = bi.Width;
-            imgSection1.Height = bi.Height;
-            imgSection1.ToolTip = "Auxiliary Information Section";
-            this.spSections2To7.Children.Add(abperSections[2] = new ABPDExpander(this, "3. Auxiliary Information", imgSection1, 2, -1, false));
-            agdSectionsConent[2] = abperSections[2].GroupsContainer.AreaContent;
+            imgSection = new Image();
+            imgSection.Source = bi;
+            imgSection.Width = bi.Width;
+            imgSection.Height = bi.Height;
+            imgSection.ToolTip = "Auxiliary Information Section";
+            this.spSections2To7.Children.Add(abperSections[SECTION_AUXILIARY_INFORMATION] = new ABPDExpander(this, "3. Auxiliary Information", imgSection, SECTION_AUXILIARY_INFORMATION, -1, false));
+            agdSectionsConent[SECTION_AUXILIARY_INFORMATION] = abperSections[SECTION_AUXILIARY_INFORMATION].GroupsContainer.AreaContent;
 
             bi = new BitmapImage();
             bi.BeginInit();
             bi.StreamSource = this.GetType().Assembly.GetManifestResourceStream("OperationsUICWPF.Resources.Emissions.ico");
             bi.EndInit();
-            imgSection1 = new Image();
-            imgSection1.Source = bi;
-            imgSection1.Width = bi.Width;
-            imgSection1.Height = bi.Height;
-            imgSection1.ToolTip = "Emissions Section";
-            this.spSections2To7.Children.Add(abperSections[3] = new ABPDExpander(this, "4. Emissions", imgSection1, 3, -1, false));
-            agdSectionsConent[3] = abperSections[3].GroupsContainer.AreaContent;
+            imgSection = new Image();
+            imgSection.Source = bi;
+            imgSection.Width = bi.Width;
+            imgSection.Height = bi.Height;
+            imgSection.ToolTip = "Emissions Section";
+            this.spSections2To7.Children.Add(abperSections[SECTION_EMISSIONS] = new ABPDExpander(this, "4. Emissions", imgSection, SECTION_EMISSIONS, -1, false));
+            agdSectionsConent[SECTION_EMISSIONS] = abperSections[SECTION_EMISSIONS].GroupsContainer.AreaContent;
 
             bi = new BitmapImage();
             bi.BeginInit();
             bi.StreamSource = this.GetType().Assembly.GetManifestResourceStream("OperationsUICWPF.Resources.Documentation.ico");
             bi.EndInit();
-            imgSection1 = new Image();
-            imgSection1.Source = bi;
-            imgSection1.Width = bi.Width;
-            imgSection1.Height = bi.Height;
-            imgSection1.ToolTip = "Documentation Section";
-            this.spSections2To7.Children.Add(abperSections[4] = new ABPDExpander(this, "5. Documentation", imgSection1, 4, -1, false));
-            agdSectionsConent[4] = abperSections[4].GroupsContainer.AreaContent;
+            imgSection = new Image();
+            imgSection.Source = bi;
+            imgSection.Width = bi.Width;
+            imgSection.Height = bi.Height;
+            imgSection.ToolTip = "Documentation Section";
+            this.spSections2To7.Children.Add(abperSections[SECTION_DOCUMENTATION] = new ABPDExpander(this, "5. Documentation", imgSection, SECTION_DOCUMENTATION, -1, false));
+            agdSectionsConent[SECTION_DOCUMENTATION] = abperSections[SECTION_DOCUMENTATION].GroupsContainer.AreaContent;
 
             bi = new BitmapImage();
             bi.BeginInit();
             bi.StreamSource = this.GetType().Assembly.GetManifestResourceStream("OperationsUICWPF.Resources.Costing.ico");
             bi.EndInit();
-            imgSection1 = new Image();
-            imgSection1.Source = bi;
-            imgSection1.Width = bi.Width;
-            imgSection1.Height = bi.Height;
-            imgSection1.ToolTip = "Costing Section";
-            this.spSections2To7.Children.Add(abperSections[5] = new ABPDExpander(this, "6. Costing", imgSection1, 5, -1, false));
-            agdSectionsConent[5] = abperSections[5].GroupsContainer.AreaContent;
+            imgSection = new Image();
+            imgSection.Source = bi;
+            imgSection.Width = bi.Width;
+            imgSection.Height = bi.Height;
+            imgSection.ToolTip = "Costing Section";
+            this.spSections2To7.Children.Add(abperSections[SECTION_COSTING] = new ABPDExpander(this, "6. Costing", imgSection, SECTION_COSTING, -1, false));
+            agdSectionsConent[SECTION_COSTING] = abperSections[SECTION_COSTING].GroupsContainer.AreaContent;
 
             bi = new BitmapImage();
             bi.BeginInit();
             bi.StreamSource = this.GetType().Assembly.GetManifestResourceStream("OperationsUICWPF.Resources.Scheduling.ico");
             bi.EndInit();
-            imgSection1 = new Image();
-            imgSection1.Source = bi;
-            imgSection1.Width = bi.Width;
-            imgSection1.Height = bi.Height;
-            imgSection1.ToolTip = "Scheduling Section";
-            this.spSections2To7.Children.Add(abperSections[6] = new ABPDExpander(this, "7. Scheduling", imgSection1, 6, -1, false));
-            agdSectionsConent[6] = abperSections[6].GroupsContainer.AreaContent;
+            imgSection = new Image();
+            imgSection.Source = bi;
+            imgSection.Width = bi.Width;
+            imgSection.Height = bi.Height;
+            imgSection.ToolTip = "Scheduling Section";
+            this.spSections2To7.Children.Add(abperSections[SECTION_SCHEDULING] = new ABPDExpander(this, "7. Scheduling", imgSection, SECTION_SCHEDULING, -1, false));
+            agdSectionsConent[SECTION_SCHEDULING] = abperSections[SECTION_SCHEDULING].GroupsContainer.AreaContent;
 
             // APD but not defaults (see bottom of ConfiguratorManager.UseDefaults)
             // BP uses user defaults (bottom of ConfiguratorManager.UseDefaults)
             // APD uses code default (Preferences.UseDefaultsDefault = true)
             if (ConfiguratorManager.UseDefaults(DOP.OperationID))
             {
-                abperSections[0].IsExpanded = true;
-                abperSections[1].IsExpanded = true;
-                abperSections[2].IsExpanded = true;
+                abperSections[SECTION_RECIPE_TEXT].IsExpanded = true;
+                abperSections[SECTION_MODEL_VALUES].IsExpanded = true;
+                abperSections[SECTION_AUXILIARY_INFORMATION].IsExpanded = true;
 
-                ConfiguratorManager.SetCollpased(abperSections[3].Name, DOP.OperationID, SECTION_EMISSIONS + 1, 0, 0, 0, 0, 0);
-                ConfiguratorManager.SetCollpased(abperSections[4].Name, DOP.OperationID, SECTION_DOCUMENTATION + 1, 0, 0, 0, 0, 0);
-                ConfiguratorManager.SetCollpased(abperSections[5].Name, DOP.OperationID, SECTION_COSTING + 1, 0, 0, 0, 0, 0);
-                ConfiguratorManager.SetCollpased(abperSections[6].Name, DOP.OperationID, SECTION_SCHEDULING + 1, 0, 0, 0, 0, 0);
+                ConfiguratorManager.SetCollpased(abperSections[SECTION_EMISSIONS].Name, DOP.OperationID, SECTION_EMISSIONS + 1, 0, 0, 0, 0, 0);
+                ConfiguratorManager.SetCollpased(abperSections[SECTION_DOCUMENTATION].Name, DOP.OperationID, SECTION_DOCUMENTATION + 1, 0, 0, 0, 0, 0);
+                ConfiguratorManager.SetCollpased(abperSections[SECTION_COSTING].Name, DOP.OperationID, SECTION_COSTING + 1, 0, 0, 0, 0, 0);
+                ConfiguratorManager.SetCollpased(abperSections[SECTION_SCHEDULING].Name, DOP.OperationID, SECTION_SCHEDULING + 1, 0, 0, 0, 0, 0);
             }
             else {
                 for (int nSectionNum = 0; nSectionNum < 7; nSectionNum++)
@@ -1640,26 +1638,26 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             catch
             { }
 
-            PredefinedMixtureDlg pdlgMaterial = new PredefinedMixtureDlg(ABPDProjectNamesLocations, DOP, lCurrentPredefinedMixtureID, false);
-            pdlgMaterial.ShowDialog();
+            PredefinedMixtureDlg pdlgPredefinedMixture = new PredefinedMixtureDlg(ABPDProjectNamesLocations, DOP, lCurrentPredefinedMixtureID, false);
+            pdlgPredefinedMixture.ShowDialog();
         }
 
         public void Event_PredefinedCell_Click(object sender, RoutedEventArgs e)
         {
             abpdcc.LogMethodCall(MethodBase.GetCurrentMethod());
-            long lCurrentMaterialID = -1;
+            long lCurrentPredefinedCellID = -1;
             SetDataElementCurrentRowIndexToEditViewedIndex();
             try
             {
-                lCurrentMaterialID = (long)FieldFocused.DataElement.GetValueLong();
+                lCurrentPredefinedCellID = (long)FieldFocused.DataElement.GetValueLong();
             }
             catch (Exception)
             {
 
             }
 
-            PredefinedCellDlg pdlgMaterial = new PredefinedCellDlg(ABPDProjectNamesLocations, DOP, lCurrentMaterialID, false);
-            pdlgMaterial.ShowDialog();
+            PredefinedCellDlg pdlgPredefinedCell = new PredefinedCellDlg(ABPDProjectNamesLocations, DOP, lCurrentPredefinedCellID, false);
+            pdlgPredefinedCell.ShowDialog();
         }
 
         void Event_Save_Click(object sender, RoutedEventArgs e)
@@ -2053,26 +2051,26 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 switch (ts.Type)
                 {
                     case "ModelValues":
-                        nSectionIndex = 1;
+                        nSectionIndex = SECTION_MODEL_VALUES;
                         break;
                     case "AncillaryInformation":
-                        nSectionIndex = 2;
+                        nSectionIndex = SECTION_AUXILIARY_INFORMATION;
                         break;
                     case "Emissions":
-                        nSectionIndex = 3;
+                        nSectionIndex = SECTION_EMISSIONS;
                         break;
                     case "Documentation":
-                        nSectionIndex = 4;
+                        nSectionIndex = SECTION_DOCUMENTATION;
                         break;
                     case "Costing":
-                        nSectionIndex = 5;
+                        nSectionIndex = SECTION_COSTING;
                         break;
                     case "Scheduling":
-                        nSectionIndex = 6;
+                        nSectionIndex = SECTION_SCHEDULING;
                         break;
 
                     default:
-                        nSectionIndex = 0;
+                        nSectionIndex = SECTION_RECIPE_TEXT;
                         break;
                 }
 
@@ -2099,8 +2097,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 ABPDExpander section = sectionnode.Control as ABPDExpander;
                 if (section != null)
                 {
-                    List<DataElement> ladsSummaryDataElementList = section.SummaryRollCallElements;
-                    Process_FormContent_Operations_RecursiveDecentToFindSectionDataElements(ladsSummaryDataElementList, sectionnode, section);
+                    Process_FormContent_Operations_RecursiveDecentToFindSectionDataElements(section.SummaryRollCallElements, sectionnode, section);
                 }
             }
         }
@@ -2223,9 +2220,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     DockPanel dpSubsectionSelctorWithMoveCopy = new DockPanel();
                     dpSubsectionSelctorWithMoveCopy.LastChildFill = false;
 
-                    ABPDCopyMoveSubSection bpViewSizeRibbonButton = new ABPDCopyMoveSubSection(snSubsections);
-                    dpSubsectionSelctorWithMoveCopy.Children.Add(bpViewSizeRibbonButton);
-                    DockPanel.SetDock(bpViewSizeRibbonButton, Dock.Right);
+                    ABPDCopyMoveSubSection bpCopyMoveSubsection = new ABPDCopyMoveSubSection(snSubsections);
+                    dpSubsectionSelctorWithMoveCopy.Children.Add(bpCopyMoveSubsection);
+                    DockPanel.SetDock(bpCopyMoveSubsection, Dock.Right);
 
                     System.Windows.Controls.Border bndr = new System.Windows.Controls.Border();
 
@@ -2297,7 +2294,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 bpgou.Content = bpslp;
                 bpe.AddSectionContent(bpgou);
 
-                SchemeNode snssss = null;
+                SchemeNode snSubsection = null;
 
                 int nSubsectionCount = 0;
                 foreach (TypeSubsection ssType in ts.Subsections)
@@ -2314,19 +2311,19 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     img.ToolTip = "Subsection";
                     // The subsection gets the parent section's ID minus 1 and a running 0-based
                     // subsection number.
-                    ABPDExpander purpleSubsection = new ABPDExpander(this, ssType.Name, img, bpe.SectionID - 1, nSubsectionCount++, true);
+                    ABPDExpander bpeSubsection = new ABPDExpander(this, ssType.Name, img, bpe.SectionID - 1, nSubsectionCount++, true);
 
-                    purpleSubsection.SectionHeader.Summary.Visibility = Visibility.Collapsed;
-                    purpleSubsection.SectionHeader.HeaderLine1.Visibility = Visibility.Hidden;
+                    bpeSubsection.SectionHeader.Summary.Visibility = Visibility.Collapsed;
+                    bpeSubsection.SectionHeader.HeaderLine1.Visibility = Visibility.Hidden;
                     // With a selector, each subsection starts unselected and its content disabled
                     // until chosen; without one, all are shown selected.
                     if (bpsscb != null)
                     {
-                        purpleSubsection.SectionHeader.Display_UnselectedState();
+                        bpeSubsection.SectionHeader.Display_UnselectedState();
                     }
                     else
                     {
-                        purpleSubsection.SectionHeader.Display_SelectedState();
+                        bpeSubsection.SectionHeader.Display_SelectedState();
                     }
                     // APD but not defaults (see bottom of ConfiguratorManager.UseDefaults)
                     // BPG uses user defaults (bottom of ConfiguratorManager.UseDefaults)
@@ -2335,41 +2332,41 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     {
                         if (bpsscb != null)
                         {
-                            purpleSubsection.IsExpanded = false;
+                            bpeSubsection.IsExpanded = false;
 
-                            ConfiguratorManager.SetCollpased(purpleSubsection.Name, DOP.OperationID, purpleSubsection.SectionID, purpleSubsection.SubsectionID, 0, 0, 0, 0);
+                            ConfiguratorManager.SetCollpased(bpeSubsection.Name, DOP.OperationID, bpeSubsection.SectionID, bpeSubsection.SubsectionID, 0, 0, 0, 0);
                         }
                         else
                         {
-                            purpleSubsection.IsExpanded = true;
+                            bpeSubsection.IsExpanded = true;
 
-                            ConfiguratorManager.UnsetCollpased(purpleSubsection.Name, DOP.OperationID, purpleSubsection.SectionID, purpleSubsection.SubsectionID, 0, 0);
+                            ConfiguratorManager.UnsetCollpased(bpeSubsection.Name, DOP.OperationID, bpeSubsection.SectionID, bpeSubsection.SubsectionID, 0, 0);
                         }
                     }
-                    else if (ConfiguratorManager.IsCollpased(purpleSubsection.Name, DOP.OperationID, purpleSubsection.SectionID, purpleSubsection.SubsectionID, 0, 0))
+                    else if (ConfiguratorManager.IsCollpased(bpeSubsection.Name, DOP.OperationID, bpeSubsection.SectionID, bpeSubsection.SubsectionID, 0, 0))
                     {
-                        purpleSubsection.IsExpanded = false;
+                        bpeSubsection.IsExpanded = false;
                     }
                     else
                     {
-                        purpleSubsection.IsExpanded = true;
+                        bpeSubsection.IsExpanded = true;
                     }
 
-                    bpslp.Children.Add(purpleSubsection);
+                    bpslp.Children.Add(bpeSubsection);
 
-                    snssss = new SchemeNode();
-                    snssss.Name = ssType.Name;
-                    snssss.DataElement = deSubsectionSelection;
-                    snssss.Type = "Subsection";
-                    snssss.Control = purpleSubsection;
-                    snssss.Owner = this;
-                    snssss.Parent = snSubsections;
-                    snSubsections.Children.Add(snssss);
+                    snSubsection = new SchemeNode();
+                    snSubsection.Name = ssType.Name;
+                    snSubsection.DataElement = deSubsectionSelection;
+                    snSubsection.Type = "Subsection";
+                    snSubsection.Control = bpeSubsection;
+                    snSubsection.Owner = this;
+                    snSubsection.Parent = snSubsections;
+                    snSubsections.Children.Add(snSubsection);
 
                     if (bpsscb != null)
                     {
-                        purpleSubsection.GroupsContainer.IsEnabled = false;
-                        ABPDSubsectionSelectionComboBoxItem bpscbi = new ABPDSubsectionSelectionComboBoxItem(snssss);
+                        bpeSubsection.GroupsContainer.IsEnabled = false;
+                        ABPDSubsectionSelectionComboBoxItem bpscbi = new ABPDSubsectionSelectionComboBoxItem(snSubsection);
                         bpscbi.Content = ssType.Name;
                         bpsscb.Items.Add(bpscbi);
                         associated_subsections.Add(bpscbi);
@@ -2399,15 +2396,15 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                             // Groups receive 1-based section and subsection indexes here, while
                             // group sets receive the raw indexes. These feed the stored collapse
                             // keys.
-                            bpGroup = Process_FormContent_Group(snssss, tmg, null, null, nSectionIndex + 1, nSubsectionCount + 1);
+                            bpGroup = Process_FormContent_Group(snSubsection, tmg, null, null, nSectionIndex + 1, nSubsectionCount + 1);
                         }
                         else if (tmg.MemberType == "GroupSet")
                         {
-                            bpGroup = Process_FormContent_GroupSet(snssss, tmg, null, null, nSectionIndex, nSubsectionCount);
+                            bpGroup = Process_FormContent_GroupSet(snSubsection, tmg, null, null, nSectionIndex, nSubsectionCount);
                         }
                         if (bpGroup != null)
                         {
-                            purpleSubsection.AddSectionContent(bpGroup);
+                            bpeSubsection.AddSectionContent(bpGroup);
                         }
                     }
                 }
@@ -2584,7 +2581,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 Key dkKey = new Key();
                 dkKey.Type = tdeDataElementType.Type;
                 dkKey.DataElementTypeID = tdeDataElementType.DataElementID;
-                dkKey.GroupTypeID = ((TypeGroup)otm.GetGroupSetType(tmGroupSet.GroupSetType)).GroupID;
+                dkKey.GroupTypeID = otm.GetGroupSetType(tmGroupSet.GroupSetType).GroupID;
                 dkKey.GroupIndex = tmGroupSet.GroupIndex;
                 dkKey.OperationTypeID = DOP.OperationID;
                 // The selection element must already exist in the operation; the indexer throws on
@@ -2679,7 +2676,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             else
             {
                 TypeMember tm_Leader = null;
-                foreach (TypeMember tmGroup in ((TypeSet)ltg_Header).Members)
+                foreach (TypeMember tmGroup in ltg_Header.Members)
                 {
                     tm_Leader = tmGroup;
                     UIElement p = null;
@@ -2876,7 +2873,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 sn.Owner = this;
 
                 SchemeNode tempSN = null;
-                foreach (TypeMember tm in ((TypeSet)ltssSetType).Members)
+                foreach (TypeMember tm in ltssSetType.Members)
                 {
                     TypeDataElement tde_Member = null;
                     if (tm.DataType != null)
@@ -2914,12 +2911,12 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     }
                     else if (tm.GroupSetType != null)
                     {
-                        ABPDConvertableConfigurableGroupBox bpu = Process_FormContent_GroupSet(sn, tm, snPredicate, bpdgvGrid, nSectionIndex, nSubsectionIndex);
+                        ABPDConvertableConfigurableGroupBox gbDetail = Process_FormContent_GroupSet(sn, tm, snPredicate, bpdgvGrid, nSectionIndex, nSubsectionIndex);
                         // A nested group set becomes the grid's detail area, showing the selected
                         // row's fields.
-                        bpdgvGrid.DetailGroup = bpu;
+                        bpdgvGrid.DetailGroup = gbDetail;
                         bpdgvGrid.DetailGroup.Detail = " No Row Selected";
-                        bpslp.Children.Add(bpu);
+                        bpslp.Children.Add(gbDetail);
                     }
                     else if (tm.ReferenceElement != null)
                     {
@@ -3059,7 +3056,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             }
             else
             {
-                foreach (TypeMember tm in ((TypeSet)ltssSetType).Members)
+                foreach (TypeMember tm in ltssSetType.Members)
                 {
                     if (tm.MemberType == "Set")
                     {
@@ -3256,9 +3253,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             ABPDDisplayModifier bpddm = null;
             // First pass: clear ErrorsProcessed and remove all error and warning adornments. The
             // second pass re-adds them, so the two passes must stay in this order.
-            foreach (ABPDExpander experssion in abperSections)
+            foreach (ABPDExpander section in abperSections)
             {
-                foreach (DataElement de in experssion.SummaryRollCallElements)
+                foreach (DataElement de in section.SummaryRollCallElements)
                 {
                     if (de.IsPaged)
                     {
@@ -3323,19 +3320,19 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             }
 
 
-            foreach (ABPDExpander expression in abperSections)
+            foreach (ABPDExpander section in abperSections)
             {
                 // Numbering restarts per section, so each header lists its own errors from #1.
                 nErrorCount = 0;
                 nWarningCount = 0;
-                expression.SectionHeader.Errors_Clear();
-                expression.SectionHeader.Warnings_Clear();
-                expression.SectionHeader.Summary.Visibility = Visibility.Visible;
+                section.SectionHeader.Errors_Clear();
+                section.SectionHeader.Warnings_Clear();
+                section.SectionHeader.Summary.Visibility = Visibility.Visible;
                 bpddm = null;
                 // bRequiredState becomes false after the first failed save and is never set back
                 // here, so later headers keep showing the required state.
-                expression.SectionHeader.RequiredState = bRequiredState;
-                foreach (DataElement de in expression.SummaryRollCallElements)
+                section.SectionHeader.RequiredState = bRequiredState;
+                foreach (DataElement de in section.SummaryRollCallElements)
                 {
                     if (de.IsPaged)
                     {
@@ -3371,7 +3368,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                                     }
                                                 }
                                             }
-                                            expression.SectionHeader.Error_Add("\n #" + (++nErrorCount) + ". " + OperationsPropertiesManager.GetOperationsPropertiesManagerSingleton().GetDataElementDisplayName(de.Key.EncodedKeySegmentType) + " : " + ddmError.Message, de);
+                                            section.SectionHeader.Error_Add("\n #" + (++nErrorCount) + ". " + OperationsPropertiesManager.GetOperationsPropertiesManagerSingleton().GetDataElementDisplayName(de.Key.EncodedKeySegmentType) + " : " + ddmError.Message, de);
                                         }
                                         de.ErrorsProcessed = true;
                                     }
@@ -3396,7 +3393,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                                     }
                                                 }
                                             }
-                                            expression.SectionHeader.Warning_Add("\n #" + (++nWarningCount) + ". " + de.Name + " : " + ddmWarnings.Message, de);
+                                            section.SectionHeader.Warning_Add("\n #" + (++nWarningCount) + ". " + de.Name + " : " + ddmWarnings.Message, de);
                                         }
                                     }
 
@@ -3424,7 +3421,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                                 }
                                             }
                                         }
-                                        expression.SectionHeader.Error_Add("\n #" + (++nErrorCount) + ". " + OperationsPropertiesManager.GetOperationsPropertiesManagerSingleton().GetDataElementDisplayName(de.Key.EncodedKeySegmentType) + " : " + ddmError.Message, de);
+                                        section.SectionHeader.Error_Add("\n #" + (++nErrorCount) + ". " + OperationsPropertiesManager.GetOperationsPropertiesManagerSingleton().GetDataElementDisplayName(de.Key.EncodedKeySegmentType) + " : " + ddmError.Message, de);
                                     }
                                     de.ErrorsProcessed = true;
                                 }
@@ -3448,7 +3445,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                                 }
                                             }
                                         }
-                                        expression.SectionHeader.Warning_Add("\n #" + (++nWarningCount) + ". " + de.Name + " : " + ddmWarnings.Message, de);
+                                        section.SectionHeader.Warning_Add("\n #" + (++nWarningCount) + ". " + de.Name + " : " + ddmWarnings.Message, de);
                                     }
                                 }
                             }
@@ -3479,7 +3476,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                         }
                                     }
                                 }
-                                expression.SectionHeader.Error_Add("\n #" + (++nErrorCount) + ". " + OperationsPropertiesManager.GetOperationsPropertiesManagerSingleton().GetDataElementDisplayName(de.Key.EncodedKeySegmentType) + " : " + ddmError.Message, de);
+                                section.SectionHeader.Error_Add("\n #" + (++nErrorCount) + ". " + OperationsPropertiesManager.GetOperationsPropertiesManagerSingleton().GetDataElementDisplayName(de.Key.EncodedKeySegmentType) + " : " + ddmError.Message, de);
                             }
                         }
                         else
@@ -3507,7 +3504,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                                 }
                                             }
                                         }
-                                        expression.SectionHeader.Error_Add("\n #" + (++nErrorCount) + ". " + OperationsPropertiesManager.GetOperationsPropertiesManagerSingleton().GetDataElementDisplayName(de.Key.EncodedKeySegmentType) + " : " + ddmError.Message, de);
+                                        section.SectionHeader.Error_Add("\n #" + (++nErrorCount) + ". " + OperationsPropertiesManager.GetOperationsPropertiesManagerSingleton().GetDataElementDisplayName(de.Key.EncodedKeySegmentType) + " : " + ddmError.Message, de);
                                     }
                                     de.ErrorsProcessed = true;
                                 }
@@ -3531,7 +3528,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                                 }
                                             }
                                         }
-                                        expression.SectionHeader.Warning_Add("\n #" + (++nWarningCount) + ". " + de.Name + " : " + ddmWarnings.Message, de);
+                                        section.SectionHeader.Warning_Add("\n #" + (++nWarningCount) + ". " + de.Name + " : " + ddmWarnings.Message, de);
                                     }
                                 }
 

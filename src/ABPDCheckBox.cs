@@ -155,7 +155,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                         }
                     }
                 }
-                else { (de.SchemeNode.Control as UIElement).IsEnabled = bNewState; }
+                else { de.SchemeNode.Control.IsEnabled = bNewState; }
             }
         }
 

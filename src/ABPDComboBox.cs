@@ -206,8 +206,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
       bOnTheFlyEditor = bOnTheFlyEditorArg;
 
       ALTAVANContextMenuCreator accRef = new ALTAVANContextMenuCreator();
-      ContextMenu semContext = accRef.GetContextMenu(SchemeNode);
-      this.ContextMenu = semContext;
+      ContextMenu cm = accRef.GetContextMenu(SchemeNode);
+      this.ContextMenu = cm;
 
       // On-the-fly editors do not register for list updates and do not become the node's Control.
       // Changes are pushed back to the node's real control in Event_SelectionChanged.
@@ -227,11 +227,11 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         this.Width = SchemeNode.ABPDControlContainer().GetListWidth(DataElementConnection.InternalListName);
 
         this.Height = 20;
-        semContext.Items.Add(new Separator());
-        MenuItem miHACopyXmlFileToInsertionPoint = new MenuItem();
-        miHACopyXmlFileToInsertionPoint.Header = "Jump to field";
-        miHACopyXmlFileToInsertionPoint.Click += new RoutedEventHandler(Event_MenuItem_JumpToField_Click);
-        semContext.Items.Add(miHACopyXmlFileToInsertionPoint);
+        cm.Items.Add(new Separator());
+        MenuItem miJumpToField = new MenuItem();
+        miJumpToField.Header = "Jump to field";
+        miJumpToField.Click += new RoutedEventHandler(Event_MenuItem_JumpToField_Click);
+        cm.Items.Add(miJumpToField);
       }
       else
       {
@@ -340,20 +340,20 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
     {
       // Groups are collected from this node up to the root and expanded by popping, so the
       // outermost group opens first.
-      Stack<ABPDGroupProxy> sGroupsToExpand = new Stack<ABPDGroupProxy>();
+      Stack<ABPDGroupProxy> stGroupsToExpand = new Stack<ABPDGroupProxy>();
       SchemeNode snTrav = this.SchemeNode;
       while (snTrav != null)
       {
         ABPDConvertableConfigurableGroupBox gb = snTrav.Control as ABPDConvertableConfigurableGroupBox;
         if (gb != null && gb.IsCollapsed)
         {
-          sGroupsToExpand.Push(gb.ABPDGroupProxy);
+          stGroupsToExpand.Push(gb.ABPDGroupProxy);
         }
         snTrav = snTrav.Parent;
       }
-      while (sGroupsToExpand.Count > 0)
+      while (stGroupsToExpand.Count > 0)
       {
-        ABPDGroupProxy grp = sGroupsToExpand.Pop();
+        ABPDGroupProxy grp = stGroupsToExpand.Pop();
         grp.Event_CollapsedRestore_Click(null, null);
       }
       if (SchemeNode.Control != null)
@@ -577,8 +577,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
               // bound. Any other format is left untouched and keeps its old unit.
               switch (range.RangeFormat)
               {
-                case 2:
-                case 5:
+                case (long)BatchRanges.ReferenceRange:
+                case (long)BatchRanges.PlusMinusAbsolutes:
                   dInternalValue = BPMaterial.UserToInternal(sOldUOM, range.LowValue, 1, 1);
                   range.LowValue = SchemeNode.ABPDControlContainer().FormatDouble(BPMaterial.InternalToUser(SchemeNode.DataElement.Value, dInternalValue, 1, 1));
                   range.LowUOM = SchemeNode.DataElement.Value;
@@ -586,11 +586,11 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                   range.HighValue = SchemeNode.ABPDControlContainer().FormatDouble(BPMaterial.InternalToUser(SchemeNode.DataElement.Value, dInternalValue, 1, 1));
                   range.HighUOM = SchemeNode.DataElement.Value;
                   break;
-                case 3:
-                case 6:
-                case 7:
-                case 9:
-                case 10:
+                case (long)BatchRanges.NeverLessThan:
+                case (long)BatchRanges.NotMoreThanReference:
+                case (long)BatchRanges.NotLessThanReference:
+                case (long)BatchRanges.NonPositive:
+                case (long)BatchRanges.Negative:
                   dInternalValue = BPMaterial.UserToInternal(sOldUOM, range.LowValue, 1, 1);
                   range.LowValue = SchemeNode.ABPDControlContainer().FormatDouble(BPMaterial.InternalToUser(SchemeNode.DataElement.Value, dInternalValue, 1, 1));
                   range.LowUOM = SchemeNode.DataElement.Value;
@@ -742,7 +742,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
     /// Shuttle data values through this ABPD combo box.
     /// </summary>
     /// <param name="dsd">
-    /// Shuttle direction can either be BusinesObjectToUserInterface or UserInterfaceToBusinessObject.
+    /// Shuttle direction can either be BusinessObjectToUserInterface or UserInterfaceToBusinessObject.
     /// </param>
     public void ShuttleDataValue(DataShuttleDirection dsd)
     {
@@ -850,7 +850,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
           }
         }
       }
-      else // BusinesObjectToUserInterface
+      else // BusinessObjectToUserInterface
       {
         if (DataElementConnection != null &&
             DataElementConnection.Count > 0 &&
@@ -1170,7 +1170,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
     /// </summary>
     public void RETI_Notification_EditOccured()
     {
-      SchemeNode tsn = DataElementConnection.SchemeNode as SchemeNode;
+      SchemeNode tsn = DataElementConnection.SchemeNode;
       tsn.ABPDControlContainer().Notification_EditOccurred(tsn);
     }
 
@@ -1180,7 +1180,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
     /// <param name="bBlockCommandFunctions">boolean block command functionality on/off switch.</param>
     public void RETI_Form_Perform_Validation(bool bBlockCommandFunctions)
     {
-      SchemeNode tsn = DataElementConnection.SchemeNode as SchemeNode;
+      SchemeNode tsn = DataElementConnection.SchemeNode;
       // Command functions are blocked only for the duration of this validation. An exception would
       // leave them blocked.
       if (bBlockCommandFunctions)

@@ -823,7 +823,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
       public ABPDGroupProxy ABPDGroupProxy { get; set; } = null;
       public void Display_Collapsed(bool bShowAnimation)
       {
-         ABPDConvertableConfigurableGroupBox ParsParent = null; //Our parent convertable configurable groupbox
+         ABPDConvertableConfigurableGroupBox gbParent = null; //Our parent convertable configurable groupbox
 
          // Find ourselves and look esplicitly for our parent convertable control
          if (Parent != null) {
@@ -834,14 +834,14 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             while (SeekParentConvertableConfigurableGroupBox.Parent != null && !(SeekParentConvertableConfigurableGroupBox.Parent is ABPDConvertableConfigurableGroupBox)) {
                SeekParentConvertableConfigurableGroupBox = (Panel)SeekParentConvertableConfigurableGroupBox.Parent;
             }
-            ParsParent = SeekParentConvertableConfigurableGroupBox.Parent as ABPDConvertableConfigurableGroupBox;
+            gbParent = SeekParentConvertableConfigurableGroupBox.Parent as ABPDConvertableConfigurableGroupBox;
          }
 
-         if (ParsParent != null) {
+         if (gbParent != null) {
             // Create and add our proxy to our parent
             ABPDGroupProxy loProxy = new ABPDGroupProxy(this);
             ABPDGroupProxy = loProxy;
-            ParsParent.AreaCollapsed.Children.Add(loProxy);
+            gbParent.AreaCollapsed.Children.Add(loProxy);
             if (bShowAnimation) {
                ABPDUitlities.Display_ExpandingCollapsing(loProxy);
             }

@@ -407,11 +407,11 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
           {
             if (DataElement.SelectedListItem != null && DataElement.SelectedListItem.IndexOf('_') > -1)
             {
-              String sa                    = DataElement.SelectedListItem;
+              String sDisplayText          = DataElement.SelectedListItem;
               // The label treats one underscore as an access-key marker, so each underscore is
               // doubled to show it. For example, "A_B" becomes "A__B" and is shown as A_B.
-              sa = sa.Replace("_", "__");
-              lblValueDisplay.Content      = sa;
+              sDisplayText = sDisplayText.Replace("_", "__");
+              lblValueDisplay.Content      = sDisplayText;
             }
             else
             {

@@ -250,7 +250,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
             foreach (SchemeNode sn in lstsnAssociatedDetail)
             {
-                uiReference = sn.Control as UIElement;
+                uiReference = sn.Control;
 
                 if (uiReference != null)
                 {
@@ -840,7 +840,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             // again. It stays editable only when its DataElement has a predicate selected.
             foreach (SchemeNode sn in this.lstsnAssociatedDetail)
             {
-                ((UIElement)sn.Control).IsEnabled = true;  // they have been shut down, this ungrays them
+                sn.Control.IsEnabled = true;  // they have been shut down, this ungrays them
 
                 ABPDTextBox abpdtb = null;
                 ABPDComboBox abpdcb = null;

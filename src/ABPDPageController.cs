@@ -227,7 +227,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 			if (this.IsEmissionsEquipmentSources)
 			{
 				emissionEquipmentList = new Dictionary<string, string>();
-				List<DataElement> lstEmissionSources = this.SchemeNode.WPFForm().EmissionManager.GetEmissionSourceDataElements(((DataEntityBase)this.DataElement).SchemeNode.WPFForm().DOP);
+				List<DataElement> lstEmissionSources = this.SchemeNode.WPFForm().EmissionManager.GetEmissionSourceDataElements(this.DataElement.SchemeNode.WPFForm().DOP);
 				if (lstEmissionSources != null)
 				{
 					foreach (DataElement emissionEquipment in lstEmissionSources)
@@ -273,7 +273,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 			Dictionary<string, string> formFieldSourcedList = new Dictionary<string, string>();
 			if (this.IsFormFieldSourcedListSources)
 			{
-				DataSet dsTemp = this.dlm.GetDynamicListFromDataElement(((DataEntityBase)this.DataElement).SchemeNode.WPFForm().DOP, this.DataElement.InternalListName, true);
+				DataSet dsTemp = this.dlm.GetDynamicListFromDataElement(this.DataElement.SchemeNode.WPFForm().DOP, this.DataElement.InternalListName, true);
 				foreach (DataRow dr in dsTemp.Tables[this.DataElement.InternalListName].Rows)
 				{
 					// The display name is both key and value. Two rows with the same display name
@@ -468,7 +468,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 		{
 			cb.Items.Clear();
 
-			DataSet dsTemp = this.dlm.GetDynamicListFromDataElement(((DataEntityBase)this.DataElement).SchemeNode.WPFForm().DOP, this.DataElement.InternalListName, true);
+			DataSet dsTemp = this.dlm.GetDynamicListFromDataElement(this.DataElement.SchemeNode.WPFForm().DOP, this.DataElement.InternalListName, true);
 			foreach (DataRow dr in dsTemp.Tables[this.DataElement.InternalListName].Rows)
 			{
 				cb.Items.Add(dr["DisplayNameColumn"]);
@@ -481,7 +481,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
 			//load the combobox options into the combo box 
 			ComboBoxItem currentCbi = new ComboBoxItem();
-			DataSet dsTemp = this.dlm.GetEmissionsEquipmentList("EquipmentID:EmissionsEquipmentSources", ((DataEntityBase)this.DataElement).SchemeNode.WPFForm().DOP);
+			DataSet dsTemp = this.dlm.GetEmissionsEquipmentList("EquipmentID:EmissionsEquipmentSources", this.DataElement.SchemeNode.WPFForm().DOP);
 			foreach (DataRow dr in dsTemp.Tables["EquipmentID:EmissionsEquipmentSources"].Rows)
 			{
 				cb.Items.Add(dr["DisplayNameColumn"]);
@@ -937,7 +937,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 				}
 				else
 				{
-					((UIElement)(object)de.SchemeNode.Control).IsEnabled = bNewState;
+					de.SchemeNode.Control.IsEnabled = bNewState;
 				}
 			}
 		}

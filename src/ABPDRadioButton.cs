@@ -202,8 +202,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         private void Event_GotFocus(object sender, RoutedEventArgs e)
         {
             // The owning form is told which node has focus before the focus border is drawn.
-            ABPDUI.ClientWPFForm formMostChild = SchemeNode.WPFForm();
-            formMostChild.Notification_FocusedObject(SchemeNode);
+            SchemeNode.WPFForm().Notification_FocusedObject(SchemeNode);
             dash.ABPDDisplayModifier_Add(Adornments.Focus);
         }
 
@@ -403,8 +402,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             {
                 // Opening the tooltip on a page-controller element also moves the page manager to
                 // the controller's current page, which is a side effect of hovering.
-                ABPD.ABPDPageController rbPage = SchemeNode.DataElement.PageManager.ManagerElement.SchemeNode.Control as ABPD.ABPDPageController;
-                SchemeNode.DataElement.PageManager.PageIndex = rbPage.EditViewIndex;
+                ABPD.ABPDPageController pc = SchemeNode.DataElement.PageManager.ManagerElement.SchemeNode.Control as ABPD.ABPDPageController;
+                SchemeNode.DataElement.PageManager.PageIndex = pc.EditViewIndex;
             }
         }
 

@@ -69,7 +69,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 if (sn.Control is ABPDCopyValues ||
                     sn.Control is ABPDUtilityLoader)
                 {
-                    ((System.Windows.UIElement)sn.Control).IsEnabled = bState;
+                    sn.Control.IsEnabled = bState;
                 }
                 else if (sn.DataElement != null)
                 {
@@ -85,7 +85,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 if (sn.Control is ABPDCopyValues ||
                     sn.Control is ABPDUtilityLoader)
                 {
-                    ((System.Windows.UIElement)sn.Control).IsEnabled = bState;
+                    sn.Control.IsEnabled = bState;
                 }
                 else if (sn.DataElement != null) { SetState(sn.DataElement, bState); }
             }
@@ -129,7 +129,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                         }
                     }
                 }
-                else { (de.SchemeNode.Control as UIElement).IsEnabled = bNewState; }
+                else { de.SchemeNode.Control.IsEnabled = bNewState; }
             }
         }
         #endregion

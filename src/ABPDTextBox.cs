@@ -583,7 +583,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             }
 
             bool bIsPaged = this.SchemeNode.DataElement.IsPaged;
-            int nPageIndex_inText = 0;
+            int nControllerPageIndex = 0;
 
             if (OnTheFlyEditor)
             {
@@ -597,7 +597,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     this.SchemeNode.DataElement.PageManager.PageIndex = this.OnTheFlyPageIndex;
 
                     //this is needed because some of the indexes may be visible from different pages
-                    nPageIndex_inText = ((this.SchemeNode.DataElement.PageManager.ManagerElement.SchemeNode.Control as ABPDPageController).EditViewIndex);
+                    nControllerPageIndex = ((this.SchemeNode.DataElement.PageManager.ManagerElement.SchemeNode.Control as ABPDPageController).EditViewIndex);
                 }
             }
             else
@@ -678,7 +678,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 // same page. Otherwise the form control would show this text on the wrong page.
                 if(bIsPaged)
                 {
-                    if(this.OnTheFlyPageIndex != nPageIndex_inText)
+                    if(this.OnTheFlyPageIndex != nControllerPageIndex)
                     {
                         bChangeAppropriateForControl = false;
                     }
@@ -969,9 +969,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                                 {
                                     this.DataElementConnection.AssociatedUOM.Value = sDefValue;
 
-                                    string sSelectedListItem = this.SchemeNode.ABPDControlContainer().GetDisplayNameColumn(this.DataElementConnection.AssociatedUOM.InternalListName, sDefValue);
-
-                                    this.DataElementConnection.AssociatedUOM.SelectedListItem = sSelectedListItem;                                    
+                                    this.DataElementConnection.AssociatedUOM.SelectedListItem = this.SchemeNode.ABPDControlContainer().GetDisplayNameColumn(this.DataElementConnection.AssociatedUOM.InternalListName, sDefValue);                                    
                                 }
                                 else
                                 {

@@ -106,8 +106,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
               de.IsLoadedValue = true;
               de.IsDefaultValue = false;
 
-              ABPDTextBox ABPDTextBoxN = de.SchemeNode.Control as ABPDTextBox;
-              ABPDTextBoxN.ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
+              ABPDTextBox ctlTarget = de.SchemeNode.Control as ABPDTextBox;
+              ctlTarget.ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
             }
 
             if (Segments.Length > 1 && de.AssociatedUOM != null)
@@ -124,7 +124,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
               // The unit text is mapped through the unit element's own internal list before it is
               // assigned.
               string UnitValue = DynamicListManager.GetValueColumn(de.AssociatedUOM.InternalListName, Segments[1]);
-              ABPDComboBox ctlUOMN = de.AssociatedUOM.SchemeNode.Control as ABPDComboBox;
+              ABPDComboBox ctlUOM = de.AssociatedUOM.SchemeNode.Control as ABPDComboBox;
               
               // For Site Defined, multiple entries the refresh fails to properly caches the value,
               //   regardless of the situation checking the results it not result eqivalence of or
@@ -133,7 +133,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
               de.AssociatedUOM.IsUserValue = false;
               de.AssociatedUOM.IsLoadedValue = true;
               de.AssociatedUOM.IsDefaultValue = false;
-              ctlUOMN.ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
+              ctlUOM.ShuttleDataValue(DataShuttleDirection.BusinessObjectToUserInterface);
             }
             
             // Activate order.
@@ -162,7 +162,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
   
   // This class is used to add the text button "Locate File..." for the ABPDTextBox controls.
   // It gives access to the FileOpenDialog to get a particular file from the system.  It then
-  // puts the returned information into the ABPDTextBoxN.
+  // puts the returned information into the ABPDTextBox.
   // The returned information will be the full path of the selected file.
   public class ABPDFilePath : Button, ABPDUnwinder
 	{

@@ -280,7 +280,6 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         private System.Windows.Controls.Image LoadImage(string sName)
         {
             System.Windows.Media.Imaging.BitmapImage    bi      = new System.Windows.Media.Imaging.BitmapImage();
-            System.Windows.Controls.Image   image   = null;
             // The resource name joins the assembly default namespace, the Resources folder and an
             // .ico file; a missing resource returns a null stream, and BitmapImage then fails at
             // EndInit.
@@ -293,14 +292,12 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             // Freezing makes the bitmap read-only, so every button can share it without change
             // notifications.
             bi.Freeze();
-            image           = new System.Windows.Controls.Image()
+            return new System.Windows.Controls.Image()
             {
                 Source = bi,
                 Width = bi.Width,
                 Height = bi.Height
             };
-
-            return image;
         }
 
         /// <summary>
@@ -790,7 +787,6 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         private System.Windows.Controls.Image LoadImage(string sName)
         {
             System.Windows.Media.Imaging.BitmapImage    bi      = new System.Windows.Media.Imaging.BitmapImage();
-            System.Windows.Controls.Image   image   = null;
             string sInternalAssemblyName    = "OperationsUICWPF" + ".Resources." + sName + ".ico";
             System.IO.Stream stream         = this.GetType().Assembly.GetManifestResourceStream(sInternalAssemblyName);
 
@@ -798,14 +794,12 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             bi.StreamSource = stream;
             bi.EndInit();
             bi.Freeze();
-            image           = new System.Windows.Controls.Image()
+            return new System.Windows.Controls.Image()
                 {
                     Source = bi,
                     Width = bi.Width,
                     Height = bi.Height
                 };
-
-            return image;
         }
         #endregion
         #endregion

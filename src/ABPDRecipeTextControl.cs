@@ -37,8 +37,8 @@ namespace BelneLia.BatchPlus.Operations.UserInterface {
         /// </summary>
         private int nIndexOfContainers;
 
-        private TextBlock fdr = new TextBlock();
-        private TextBlock fdrComments = new TextBlock();
+        private TextBlock tbRecipeText = new TextBlock();
+        private TextBlock tbComments = new TextBlock();
         private ScrollViewer sv = new ScrollViewer();
         public bool bMaximumLimit = true;
         private List<ABPDEditContainer> lstEditContainers = new List<ABPDEditContainer>();
@@ -58,28 +58,28 @@ namespace BelneLia.BatchPlus.Operations.UserInterface {
             RecipeTextManager = RecipeTextManager.GetRecipeTextManagerSingleton(abpdpnl);
             LanguageManager = LanguageManager.GetLanguageManagerSingleton(abpdpnl);
 
-            fdr.Foreground = ABPDMediaResources.scbBorder;
-            fdr.TextWrapping = TextWrapping.Wrap;
+            tbRecipeText.Foreground = ABPDMediaResources.scbBorder;
+            tbRecipeText.TextWrapping = TextWrapping.Wrap;
 
-            double nRecipeTextSize = 16;
+            double dRecipeTextSize = 16;
             // Falls back to 16 when no size is configured. The configured string is parsed with
             // the internal culture, not the UI culture, so "12.5" reads the same under every
             // locale.
             if (ConfiguratorManager.GetConfiguratorCoreSingleton().RecipeTextSize != null)
-                nRecipeTextSize = Convert.ToDouble(ConfiguratorManager.GetConfiguratorCoreSingleton().RecipeTextSize, LanguageManager.CultureInfoInternal);
+                dRecipeTextSize = Convert.ToDouble(ConfiguratorManager.GetConfiguratorCoreSingleton().RecipeTextSize, LanguageManager.CultureInfoInternal);
 
-            fdr.FontSize = nRecipeTextSize;
-            fdr.FontWeight = FontWeights.Medium;
-            fdr.FontFamily = new FontFamily("Times New Roman");
+            tbRecipeText.FontSize = dRecipeTextSize;
+            tbRecipeText.FontWeight = FontWeights.Medium;
+            tbRecipeText.FontFamily = new FontFamily("Times New Roman");
 
-            fdrComments.FontSize = nRecipeTextSize;
-            fdrComments.FontWeight = FontWeights.Medium;
-            fdrComments.FontFamily = new FontFamily("Times New Roman");
+            tbComments.FontSize = dRecipeTextSize;
+            tbComments.FontWeight = FontWeights.Medium;
+            tbComments.FontFamily = new FontFamily("Times New Roman");
 
             StackPanel sp = new StackPanel();
             sp.Orientation = Orientation.Vertical;
-            sp.Children.Add(fdr);
-            sp.Children.Add(fdrComments);
+            sp.Children.Add(tbRecipeText);
+            sp.Children.Add(tbComments);
 
             sv.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
             sv.Content = sp;
@@ -98,14 +98,14 @@ namespace BelneLia.BatchPlus.Operations.UserInterface {
             miCopytoClipboard.Click += Event_CopyToClipboard_Click;
 
             cm.Items.Add(miCopytoClipboard);
-            fdr.ContextMenu = cm;
+            tbRecipeText.ContextMenu = cm;
 
             bMaximumLimit = true;
         }
 
         public double ViewSize {
-            get { return fdr.FontSize; }
-            set { fdr.FontSize = fdrComments.FontSize = value; }
+            get { return tbRecipeText.FontSize; }
+            set { tbRecipeText.FontSize = tbComments.FontSize = value; }
         }
 
         public void EndEdits() {
@@ -270,12 +270,12 @@ namespace BelneLia.BatchPlus.Operations.UserInterface {
                             //Clear the bottom stack panel because there will always be one and only one Comment area.
                             if (!bFirstElement) {
                                 bFirstElement = true;
-                                fdrComments.Inlines.Clear();
+                                tbComments.Inlines.Clear();
                             }
 
                             // Drops the leading CRLF. Each line becomes its own Run in the comment
                             // block, not a container.
-                            fdrComments.Inlines.Add(new Run(rp.sPosttext.Substring(2)));
+                            tbComments.Inlines.Add(new Run(rp.sPosttext.Substring(2)));
 
                         } else {
                             abpdec = GetNextContainer();
@@ -303,7 +303,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface {
             for (int i = lstEditContainers.Count - 1; i >= nIndexOfContainers; i--) {
                 ABPDEditContainer abpdec = lstEditContainers[i];
                 lstEditContainers.Remove(abpdec);
-                fdr.Inlines.Remove(abpdec);
+                tbRecipeText.Inlines.Remove(abpdec);
             }
 
             // Clears the shared flag for all instances, including after a call that did not set
@@ -333,7 +333,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface {
                 abpdec.DynamicListManager = dlm;
 
                 lstEditContainers.Add(abpdec);
-                fdr.Inlines.Add(abpdec);
+                tbRecipeText.Inlines.Add(abpdec);
                 nIndexOfContainers++;
             }
 
@@ -347,7 +347,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface {
             wContainer.SizeChanged -= Event_Container_SizeChanged;
             DataOperation = null;
             SchemeNode = null;
-            // Containers are dropped from the list but stay in fdr's inlines.
+            // Containers are dropped from the list but stay in tbRecipeText's inlines.
             lstEditContainers.Clear();
         }
     }

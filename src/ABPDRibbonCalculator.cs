@@ -239,9 +239,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 StaticListDataManager staticlistDataManager = StaticListDataManager.GetStaticListDataManager(ouicwpff.ABPDProjectNamesLocations.FullPathLanguageDatabase);
                 string sFromOperationsUnits = staticlistDataManager.GetKey(sCategory, (string)cbFromUOM.SelectedItem);
                 sToOperationsUnits = staticlistDataManager.GetKey(sCategory, (string)cbToUOM.SelectedItem);
-                double dNumeratorFactor;
-                dNumeratorFactor = ABPDConversion.UserToInternal(sFromOperationsUnits, value, 1, 1);
-                dConverted = ABPDConversion.InternalToUser(sToOperationsUnits, dNumeratorFactor, 1, 1);
+                double dInternalValue;
+                dInternalValue = ABPDConversion.UserToInternal(sFromOperationsUnits, value, 1, 1);
+                dConverted = ABPDConversion.InternalToUser(sToOperationsUnits, dInternalValue, 1, 1);
                 // G9 shows up to nine significant digits.
                 this.tbResults.Text = dConverted.ToString("G9") + " " + cbToUOM.SelectedItem;
             }

@@ -120,10 +120,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 }
                 while (stackABPDGroupsToExpand.Count > 0)
                 {
-                    ABPDGroupProxy parentABPDGroup = stackABPDGroupsToExpand.Pop();
-                    parentABPDGroup.Event_CollapsedRestore_Click(null, null);
+                    stackABPDGroupsToExpand.Pop().Event_CollapsedRestore_Click(null, null);
                 }
-                UIElement uie = sn.Control as UIElement;
+                UIElement uie = sn.Control;
                 if (uie != null)
                 {
                     //It is a UIElement of some sort so focus on it
@@ -173,18 +172,18 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         private void Event_SearchInput_TextChanged(object sender, TextChangedEventArgs e)
         {
             lstbxDropDown.Items.Clear();
-            string txtbxInput = tbSearchInput.Text;
+            string sSearchText = tbSearchInput.Text;
             List<string> keys = new List<string>(this.slde.Keys);
             keys.Sort(SortHelper.Compare);
             foreach (string key in keys)
             {
-                if (key.ToLower().Contains(txtbxInput.ToLower()) && this.IsSearchable(this.slde[key]))
+                if (key.ToLower().Contains(sSearchText.ToLower()) && this.IsSearchable(this.slde[key]))
                 {
                     lstbxDropDown.Items.Add(key);
                 }
             }
             // Puts the caret at the end so typing continues after the filtered refresh.
-            tbSearchInput.Select(txtbxInput.Length, 0);
+            tbSearchInput.Select(sSearchText.Length, 0);
         }
 
         /// <summary>
@@ -363,9 +362,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 else
                 {
                  //for Static Lists (not Dynamic, Paged, and Columns)
-                    for (int columnCount = 0; columnCount < de.Count; columnCount++)
+                    for (int i = 0; i < de.Count; i++)
                     {
-                        de.RowIndex = columnCount;
+                        de.RowIndex = i;
                         if (de.HasData)
                         {
                             if (de.InternalListName != null)

@@ -62,26 +62,26 @@ namespace BelneLia.BatchPlus.Operations.UserInterface {
 
             sValue = ConfiguratorManager.GetConfiguratorCoreSingleton().FormScale;
 
-            double nFormScale = 0;
+            double dFormScale = 0;
 
             lblFormViewSize.Content ="Form Scale: 0%";
 
             if (sValue != null) {
                 if (sValue != "") {
 
-                    nFormScale = System.Convert.ToDouble(sValue, LanguageManager.CultureInfoInternal);
+                    dFormScale = System.Convert.ToDouble(sValue, LanguageManager.CultureInfoInternal);
                     // The stored scale is a factor around 1, and the slider shows the excess over
                     // 1. Example: a stored "1.25" becomes slider 0.25 and the label shows "Form
                     // Scale: 25%".
-                    nFormScale--;
+                    dFormScale--;
 
-                    lblFormViewSize.Content = "Form Scale: " + (nFormScale * 100).ToString("F0", LanguageManager.CultureInfoInternal) + "%";
+                    lblFormViewSize.Content = "Form Scale: " + (dFormScale * 100).ToString("F0", LanguageManager.CultureInfoInternal) + "%";
                 }
             }
 
             // The slider range is 0 to 1, so stored factors below 1 or above 2 are clamped by the
             // Slider.
-            sldrFormViewSize.Value = nFormScale;
+            sldrFormViewSize.Value = dFormScale;
             sldrFormViewSize.ValueChanged += Event_FormView_ValueChanged;
 
 
@@ -123,11 +123,11 @@ namespace BelneLia.BatchPlus.Operations.UserInterface {
 
         private void Event_FormView_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) {
             // The reverse of the load step. Slider 0.3 sends a factor of 1.3 and shows 30%.
-            double nFormScale = System.Convert.ToDouble(1 + e.NewValue);
-            double nPercent = e.NewValue * 100;
+            double dFormScale = 1 + e.NewValue;
+            double dPercent = e.NewValue * 100;
 
-            lblFormViewSize.Content = "Form Scale: " + nPercent.ToString("F0", LanguageManager.CultureInfoInternal) + "%";
-            ouicwpff.Notification_Form_ViewScaleChange(nFormScale);
+            lblFormViewSize.Content = "Form Scale: " + dPercent.ToString("F0", LanguageManager.CultureInfoInternal) + "%";
+            ouicwpff.Notification_Form_ViewScaleChange(dFormScale);
         }
         public void Unwind() {
             DOP = null;

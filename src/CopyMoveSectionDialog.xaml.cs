@@ -73,13 +73,11 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
         private ComboBoxItem CreateComboBoxItem(string content, object tag)
         {
-            ComboBoxItem item = new ComboBoxItem()
+            return new ComboBoxItem()
             {
                 Content = content,
                 Tag = tag
             };
-
-            return item;
         }
 
         private object GetTagFromSelectedItem(ComboBox comboBox)

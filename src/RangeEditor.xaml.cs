@@ -77,8 +77,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                     if ((de.SchemeNode.TypeDefintionUI != null) && (de.SchemeNode.TypeDefintionUI is TypeMember) && (((TypeMember)de.SchemeNode.TypeDefintionUI).RangeUOM != null))
                     {
                         // Only DataElementTypeID is changed; the key keeps Type "UOM" from above.
-                        int nDataElementTypeID = Convert.ToInt32(((TypeMember)de.SchemeNode.TypeDefintionUI).RangeUOM);
-                        keyUOM.DataElementTypeID = nDataElementTypeID;
+                        keyUOM.DataElementTypeID = Convert.ToInt32(((TypeMember)de.SchemeNode.TypeDefintionUI).RangeUOM);
                         if (cwpff.DOP.DataElements.ContainsKey(keyUOM.EncodedKeySegmentType))
                         {
                             de_UOM = cwpff.DOP.DataElements[keyUOM.EncodedKeySegmentType];
@@ -98,8 +97,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
                 // reassign the UOM display variable 
                 // retrieving from the right place
-                string UOM_Now = de_UOM.SelectedListItem;                       
-                lbl2FromUOM.Content = lbl2ToUOM.Content = lbl3.Content = lbl5MinusLowUOM.Content = lbl5PlusHighUOM.Content = lbl6NotMoreThanUOM.Content = lbl7NotLessThanUOM.Content = UOM_Now;
+                lbl2FromUOM.Content = lbl2ToUOM.Content = lbl3.Content = lbl5MinusLowUOM.Content = lbl5PlusHighUOM.Content = lbl6NotMoreThanUOM.Content = lbl7NotLessThanUOM.Content = de_UOM.SelectedListItem;
             }
             else
             {
@@ -132,7 +130,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 if (sRangeType != null)
                 {
                     lstbxCategories.Items.Add(sRangeType);
-                    BPRange bpr = new BPRange((long)de.Key.GroupTypeID, (long)de.Key.SubgroupIndex, (long)de.Key.DataElementTypeID);
+                    BPRange bpr = new BPRange(de.Key.GroupTypeID, de.Key.SubgroupIndex, de.Key.DataElementTypeID);
                     bpr.RangeName = sRangeType;
                     // change the RangeTypeID with the default one
                     bpr.RangeNameID = nID;
@@ -202,7 +200,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         private void Event_HelpRequested()
         {
             // pass in help .chm file name, as well as help topic ID
-            HTMLHelp.displayHelp("Usermanual.chm", (long)8);
+            HTMLHelp.displayHelp("Usermanual.chm", 8);
         }
 
 
@@ -226,7 +224,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 // Ranges are keyed by the value column of RangeDefinitionsList, looked up from the
                 // display name shown in the list box. Add, delete and this lookup must all use the
                 // same key.
-                bprCurrent = (BPRange)de.Ranges[Convert.ToInt32(this.DynamicListManager.GetValueColumn("RangeDefinitionsList", (string)lstbxCategories.SelectedItem))];
+                bprCurrent = de.Ranges[Convert.ToInt32(this.DynamicListManager.GetValueColumn("RangeDefinitionsList", (string)lstbxCategories.SelectedItem))];
                 // Each branch enables only the fields of its format and fills them from the stored
                 // values. Filling a text box raises TextChanged, which writes the parsed value
                 // straight back into bprCurrent.
@@ -569,8 +567,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             // to the int key that de.Ranges uses.
             foreach (long v in rangeWithOutValueList)
             {
-                int key = (int)v;
-                de.Ranges.Remove(key);
+                de.Ranges.Remove((int)v);
             }
         }
 
@@ -608,7 +605,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 if (rangeCategories.ShowDialog() == true)
                 {
                     // create and add the new range into the internal list
-                    BPRange bpr = new BPRange((long)de.Key.GroupTypeID, (long)de.Key.SubgroupIndex, (long)de.Key.DataElementTypeID);
+                    BPRange bpr = new BPRange(de.Key.GroupTypeID, de.Key.SubgroupIndex, de.Key.DataElementTypeID);
                     bpr.RangeName = rangeCategories.SelectedCategory;
 
                     string Value = this.DynamicListManager.GetValueColumn("RangeDefinitionsList", bpr.RangeName);
@@ -1001,7 +998,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
                 ClearRadioButtons();
 
                 // fire off the checked event
-                SetCurrentRangeTypeID((int)rangeFormatID);
+                SetCurrentRangeTypeID(rangeFormatID);
                 // Calling with (null, null) tells the handler not to set the radio button itself,
                 // then it enables and refills only the controls of the new RangeFormat. The radio
                 // button is checked again right after, because ClearRadioButtons unchecked it.

@@ -433,7 +433,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
             }
             else
             {
-                ABPDUitlities.Display_FindErrorState((UIElement)((DataElement)this.Tag).SchemeNode.Control);
+                ABPDUitlities.Display_FindErrorState(((DataElement)this.Tag).SchemeNode.Control);
             }
         }
     }

@@ -46,7 +46,7 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
 
             InitializeComponent();
        
-            Background = (System.Windows.Media.Brush)ABPDMediaResources.gbMainWindowBackground;
+            Background = ABPDMediaResources.gbMainWindowBackground;
 
             StreamsManager = StreamManager.GetStreamManager(DOP);
             this.DataOperation = DOP;//for dirty and renaming support

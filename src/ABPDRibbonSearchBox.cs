@@ -173,9 +173,9 @@ namespace BelneLia.BatchPlus.Operations.UserInterface
         {
             lstbxDropDown.Items.Clear();
             string sSearchText = tbSearchInput.Text;
-            List<string> keys = new List<string>(this.slde.Keys);
-            keys.Sort(SortHelper.Compare);
-            foreach (string key in keys)
+            List<string> lstKeys = new List<string>(this.slde.Keys);
+            lstKeys.Sort(SortHelper.Compare);
+            foreach (string key in lstKeys)
             {
                 if (key.ToLower().Contains(sSearchText.ToLower()) && this.IsSearchable(this.slde[key]))
                 {
